@@ -1,0 +1,7 @@
+namespace WelvaDex.App.Converters
+{
+    /// <summary>
+    /// Lowercase member names are used as they stand.
+    /// </summary>
+    public enum AvatarKind { normal, thumbnail };
+}

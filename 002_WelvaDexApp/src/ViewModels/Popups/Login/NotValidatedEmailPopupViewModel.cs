@@ -1,0 +1,82 @@
+using WelvaDex.App.Popups.Login;
+using WelvaDex.App.ViewModels.Common;
+using WelvaDex.Core.Extensions;
+using WelvaDex.Core.Translate;
+using Xamarin.Forms;
+using WelvaDex.Data.Api.Services;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using WelvaDex.App.ViewModels.Popups;
+using WelvaDex.App.Popups;
+using WelvaDex.Core.Utils;
+
+namespace WelvaDex.App.ViewModels.Popups.Login
+{
+    /// <summary>
+    /// Lets the user ask for the confirmation e-mail to be sent again and shows how that goes.
+    /// </summary>
+    public class NotValidatedEmailPopupViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// Only valid when the popup is the parent element; otherwise null and the send action
+        /// fails.
+        /// </summary>
+        private NotValidatedEmailPopup popup => ParentElement as NotValidatedEmailPopup;
+
+        /// <summary>
+        /// Gets or sets a boolean value indicating if the email has been sent.
+        /// This value prevent send email action if this value is true
+        /// </summary>
+        private bool isEmailSent;
+
+        private string upperEmail;
+
+        public NotValidatedEmailPopupViewModel(string upperEmail)
+        {
+            this.upperEmail = upperEmail;
+        }
+
+        private ICommand sendBackCommand;
+        public ICommand SendBackCommand => sendBackCommand ?? (sendBackCommand = new Command(async () => { await sendBackAction(); }));
+
+        private async Task sendBackAction()
+        {
+            // Guards against a second send from repeated taps; it is never reset.
+            if (isEmailSent) return;
+            isEmailSent = true;
+
+            popup.SendBackButton.Text = "UNCONFIRMED_EMAIL_SENDBACK_DOING".InternationalizeString(Area.WELVADEX_LOGIN);
+            popup.CancelButton.IsEnabled = popup.SendBackButton.IsEnabled = false;
+
+            // Falls back to the given colour when the resource key is missing.
+            popup.SendBackButton.BackgroundColor = Application.Current.Resources.GetColor("secondary", Color.FromHex("#7d8b92"));
+
+            var api = new AuthService();
+            await api.SendBackEmailConfirmationAsync(this.upperEmail);
+
+            popup.SendBackButton.BackgroundColor = Application.Current.Resources.GetColor("successColor", Color.FromHex("#0acc8d"));
+
+            popup.CancelButton.IsVisible = false;
+            // Enabled again after success, but further taps return early because the e-mail was
+            // already sent.
+            popup.SendBackButton.IsEnabled = true;
+            popup.SendBackButton.Text = "UNCONFIRMED_EMAIL_SENDBACK_SUCCESS".InternationalizeString(Area.WELVADEX_LOGIN);
+
+
+            // Leaves the success text on screen for 750 ms before closing.
+            await Task.Delay(750);
+
+            // Close popup
+            await cancelAction();
+        }
+
+        private ICommand cancelCommand;
+        public ICommand CancelCommand => cancelCommand ?? (cancelCommand = new Command(async () => { await cancelAction(); }));
+
+        private async Task cancelAction()
+        {
+            await CurrentNavigation.PopPopupOnMainThreadAsync();
+        }
+    }
+}

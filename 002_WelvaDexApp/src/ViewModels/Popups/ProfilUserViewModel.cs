@@ -1,0 +1,14 @@
+using WelvaDex.App.ViewModels.Common;
+using WelvaDex.Core.Push.Notification;
+using WelvaDex.Core.Utils.Reflection;
+
+namespace WelvaDex.App.ViewModels.Popups
+{
+    /// <summary>
+    /// No members; it only provides a ViewModelBase for the profile popup.
+    /// </summary>
+    public class ProfilUserViewModel : ViewModelBase
+    {
+      
+    }
+}

@@ -1,0 +1,15 @@
+namespace WelvaDex.App.Views.Menu {
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    
+    
+    public partial class AndroidTabBar : global::Xamarin.Forms.ContentView {
+        
+        /// <summary>
+        /// Loads the XAML layout; without InitializeComponent the tab bar shows nothing.
+        /// </summary>
+        public AndroidTabBar() {
+            this.InitializeComponent();
+        }
+    }
+}

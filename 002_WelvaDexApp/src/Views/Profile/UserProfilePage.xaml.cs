@@ -1,0 +1,9 @@
+namespace WelvaDex.App.Views.Profile {
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    
+    
+    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class UserProfilePage : ViewModelBasePage<WelvaDex.App.ViewModels.Profile.UserProfileViewModel> {
+    }
+}

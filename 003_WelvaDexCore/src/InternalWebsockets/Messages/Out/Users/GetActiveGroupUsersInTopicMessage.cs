@@ -1,0 +1,10 @@
+namespace WelvaDex.Core.InternalWebsockets.Messages.Out.Users
+{
+    /// <summary>
+    /// Asks for active users in the current topic.
+    /// </summary>
+    [MessageDefinition("UserService.GetActiveGroupUsersInTopic")]
+    public class GetActiveGroupUsersInTopicMessage : MessageBase
+    {
+    }
+}
