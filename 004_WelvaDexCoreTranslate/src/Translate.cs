@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using WelvaDex.Core.Utils.Serialization;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 #pragma warning disable RECS0036 // Bizarre method call
 
@@ -162,7 +163,8 @@ namespace WelvaDex.Core.Translate
         talkline,
         walkthrough,
         settings,
-        chatroom
+        chatroom,
+        user
     }
 
     public interface ILocalize

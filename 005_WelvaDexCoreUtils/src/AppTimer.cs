@@ -42,7 +42,7 @@ namespace WelvaDex.Core.Utils
 			// The current source is captured so a later Stop cancels only the runs started before
 			// it.
 			var token = cancellationToken;
-			Device.StartTimer(timespan, () => method(token));
+			Xamarin.Forms.Device.StartTimer(timespan, () => method(token));
 		}
 
 		public void Stop()

@@ -1,0 +1,7 @@
+namespace WelvaDex.Core.Utils.Device
+{
+	public interface IDeviceSleep
+	{
+		void PreventSleep(bool prevent);
+	}
+}

@@ -1,0 +1,6 @@
+namespace WelvaDex.Core.Utils.Notifications
+{
+	public interface INotificationReader
+	{
+	}
+}

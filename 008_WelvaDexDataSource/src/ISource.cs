@@ -1,0 +1,9 @@
+namespace WelvaDex.Data.Source
+{
+    /// <summary>
+    /// Marks the data services that Factory instantiates.
+    /// </summary>
+    public interface ISource
+    {
+    }
+}
