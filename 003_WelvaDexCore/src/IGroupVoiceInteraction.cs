@@ -1,5 +1,4 @@
 using System;
-using WelvaDex.Data.Models.Main;
 
 namespace WelvaDex.Core
 {

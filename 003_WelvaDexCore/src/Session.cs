@@ -241,7 +241,7 @@ namespace WelvaDex.Core
         public async Task LogoutAsync()
         {
             this.InternalWebsocketClient.CloseConnection();
-            Notification.CurrentManager.Unregister();
+            Push.Notification.CurrentManager.Unregister();
 
             // Reading AuthorizationToken here can itself start a renewal when the token has
             // expired.

@@ -22,6 +22,10 @@ namespace WelvaDex.Core
         /// </summary>
         private const string ENDPOINT_SETTINGS_KEY = nameof(ENDPOINT_SETTINGS_KEY);
         private const string AUTH_ENDPOINT_SETTINGS_KEY = nameof(AUTH_ENDPOINT_SETTINGS_KEY);
+        private const string WSS_ENDPOINT_SETTINGS_KEY = nameof(WSS_ENDPOINT_SETTINGS_KEY);
+        private const string SPEECH_ENDPOINT_SETTINGS_KEY = nameof(SPEECH_ENDPOINT_SETTINGS_KEY);
+        private const string FORUM_ENDPOINT_SETTINGS_KEY = nameof(FORUM_ENDPOINT_SETTINGS_KEY);
+        private const string AVATAR_ENDPOINT_SETTINGS_KEY = nameof(AVATAR_ENDPOINT_SETTINGS_KEY);
 
         private static Plugin.Settings.Abstractions.ISettings AppSettings => CrossSettings.Current;
 
@@ -51,6 +55,30 @@ namespace WelvaDex.Core
         {
             get => AppSettings.GetValueOrDefault(AUTH_ENDPOINT_SETTINGS_KEY, AUTH_ENDPOINT_DEFAULT);
             set => AppSettings.AddOrUpdateValue(AUTH_ENDPOINT_SETTINGS_KEY, value);
+        }
+
+        public static string WSSServiceEndpoint
+        {
+            get => AppSettings.GetValueOrDefault(WSS_ENDPOINT_SETTINGS_KEY, "wss://api.chat-service.example/ws/");
+            set => AppSettings.AddOrUpdateValue(WSS_ENDPOINT_SETTINGS_KEY, value);
+        }
+
+        public static string SpeechServiceEndpoint
+        {
+            get => AppSettings.GetValueOrDefault(SPEECH_ENDPOINT_SETTINGS_KEY, "wss://speech.platform.bing.com");
+            set => AppSettings.AddOrUpdateValue(SPEECH_ENDPOINT_SETTINGS_KEY, value);
+        }
+
+        public static string ForumServiceEndpoint
+        {
+            get => AppSettings.GetValueOrDefault(FORUM_ENDPOINT_SETTINGS_KEY, "https://community.example/");
+            set => AppSettings.AddOrUpdateValue(FORUM_ENDPOINT_SETTINGS_KEY, value);
+        }
+
+        public static string AvatarServiceEndpoint
+        {
+            get => AppSettings.GetValueOrDefault(AVATAR_ENDPOINT_SETTINGS_KEY, "http://en.gravatar.com");
+            set => AppSettings.AddOrUpdateValue(AVATAR_ENDPOINT_SETTINGS_KEY, value);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using WelvaDex.Data.Models.Main;
 
 namespace WelvaDex.Core.Audio
 {

@@ -105,7 +105,7 @@ namespace WelvaDex.Core.History
             {
                 // The provider is stored under its own key, so it has no 30-day expiry and Clear
                 // leaves it in place; when it is absent this returns none.
-                return Caching.Get<SignInProvider?>(CURRENT_EXTERNAL_PROVIDER) ?? SignInProvider.none;
+                return Caching.Get<SignInProvider?>(CURRENT_EXTERNAL_PROVIDER) ?? SignInProvider.None;
             }
 
             private set
@@ -194,7 +194,7 @@ namespace WelvaDex.Core.History
         /// </summary>
         public void UnsetCurrentSignInProvider()
         {
-            this.CurrentSignInProvider = SignInProvider.none;
+            this.CurrentSignInProvider = SignInProvider.None;
         }
 
         internal void Clear()

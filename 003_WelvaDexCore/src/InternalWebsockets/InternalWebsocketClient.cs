@@ -373,7 +373,7 @@ namespace WelvaDex.Core.InternalWebsockets
                 }
 
                 // The token is sent both in the query string and as a Bearer Authorization header.
-                await WebsocketClient.Open("wss://api.chat-service.example/ws/?access_token=" + Session.Current.AuthorizationToken, null,
+                await WebsocketClient.Open(Settings.WSSServiceEndpoint + "?access_token=" + Session.Current.AuthorizationToken, null,
                                            new KeyValuePair<string, string>("Authorization", "Bearer " + Session.Current.AuthorizationToken));
             }
             catch (Exception e)

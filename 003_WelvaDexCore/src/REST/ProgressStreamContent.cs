@@ -1,4 +1,3 @@
-using WelvaDex.Core.Diagostic;
 using System;
 using System.Collections.Generic;
 using System.IO;

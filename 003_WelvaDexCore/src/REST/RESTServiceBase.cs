@@ -1,4 +1,3 @@
-using WelvaDex.Core.Diagostic;
 using WelvaDex.Core.REST.Exceptions;
 using ModernHttpClient;
 using Newtonsoft.Json;

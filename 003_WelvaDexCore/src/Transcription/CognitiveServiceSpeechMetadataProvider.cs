@@ -9,8 +9,8 @@ namespace WelvaDex.Core.Transcription
     /// </summary>
     public class CognitiveServiceSpeechMetadataProvider : ISpeechServiceMetadataProvider
     {
-        private const string WS_URL = "wss://speech.platform.bing.com/speech/recognition/interactive/cognitiveservices/v1";
-        private const string WS_ORIGIN = "https://speech.platform.bing.com";
+        private static string WS_URL => Settings.SpeechServiceEndpoint + "/speech/recognition/interactive/cognitiveservices/v1";
+        private static string WS_ORIGIN => Settings.SpeechServiceEndpoint.Replace("wss://", "https://").Replace("ws://", "http://");
 
         private IDeviceInfos deviceInfos;
 

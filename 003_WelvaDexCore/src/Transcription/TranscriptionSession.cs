@@ -1,5 +1,5 @@
 using WelvaDex.Core.Transcription.Messages;
-using WelvaDex.Core.Transcription.Messages.Headers;
+using static WelvaDex.Core.Transcription.Messages.Headers;
 using WelvaDex.Core.Transcription.Messages.Payloads;
 using WelvaDex.Core.Transcription.Models;
 using WelvaDex.Core.Websocket;

@@ -1,7 +1,7 @@
 using WelvaDex.Core.Audio;
 using WelvaDex.Core.Transcription.Events.Client;
 using WelvaDex.Core.Transcription.Messages;
-using WelvaDex.Core.Transcription.Messages.Headers;
+using static WelvaDex.Core.Transcription.Messages.Headers;
 using WelvaDex.Core.Transcription.Messages.Payloads;
 using WelvaDex.Core.Transcription.Models;
 using WelvaDex.Core.Transcription.Responses;
@@ -292,7 +292,7 @@ namespace WelvaDex.Core.Transcription
             {
                 try
                 {
-                    if (messageReader.Path == PathKind.NOTSET)
+                    if (messageReader.Path == PathKind.none)
                         return;
 
                     // TurnStart is skipped because it is the message that replaces CurrentSession.

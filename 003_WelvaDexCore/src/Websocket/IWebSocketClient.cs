@@ -18,7 +18,7 @@ namespace WelvaDex.Core.Websocket
         /// <summary>
         /// Extra headers are sent with the opening request; origin is the Origin header.
         /// </summary>
-        Task Open(string url, string origin = null, IEnumerable<KeyValuePair<string, string>> customHeaders = null);
+        Task Open(string url, string origin = null, params KeyValuePair<string, string>[] customHeaders);
         void Send(string message);
         void Send(byte[] binaryMessage);
         Task SendAsync(string message);

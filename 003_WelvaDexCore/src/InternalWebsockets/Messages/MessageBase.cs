@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using WelvaDex.Core.Utils.Extension;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

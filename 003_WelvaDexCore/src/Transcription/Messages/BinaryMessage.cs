@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
-using WelvaDex.Core.Transcription.Messages.Headers;
+using static WelvaDex.Core.Transcription.Messages.Headers;
 using WelvaDex.Core.Websocket;
 using Newtonsoft.Json;
 using Be.IO;

@@ -19,7 +19,7 @@ namespace WelvaDex.Core.Transcription.Messages.Payloads
         public ConfigPayload(string systemName, string systemVersion)
         {
             Context = new SpeechConfigContext(
-                deviceType: "Mobile",
+                device: "Mobile",
                 systemName: systemName,
                 systemVersion: systemVersion);
         }
