@@ -3,6 +3,9 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using NGraphics;
 using WelvaDex.Core.UI.Extensions;
+using Color = Xamarin.Forms.Color;
+using Point = NGraphics.Point;
+using Rect = NGraphics.Rect;
 
 namespace WelvaDex.Core.UI.Controls
 {

@@ -3,6 +3,7 @@ using NGraphics;
 using System.Reflection;
 using System.IO;
 using Xamarin.Forms;
+using Color = Xamarin.Forms.Color;
 
 namespace WelvaDex.Core.UI.Controls
 {

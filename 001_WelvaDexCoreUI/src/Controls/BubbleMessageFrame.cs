@@ -3,6 +3,11 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using NGraphics;
 using WelvaDex.Core.UI.Extensions;
+using Color = Xamarin.Forms.Color;
+using Point = NGraphics.Point;
+using Size = NGraphics.Size;
+using Brush = NGraphics.Brush;
+using LinearGradientBrush = NGraphics.LinearGradientBrush;
 
 namespace WelvaDex.Core.UI.Controls
 {

@@ -1,12 +1,14 @@
 using WelvaDex.Core.UI.Extensions;
-using WelvaDex.Core.UI.ViewModels.Base;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using NControl.Abstractions;
 using NGraphics;
 using Xamarin.Forms;
-using WelvaDex.Core.UI.Resources;
 using Xamarin.Forms.Xaml;
+using Color = Xamarin.Forms.Color;
+using Point = NGraphics.Point;
+using Rect = NGraphics.Rect;
+using ImageSourceConverter = FFImageLoading.Forms.ImageSourceConverter;
 
 namespace WelvaDex.Core.UI.Controls
 {

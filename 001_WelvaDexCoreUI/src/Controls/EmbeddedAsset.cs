@@ -46,9 +46,9 @@ BindableProperty.Create(
             if (string.IsNullOrWhiteSpace(AssetID))
                 return;
 
-            // AssetID must be the full manifest resource name; passing a null assembly makes the
-            // lookup use the calling assembly.
-            Source = ImageSource.FromResource(AssetID, null);
+            // AssetID must be the full manifest resource name of an asset embedded in this
+            // assembly.
+            Source = ImageSource.FromResource(AssetID, typeof(EmbeddedAsset));
         }
     }
 }

@@ -8,6 +8,7 @@ using LinearGradientBrush = NGraphics.LinearGradientBrush;
 using Point = NGraphics.Point;
 using RadialGradientBrush = NGraphics.RadialGradientBrush;
 using Size = NGraphics.Size;
+using Rect = NGraphics.Rect;
 
 namespace WelvaDex.Core.UI.Controls
 {

@@ -229,7 +229,7 @@ namespace WelvaDex.Core.UI.Controls
                 // Each corner is a cubic curve from the end of one edge, pulled toward the true
                 // corner, to the start of the next. With width 100 and CornerRadius 10, the top
                 // edge spans x=10..90 and the curve ends at (100,10).
-                canvas.DrawPath(new[] {
+                canvas.DrawPath(new PathOp[] {
                     new MoveTo(this.CornerRadius, 0),
                     new LineTo(rect.Width - this.CornerRadius, 0),
                     new CurveTo(new Point(rect.Width - this.CornerRadius, 0),
@@ -261,7 +261,7 @@ namespace WelvaDex.Core.UI.Controls
 
             // Same outline moved in by BorderWidth on every side. With BorderWidth 2, CornerRadius
             // 10 and width 100, the top edge runs from (12,2) to (88,2).
-            canvas.DrawPath(new[] {
+            canvas.DrawPath(new PathOp[] {
                 new MoveTo(this.CornerRadius + this.BorderWidth, this.BorderWidth),                
                 new LineTo(rect.Width - this.CornerRadius - this.BorderWidth, this.BorderWidth),
                 new CurveTo(new Point(rect.Width - this.CornerRadius - this.BorderWidth, this.BorderWidth),

@@ -5,6 +5,7 @@ using System.Reflection;
 using NControl.Abstractions;
 using NGraphics;
 using Xamarin.Forms;
+using Rect = NGraphics.Rect;
 
 namespace WelvaDex.Core.UI.Controls
 {
