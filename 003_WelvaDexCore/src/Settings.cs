@@ -25,7 +25,6 @@ namespace WelvaDex.Core
         private const string WSS_ENDPOINT_SETTINGS_KEY = nameof(WSS_ENDPOINT_SETTINGS_KEY);
         private const string SPEECH_ENDPOINT_SETTINGS_KEY = nameof(SPEECH_ENDPOINT_SETTINGS_KEY);
         private const string FORUM_ENDPOINT_SETTINGS_KEY = nameof(FORUM_ENDPOINT_SETTINGS_KEY);
-        private const string AVATAR_ENDPOINT_SETTINGS_KEY = nameof(AVATAR_ENDPOINT_SETTINGS_KEY);
 
         private static Plugin.Settings.Abstractions.ISettings AppSettings => CrossSettings.Current;
 
@@ -73,12 +72,6 @@ namespace WelvaDex.Core
         {
             get => AppSettings.GetValueOrDefault(FORUM_ENDPOINT_SETTINGS_KEY, "https://community.example/");
             set => AppSettings.AddOrUpdateValue(FORUM_ENDPOINT_SETTINGS_KEY, value);
-        }
-
-        public static string AvatarServiceEndpoint
-        {
-            get => AppSettings.GetValueOrDefault(AVATAR_ENDPOINT_SETTINGS_KEY, "http://en.gravatar.com");
-            set => AppSettings.AddOrUpdateValue(AVATAR_ENDPOINT_SETTINGS_KEY, value);
         }
 
         /// <summary>

@@ -15,6 +15,11 @@ namespace WelvaDex.Core.Utils.Gravatar
 		const string GRAVATAR_BASE_ADDRESS = "http://en.gravatar.com";
 		const string GRAVATAR_JSON_URL = "{0}.json";
 
+		/// <summary>
+		/// Where the profiles are looked up; the host may point it elsewhere.
+		/// </summary>
+		public static string BaseAddress { get; set; } = GRAVATAR_BASE_ADDRESS;
+
 		const string THUMBNAIL_TYPE = "thumbnail";
 
 		const string USER_AGENT_HEADER_KEY = "User-Agent";
@@ -30,7 +35,7 @@ namespace WelvaDex.Core.Utils.Gravatar
             };
 
             // true makes disposing the client also dispose the handler.
-            client = new HttpClient(handler, true) { BaseAddress = new Uri(GRAVATAR_BASE_ADDRESS) };
+            client = new HttpClient(handler, true) { BaseAddress = new Uri(BaseAddress) };
 
 			// The default user agent is removed before one fixed browser string is added.
 			client.DefaultRequestHeaders.UserAgent.Clear();

@@ -13,7 +13,7 @@ namespace WelvaDex.Data.Api.Services
     /// </summary>
     public class DiscourseService : RESTServiceBase, IFeedbackService
     {
-        const string DISCOURSE_WELVADEX_URL = "https://community.example/";
+        static string DISCOURSE_WELVADEX_URL => Core.Settings.ForumServiceEndpoint;
 
         public DiscourseService() : base(DISCOURSE_WELVADEX_URL, "application/json")
         {

@@ -239,10 +239,8 @@ namespace WelvaDex.Data.Api.Services
                 }).ConfigureAwait(false);
             if (result.IsSuccess)
                 return result.Data;
-            // A message-not-found code raises GroupNotFoundException here, not
-            // MessageNotFoundException.
             if (result.ErrorCode == MESSAGE_NOT_FOUND_ERROR_CODE)
-                throw new GroupNotFoundException();
+                throw new MessageNotFoundException();
             return null;
         }
 
