@@ -25,5 +25,16 @@ namespace WelvaDex.App
                 typeof(decimal)
             }.Any(x => value.GetType() == x);
         }
+
+        /// <summary>
+        /// Runs the actions on the object, in order, and returns it, so it can be set up inside an
+        /// expression.
+        /// </summary>
+        public static T With<T>(this T value, params System.Action<T>[] actions)
+        {
+            foreach (var action in actions)
+                action(value);
+            return value;
+        }
     }
 }

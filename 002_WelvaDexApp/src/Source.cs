@@ -1,6 +1,5 @@
 using WelvaDex.Core;
 using WelvaDex.App.Services;
-using WelvaDex.Data.Source;
 using WelvaDex.App.Services.Interfaces;
 using WelvaDex.Data.Api;
 using WelvaDex.App.Caching.Interfaces;

@@ -18,7 +18,7 @@ namespace WelvaDex.App
 
         public static string InternationalizeString(this string text)
         {
-            return InternationalizeString(text, Area.None, null);
+            return InternationalizeString(text, Area.none, null);
         }
 
         public static string InternationalizeString(this string text, Area area)
@@ -28,13 +28,13 @@ namespace WelvaDex.App
 
         public static string InternationalizeString(this string text, Func<string, string> formatter)
         {
-            return InternationalizeString(text, Area.None, formatter);
+            return InternationalizeString(text, Area.none, formatter);
         }
 
         public static string InternationalizeString(this string text, Area area, Func<string, string> formatter)
         {
             // A null formatter selects the lookup without one. Overloads without an area pass
-            // Area.None.
+            // Area.none.
             return formatter != null
                         ? TranslateExtension.GetLocalizedValue(text, area, formatter)
                         : TranslateExtension.GetLocalizedValue(text, area);

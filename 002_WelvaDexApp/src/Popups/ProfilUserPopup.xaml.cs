@@ -10,7 +10,7 @@ namespace WelvaDex.App.Popups
         /// <summary>
         /// Only for previewer
         /// </summary>
-        [System.Obsolete("Only for previewer", false)]
+        [global::System.Obsolete("Only for previewer", false)]
         public ProfilUserPopup() : this(null)
         {
         }

@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace WelvaDex.App.Popups
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UpperRemovedFromTopicPopup : ViewModelBasePopup<UpperRemovedFromTopicViewModel>
     {
         /// <summary>

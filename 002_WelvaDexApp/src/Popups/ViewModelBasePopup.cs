@@ -1,9 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using WelvaDex.App.Utils.Enums;
 using WelvaDex.App.ViewModels;
-using WelvaDex.Core.UI.Generic.Controls;
-using WelvaDex.Core.UI.Styles;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms.Xaml;
 
@@ -46,6 +43,12 @@ namespace WelvaDex.App.Popups
 
             // Runs on every display; OnAppearing does not wait for it.
             OnAppearingPopup().ConfigureAwait(false);
+        }
+
+        protected void Init(TViewModel viewModel)
+        {
+            // As on pages, InitViewModel runs on the thread pool and is not awaited.
+            Task.Run(async () => await viewModel.InitViewModel());
         }
 
         protected virtual async Task OnAppearingPopup()

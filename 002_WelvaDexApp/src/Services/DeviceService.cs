@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using WelvaDex.Core.Utils.Device;
-using WelvaDex.Core.Utils.OS;
 using WelvaDex.Data.Models;
 using WelvaDex.Data.Source;
 using Xamarin.Forms;
@@ -44,12 +43,12 @@ namespace WelvaDex.App.Services
             switch (Device.RuntimePlatform)
             {
                 case Device.Android:
-                    return PlatformKind.Android;
+                    return PlatformKind.gcm;
                 case Device.iOS:
-                    return PlatformKind.iOS;
+                    return PlatformKind.apns;
                 default:
                     // Platforms other than Android and iOS are reported as None.
-                    return PlatformKind.None;
+                    return PlatformKind.none;
             }
         }
     }

@@ -38,7 +38,7 @@ namespace WelvaDex.App.Services
 		public async Task<IEnumerable<TopicWithFirstOwner>> GetTopicsForRole(long groupId, TopicRoleKind forRole)
 		{
 			// Only Owner maps to the owner role; every other TopicRoleKind is sent as Member.
-			return await service.GetTopicsForRole(groupId, forRole == TopicRoleKind.Owner ? UserRole.Owner : UserRole.Member);
+			return await service.GetTopicsForRole(groupId, forRole == TopicRoleKind.owner ? UserRole.owner : UserRole.none);
 		}
 
 		public async Task<Topic> GetTopic(long topicId)
@@ -113,7 +113,7 @@ namespace WelvaDex.App.Services
 		public async Task<TopicMember> ChangeMemberRole(long topicMemberId, bool setAsOwner)
 		{
 			// The flag chooses between exactly two roles, owner or member.
-			return await service.ChangeUserRole(topicMemberId, (setAsOwner ? UserRole.Owner : UserRole.Member));
+			return await service.ChangeUserRole(topicMemberId, (setAsOwner ? UserRole.owner : UserRole.none));
 		}
 
 		public async Task<Topic> UpdateSummary(long topicId, string summary)

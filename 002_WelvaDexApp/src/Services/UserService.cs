@@ -108,7 +108,7 @@ namespace WelvaDex.App.Services
             await ((Xamarin.Forms.Page)Core.Application.Current.AppInstance.MainPage).Navigation.PushPopupOnMainThreadAsync (new LogoutPopup ());
             try
             {
-                Factory.CleanCompleteCache();
+                Caching.Factory.CleanCompleteCache();
                 await Session.Current.LogoutAsync();
                 Core.Application.Current.ClearHistory();
                 Core.Utils.Device.DeviceInfosFactory.Instance.ClearBadge ();

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 
 using AppTranslations = WelvaDex.Core.Resources.Localization.AppTranslations;
 using WelvaDex.Data.Api.Services;
-using WelvaDex.Core.Resources.Theme;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.Insights;
 
@@ -169,7 +168,7 @@ namespace WelvaDex.App.ViewModels
                 var discourseServices = new DiscourseService();
                 await discourseServices.SendFeedback(getFeedbackTitle(), Feedback, StayAnonymous);
                 // The insights event is logged only after the send succeeds.
-                InsightsEvents(ApplicationInsightsEvents.UserSendFeedbackApplication);
+                InsightsEvents(ApplicationInsightsEvents.profileSendFeedback);
             }
             catch
             {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 
 using WelvaDex.Core;
-using WelvaDex.Core.Utils.Encoding;
 using WelvaDex.Core.Utils.Files;
 using WelvaDex.Data.Api.Services;
 using System;

@@ -16,13 +16,9 @@ using WelvaDex.Core.Audio;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.InternalWebsockets.Services;
 using WelvaDex.Core.Utils;
-using WelvaDex.Core.Utils.Decoding;
 using WelvaDex.Core.Utils.Device;
-using WelvaDex.Core.Utils.Device.Android;
-using WelvaDex.Core.Utils.Encoding;
 using WelvaDex.Data.Api.Services;
 using WelvaDex.Data.Models;
-using WelvaDex.Core.Resources.Theme;
 using WelvaDex.App.Popups;
 using WelvaDex.App.Popups.Talkline;
 

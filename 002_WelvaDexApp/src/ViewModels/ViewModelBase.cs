@@ -1,6 +1,5 @@
 using WelvaDex.App.Popups;
 using WelvaDex.Core;
-using WelvaDex.Core.Common;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.Insights;
 using WelvaDex.Core.UI.Messaging;
@@ -153,6 +152,12 @@ namespace WelvaDex.App.ViewModels
             onChanged?.Invoke();
             OnPropertyChanged(propertyName);
         }
+
+        /// <summary>
+        /// Same as above, with the change callback given third.
+        /// </summary>
+        protected void SetProperty<U>(ref U backingStorage, U value, Action changeAction, [CallerMemberName] string propertyName = null)
+            => SetProperty(ref backingStorage, value, propertyName, changeAction);
 
         /// <summary>
         /// Creates the command on first use and stores it in the caller's field, so later calls

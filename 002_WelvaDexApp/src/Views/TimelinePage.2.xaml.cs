@@ -10,6 +10,9 @@ namespace WelvaDex.App.Views
 {
     public partial class TimelinePage : ViewModelBasePage<TimelineViewModel>, IReloadableOnResume
     {
+        GradientFrame titleFrame;
+        PlaceholderEditor messageField;
+
         /// <summary>
         /// The whole page is built in code. Children that share a grid cell draw in the order they
         /// are added, so the add order below sets what covers what. In row 1 the timeline comes
@@ -108,7 +111,7 @@ namespace WelvaDex.App.Views
             Grid.SetRow(notificationsBadge, 0);
             Grid.SetColumn(notificationsBadge, 0);
             notificationsBadge.SetBinding(IsVisibleProperty, new Binding("HasNotifications", BindingMode.OneWay));
-            notificationsBadge.SetValue(GradientCircle.OrientationProperty, OrientationValues.LeftToRight);
+            notificationsBadge.SetValue(GradientCircle.OrientationProperty, OrientationValues.Horizontal);
             notificationsBadge.SetValue(GradientCircle.BorderColorProperty, Color.White);
             notificationsBadge.SetValue(GradientCircle.BorderWidthProperty, 1);
             header.Children.Add(notificationsBadge);
@@ -187,7 +190,7 @@ namespace WelvaDex.App.Views
             };
             titleFrame.SetValue(GradientFrame.StartColorProperty, Color.FromHex("#E9E8E5"));
             titleFrame.SetValue(GradientFrame.EndColorProperty, Color.FromHex("#ECEBE8"));
-            titleFrame.SetValue(GradientFrame.OrientationProperty, OrientationValues.TopToBottom);
+            titleFrame.SetValue(GradientFrame.OrientationProperty, OrientationValues.Vertical);
             titleFrame.SetValue(GradientFrame.CornerRadiusProperty, 12);
             Grid.SetColumn(titleFrame, 1);
             header.Children.Add(titleFrame);
@@ -451,7 +454,7 @@ namespace WelvaDex.App.Views
 
             messageField = new PlaceholderEditor
             {
-                Placeholder = Translate(new TranslateExtension { Area = Area.Chat, Key = "WRITE_SOMETHING" }),
+                Placeholder = Translate(new TranslateExtension { Area = Area.chatroom, Key = "WRITE_SOMETHING" }),
                 PlaceholderColor = Color.FromHex("#C0C0C0"),
                 BackgroundColor = Color.White,
                 AutoSize = EditorAutoSizeOption.TextChanges,
@@ -462,9 +465,8 @@ namespace WelvaDex.App.Views
                 Margin = new Thickness(3)
             };
             Grid.SetColumn(messageField, 1);
-            // The binding is one-way, so the Message value flows into the editor but edits are not
-            // pushed back by this binding.
-            messageField.SetBinding(Editor.TextProperty, new Binding("Message", BindingMode.OneWay));
+            // Two-way, so the typed text reaches Message, which the main button posts.
+            messageField.SetBinding(Editor.TextProperty, new Binding("Message", BindingMode.TwoWay));
             messageField.SetBinding(PlaceholderEditor.OnFocusCommandProperty, "OnFocusCommand");
             messageField.SetBinding(PlaceholderEditor.OnBlurCommandProperty, "OnBlurCommand");
             // The input accessory view above the keyboard is turned off for this editor.
@@ -486,7 +488,7 @@ namespace WelvaDex.App.Views
             Grid.SetColumnSpan(mainButton, 3);
             mainButton.SetValue(GradientCircle.StartColorProperty, Color.FromHex("#CCCCCC"));
             mainButton.SetValue(GradientCircle.EndColorProperty, Color.FromHex("#C6C7C8"));
-            mainButton.SetValue(GradientCircle.OrientationProperty, OrientationValues.TopToBottom);
+            mainButton.SetValue(GradientCircle.OrientationProperty, OrientationValues.Vertical);
             // The DataTrigger compares the bound value with this string. The gradient turns green
             // while typing and blue while the microphone is on.
             mainButton.Triggers.Add(Trigger(typeof(GradientCircle), "IsTypingMessage", "true",
@@ -687,7 +689,7 @@ namespace WelvaDex.App.Views
                 Content = new Label
                 {
                     Margin = new Thickness(14, 5),
-                    Text = Translate(new TranslateExtension { Area = Area.Topic, Key = "TOPIC_JOIN_NOW" }),
+                    Text = Translate(new TranslateExtension { Area = Area.topic, Key = "TOPIC_JOIN_NOW" }),
                     FontFamily = "MavenPro-Regular",
                     FontSize = 13,
                     TextColor = Color.White,

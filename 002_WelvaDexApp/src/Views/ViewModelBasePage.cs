@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using WelvaDex.App.ViewModels;
 using WelvaDex.Core.Extensions;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 

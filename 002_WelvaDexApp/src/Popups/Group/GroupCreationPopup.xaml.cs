@@ -5,11 +5,11 @@ using Rg.Plugins.Popup.Animations;
 
 namespace WelvaDex.App.Popups.Group
 {
-    using Core.MVVM;
     using ViewModels.Group;
     using WelvaDex.Core.UI;
 
 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GroupCreationPopup : ViewModelBasePopup<GroupCreationViewModel>
     {
         /// <summary>

@@ -9,10 +9,8 @@ using Rg.Plugins.Popup.Enums;
 
 namespace WelvaDex.App.Popups.Login
 {
-    using Core.MVVM;
     using ViewModels;
     using ViewModels.Popups;
-    using UI;
 
 
     [XamlCompilation(XamlCompilationOptions.Compile)]

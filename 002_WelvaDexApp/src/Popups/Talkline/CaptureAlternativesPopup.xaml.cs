@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using WelvaDex.App.ViewModels.Talkline;
-using WelvaDex.Data.Models.Talkline;
 
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
@@ -10,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
-using WelvaDex.App.Popups.Intents;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 using WelvaDex.Core;
@@ -19,7 +17,6 @@ using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Converters.TypeConverters;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Animations.Base;
-using WelvaDex.Data.Source.Talkline;
 using Microsoft.AppCenter.Crashes;
 
 namespace WelvaDex.App.Popups.Talkline

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using WelvaDex.App.ViewModels.Timeline;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace WelvaDex.App.Popups.Timeline

@@ -1,7 +1,6 @@
 using WelvaDex.Core.Utils.Notifications;
 using WelvaDex.Core.Utils.Notifications.Data;
 using WelvaDex.Data.Models;
-using WelvaDex.Data.Models.Notifications.Data;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using WelvaDex.App.Tools;
 using WelvaDex.Data.Models;
 using System;
 using System.Collections.Generic;

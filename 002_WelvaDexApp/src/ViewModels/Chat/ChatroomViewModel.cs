@@ -7,7 +7,6 @@ using WelvaDex.App.ViewModels.Timeline;
 using WelvaDex.App.Views;
 using WelvaDex.App.Views.Menu;
 using WelvaDex.Core.Utils;
-using WelvaDex.Core.Utils.Configuration;
 using WelvaDex.Data.Models;
 using Xamarin.Forms;
 
@@ -81,7 +80,7 @@ namespace WelvaDex.App.ViewModels.Chat
                 // The timeline is inserted beneath the current stack and then everything above it
                 // is popped, so it becomes the new root without stacking pages.
                 var navigation = (Application.Current.MainPage as LeftMenuMasterDetailPage).CurrentNavigation.Navigation;
-                navigation.InsertPageBefore(new TimelinePage(new TimelineViewModel(), isRoot: false), navigation.NavigationStack[0]);
+                navigation.InsertPageBefore(new Views.TimelinePage(new TimelineViewModel(), false), navigation.NavigationStack[0]);
                 await navigation.PopToRootAsync();
             });
 

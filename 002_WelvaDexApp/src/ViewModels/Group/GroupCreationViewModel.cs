@@ -14,7 +14,6 @@ using WelvaDex.Core.Utils;
 using WelvaDex.Data.Models;
 using Xamarin.Forms;
 using static WelvaDex.App.Caching.Factory;
-using static WelvaDex.Core.Extensions.StringExtensions;
 using GroupService = WelvaDex.App.Services.Factory;
 using TopicService = WelvaDex.App.Services.Factory;
 using static WelvaDex.Core.Utils.MessagingServiceFactory;
@@ -77,7 +76,7 @@ namespace WelvaDex.App.ViewModels.Group
         /// Gets the created topic if any.
         /// </summary>
         /// <value>The created topic.</value>
-        public Topic CreatedTopic { get; private set; }
+        public Data.Models.Topic CreatedTopic { get; private set; }
 
         /// <summary>
         /// Gets if the popup is cancelled.
@@ -210,7 +209,7 @@ namespace WelvaDex.App.ViewModels.Group
         /// Gets the family kind command.
         /// </summary>
         /// <value>The family kind command.</value>
-        public ICommand FamilyKindCommand => ReturnCommand(ref _familyKindCommand, () => SetKindAction(GroupKind.Family));
+        public ICommand FamilyKindCommand => ReturnCommand(ref _familyKindCommand, () => SetKindAction(GroupKind.family));
 
         private ICommand _businessKindCommand;
 
@@ -218,7 +217,7 @@ namespace WelvaDex.App.ViewModels.Group
         /// Gets the business kind command.
         /// </summary>
         /// <value>The business kind command.</value>
-        public ICommand BusinessKindCommand => ReturnCommand(ref _businessKindCommand, () => SetKindAction(GroupKind.Business));
+        public ICommand BusinessKindCommand => ReturnCommand(ref _businessKindCommand, () => SetKindAction(GroupKind.business));
 
         private ICommand _associationKindCommand;
 
@@ -226,7 +225,7 @@ namespace WelvaDex.App.ViewModels.Group
         /// Gets the association kind command.
         /// </summary>
         /// <value>The association kind command.</value>
-        public ICommand AssociationKindCommand => ReturnCommand(ref _associationKindCommand, () => SetKindAction(GroupKind.Association));
+        public ICommand AssociationKindCommand => ReturnCommand(ref _associationKindCommand, () => SetKindAction(GroupKind.association));
 
 
         private ICommand _cancelCommand;
@@ -254,7 +253,7 @@ namespace WelvaDex.App.ViewModels.Group
             Kind = kindSetted;
             // Reads the field kind, already set through Kind above, to build a resource key such
             // as TOPIC_CREATION_SAMPLE_FAMILY.
-            Sample = ("TOPIC_CREATION_SAMPLE_" + kind.ToString().ToUpper()).GetLocalizedValue(Area.Group);
+            Sample = ("TOPIC_CREATION_SAMPLE_" + kind.ToString().ToUpper()).InternationalizeString(Area.groups);
             // Picking a kind always advances from step 0 to step 1, where the group name is
             // entered.
             Position++;
@@ -373,8 +372,8 @@ namespace WelvaDex.App.ViewModels.Group
             // Clears cached groups so the next list load goes to the server and includes the new
             // group.
             Instantiate<Caching.Interfaces.IGroupCacheService>().EmptyUserGroups();
-            InsightsEvents(ApplicationInsightsEvents.CreateGroup, new Dictionary<string, string> { { "category", $"{kind.ToString()}" } });
-            InsightsEvents(ApplicationInsightsEvents.CreateTopic, new Dictionary<string, string> { { "groupId", $"{CreatedGroup.Id}" } });
+            InsightsEvents(ApplicationInsightsEvents.groupCreationCategory, new Dictionary<string, string> { { "category", $"{kind.ToString()}" } });
+            InsightsEvents(ApplicationInsightsEvents.topicCreation, new Dictionary<string, string> { { "groupId", $"{CreatedGroup.Id}" } });
         }
     }
 }

@@ -4,7 +4,6 @@ using WelvaDex.App.Popups;
 using WelvaDex.App.Popups.System;
 using WelvaDex.App.ViewModels.Popups;
 using WelvaDex.App.ViewModels.Topic;
-using WelvaDex.App.ViewModels.Utils;
 using WelvaDex.Core;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.Utils;
@@ -227,8 +226,8 @@ namespace WelvaDex.App.ViewModels.Group
             try
             {
                 CurrentNavigation.PushPopupOnMainThreadAsync(new PromptPopup(
-                    "EDIT_GROUP_NAME_TITLE".InternationalizeString(Area.Common),//titleText
-                    "EDIT_GROUP_NAME_MSG".InternationalizeString(Area.Common),//message
+                    "EDIT_GROUP_NAME_TITLE".InternationalizeString(Area.none),//titleText
+                    "EDIT_GROUP_NAME_MSG".InternationalizeString(Area.none),//message
                     "EDIT".InternationalizeString(),//okBtnText
                     async (newValue) =>
                     {
@@ -328,7 +327,7 @@ namespace WelvaDex.App.ViewModels.Group
             // Owners get IsDeletable but no DeleteAction, so only members can actually be removed
             // from this screen.
             Owners = groupUsers
-                .Where(b => b.Role == GroupRoleKind.Keeper)
+                .Where(b => b.Role == GroupRoleKind.owner)
                 .Select(o => new EditableUserViewModel()
                 .With(x => x.InitializeFromModel(o))
                 .With(x => x.IsDeletable = IsOwner && o.Upper.KeeperToken != Application.Current.Session.User.Sub))
@@ -336,7 +335,7 @@ namespace WelvaDex.App.ViewModels.Group
                 .ToObservableCollection();
 
             Members = groupUsers
-                .Where(b => b.Role != GroupRoleKind.Keeper)
+                .Where(b => b.Role != GroupRoleKind.owner)
                 .Select(u => new EditableUserViewModel()
                 .With(x => x.InitializeFromModel(u), y =>
                 {
@@ -377,14 +376,14 @@ namespace WelvaDex.App.ViewModels.Group
             id = response.Id;
             Title = response.Name;
             // The current user is an owner when they appear among the uppers with the Keeper role.
-            IsOwner = response.Uppers.Any(x => x.Role == GroupRoleKind.Keeper && x.Upper.KeeperToken == Application.Current.Session.User.Sub);
+            IsOwner = response.Uppers.Any(x => x.Role == GroupRoleKind.owner && x.Upper.KeeperToken == Application.Current.Session.User.Sub);
             CreationDate = response.CreationDate;
             // The logo can be removed only when a picture exists and the user is an owner.
             CanDeleteLogo = response.Picture != null && IsOwner;
             Logo = new AvatarViewModel
             {
                 DisplayName = title,
-                Picture = Utils.MediaViewModel.FromResponse(response.Picture)
+                Picture = MediaViewModel.FromResponse(response.Picture)
             };
         }
     }

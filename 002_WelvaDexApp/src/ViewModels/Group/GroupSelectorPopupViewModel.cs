@@ -18,7 +18,7 @@ namespace WelvaDex.App.ViewModels.Group
         {
         }
 
-        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Core.Translate.Area.Groups);
+        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Core.Translate.Area.groups);
 
         protected override async Task SendFile(Plugin.Media.Abstractions.MediaFile file)
         {

@@ -4,11 +4,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WelvaDex.App.Caching.Interfaces;
 using WelvaDex.App.Popups.Group;
-using WelvaDex.App.Resources;
-using WelvaDex.App.Services.Factory;
+using static WelvaDex.App.Services.Factory;
 using WelvaDex.App.Views.Menu;
 using WelvaDex.Core;
 using WelvaDex.Core.Extensions;
+using WelvaDex.Core.Translate;
 using WelvaDex.Core.Utils;
 using WelvaDex.Core.Utils.Device;
 using WelvaDex.Data.Models;
@@ -83,7 +83,7 @@ namespace WelvaDex.App.ViewModels.Group
 
 			// Only a non-deleted upper with the Owner role counts; with none, Owner and
 			// IsCurrentUserOwner keep their previous values.
-			var owner = response.Uppers.FirstOrDefault(x => x.Role == GroupRoleKind.Owner && !x.Deleted);
+			var owner = response.Uppers.FirstOrDefault(x => x.Role == GroupRoleKind.owner && !x.Deleted);
 
 			// With no current session group the id becomes 0, so only a group whose Id is 0 would
 			// be marked current.
@@ -157,7 +157,7 @@ namespace WelvaDex.App.ViewModels.Group
 				Data.Models.Group group = await GroupService.GetGroup(Id);
 				if (group == null)
 				{
-					ShowError("NO_ACCESS".InternationalizeString(Area.Error));
+					ShowError("NO_ACCESS".InternationalizeString(Area.autherror));
 					return;
 				}
 
@@ -173,12 +173,12 @@ namespace WelvaDex.App.ViewModels.Group
 				{
 					// The fallback is the first listed topic the user belongs to; 0 here means
 					// nothing can be opened.
-					topicId = group.Topics.FirstOrDefault(x => x.State == TopicState.Listed && x.IsMemberOf)?.Id ?? 0;
+					topicId = group.Topics.FirstOrDefault(x => x.State == TopicState.none && x.IsMemberOf)?.Id ?? 0;
 				}
 
 				if (topicId == 0)
 				{
-					ShowError("NO_ACCESS".InternationalizeString(Area.Error));
+					ShowError("NO_ACCESS".InternationalizeString(Area.autherror));
 					return;
 				}
 

@@ -1,4 +1,3 @@
-using WelvaDex.App.Messaging.Invite;
 using WelvaDex.App.Services;
 using WelvaDex.App.Services.Interfaces;
 using WelvaDex.Core.UI.Messaging;

@@ -1,3 +1,5 @@
+using WelvaDex.App.ViewModels.Group;
+
 namespace WelvaDex.App.ViewModels.Invitations
 {
 	/// <summary>

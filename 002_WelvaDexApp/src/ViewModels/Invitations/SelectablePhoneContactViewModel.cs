@@ -1,7 +1,5 @@
-using WelvaDex.App.Messaging.Invite;
 using WelvaDex.App.Services;
 using WelvaDex.App.Services.Interfaces;
-using WelvaDex.App.ViewModels.Topics;
 using WelvaDex.Core.Translate;
 using WelvaDex.Core.UI.Messaging;
 using WelvaDex.Core.UI.Utils;

@@ -432,14 +432,14 @@ namespace WelvaDex.App.ViewModels.Invitations
             // is sent in both cases.
             if (emailList?.Count() > 0)
             {
-                SetBusyMessage(StringExtensions.InternationalizeString("SENDING_INVITATION_MESSAGE", Area.Invitation));
+                SetBusyMessage(StringExtensions.InternationalizeString("SENDING_INVITATION_MESSAGE", Area.topic));
                 // The owner flag is passed only when the context role is owner. A null context
                 // throws here.
                 await Factory.Instantiate<ITopicService>().InviteUserOnTopic(topicId, emailList, context.Role == InviteAs.owner).ConfigureAwait(false);
             }
 
             // ApplicationInsights
-            this.InsightsEvents(ApplicationInsightsEvents.InvitationSent, new Dictionary<string, string>
+            this.InsightsEvents(ApplicationInsightsEvents.topicInviteUser, new Dictionary<string, string>
             {
                 { "groupId", WelvaDex.Core.Application.Current.Session.Group.Id.ToString() },
                 { "topicId", WelvaDex.Core.Application.Current.Session.Topic.Id.ToString() },

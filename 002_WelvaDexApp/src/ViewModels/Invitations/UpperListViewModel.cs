@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
 
-using WelvaDex.Data.Api.Responses;
 
 namespace WelvaDex.App.ViewModels.Invitations
 {

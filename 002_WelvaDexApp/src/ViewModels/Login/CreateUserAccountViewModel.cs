@@ -200,22 +200,22 @@ namespace WelvaDex.App.ViewModels.Login
             // acceptable.
             if (string.IsNullOrWhiteSpace(firstName))
             {
-                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.Login),
-                           "FIRST_NAME_REQUIRED".InternationalizeString(Area.Login));
+                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.login),
+                           "FIRST_NAME_REQUIRED".InternationalizeString(Area.login));
                 View.FocusToFirstName();
                 return;
             }
 
             if (string.IsNullOrWhiteSpace(LastName))
             {
-                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.Login),
-                           "FIRST_NAME_REQUIRED".InternationalizeString(Area.Login));
+                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.login),
+                           "FIRST_NAME_REQUIRED".InternationalizeString(Area.login));
 
                 View.FocusToLastName();
                 return;
             }
 
-            await ShowBusy("CREATING_ACCOUNT".InternationalizeString(Area.Login));
+            await ShowBusy("CREATING_ACCOUNT".InternationalizeString(Area.login));
 
             IUserService service = Services.Factory.Instantiate<IUserService>();
 
@@ -241,7 +241,7 @@ namespace WelvaDex.App.ViewModels.Login
             catch (AccountCreationException creationException)
             {
                 await HideBusy();
-                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.Login),
+                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.login),
                           creationException.Message ?? "ERROR_OCCURED".InternationalizeString());
 
                 // Focus goes to the password field when the server message mentions the password,

@@ -159,7 +159,7 @@ namespace WelvaDex.App.ViewModels.Login
             }
             else
             {
-                Group group = null;
+                Data.Models.Group group = null;
                 IGroupService svc = Factory.Instantiate<IGroupService>();
                 try
                 {
@@ -174,7 +174,7 @@ namespace WelvaDex.App.ViewModels.Login
                         topicId = 0;
                     else if (topicId == 0)
                         topicId = group.Topics.FirstOrDefault(
-                            t => t.IsMemberOf && t.State != TopicState.Not_started)?.Id ?? 0;
+                            t => t.IsMemberOf && t.State != TopicState.sleeping)?.Id ?? 0;
                 }
                 catch (Exception)
                 {

@@ -6,7 +6,7 @@ using WelvaDex.App.ViewModels.Popups;
 using WelvaDex.App.Views.Group;
 using WelvaDex.App.Views.Login;
 using WelvaDex.App.Views.Menu;
-using WelvaDex.Core.Application;
+using static WelvaDex.Core.Application;
 using WelvaDex.Core.Exceptions.Auth;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.Push;
@@ -54,7 +54,7 @@ namespace WelvaDex.App.ViewModels.Login
     private bool isRegistered;
     private string password;
     private string displayName;
-    private string buttonText = "LOGIN_SIGNIN_SIGNUP_BUTTON".InternationalizeString(Area.App);
+    private string buttonText = "LOGIN_SIGNIN_SIGNUP_BUTTON".InternationalizeString(Area.none);
     private ImageSource avatar;
 
     public string Email
@@ -172,7 +172,7 @@ namespace WelvaDex.App.ViewModels.Login
       HideExternal = false;
       IsEmailDisabled = false;
       DisplayName = string.Empty;
-      ButtonText = "LOGIN_SIGNIN_SIGNUP_BUTTON".InternationalizeString(Area.App);
+      ButtonText = "LOGIN_SIGNIN_SIGNUP_BUTTON".InternationalizeString(Area.none);
       ((SignIn)ParentElement).SetFocusToEmail();
     }
 
@@ -193,7 +193,7 @@ namespace WelvaDex.App.ViewModels.Login
         {
           if (!EmailValidator.IsValid(Email))
           {
-            ShowError(message: "BAD_EMAIL_FORMAT".InternationalizeString(Area.App), time: TimeSpan.FromSeconds(5));
+            ShowError(message: "BAD_EMAIL_FORMAT".InternationalizeString(Area.none), timeSpan: TimeSpan.FromSeconds(5));
             ((SignIn)ParentElement).SetFocusToEmail();
             return;
           }
@@ -212,7 +212,7 @@ namespace WelvaDex.App.ViewModels.Login
           }
           catch (InvalidCredentialsException)
           {
-            ShowError("ACCESS_DENIED".InternationalizeString(Area.App), "BAD_CREDENTIALS".InternationalizeString(Area.App), TimeSpan.FromSeconds(3));
+            ShowError("ACCESS_DENIED".InternationalizeString(Area.none), "BAD_CREDENTIALS".InternationalizeString(Area.none), TimeSpan.FromSeconds(3));
           }
           catch (Exception ex)
           {
@@ -240,12 +240,12 @@ namespace WelvaDex.App.ViewModels.Login
               IsPasswordVisible = true;
               IsEmailVisible = false;
               IsRegistered = true;
-              ButtonText = "LOGIN_SIGNIN_BUTTON".InternationalizeString(Area.App);
+              ButtonText = "LOGIN_SIGNIN_BUTTON".InternationalizeString(Area.none);
               ((SignIn)ParentElement).SetFocusToPassword();
             }
             else
             {
-              ButtonText = "LOGIN_SIGNUP_BUTTON".InternationalizeString(Area.App);
+              ButtonText = "LOGIN_SIGNUP_BUTTON".InternationalizeString(Area.none);
               await DisplayRegistration();
             }
           }

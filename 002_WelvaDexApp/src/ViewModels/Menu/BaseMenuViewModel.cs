@@ -1,4 +1,3 @@
-using WelvaDex.App.ViewModels.Common;
 
 namespace WelvaDex.App.ViewModels.Menu
 {

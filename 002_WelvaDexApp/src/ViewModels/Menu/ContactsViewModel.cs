@@ -154,9 +154,9 @@ namespace WelvaDex.App.ViewModels.Menu
 
                 switch (responseUser.State)
                 {
-                    case UserStateKind.Online: groupUser.SetAvailability(UserAvailability.Available); break;
-                    case UserStateKind.Absent: groupUser.SetAvailability(UserAvailability.Absent); break;
-                    case UserStateKind.Busy: groupUser.SetAvailability(UserAvailability.Busy); break;
+                    case UserStateKind.available: groupUser.SetAvailability(UserAvailability.Available); break;
+                    case UserStateKind.away: groupUser.SetAvailability(UserAvailability.Absent); break;
+                    case UserStateKind.busy: groupUser.SetAvailability(UserAvailability.Busy); break;
                     default: groupUser.SetAvailability(UserAvailability.Offline); break;
                 }
             }
@@ -206,7 +206,7 @@ namespace WelvaDex.App.ViewModels.Menu
             if (force || basedContent == null)
             {
                 var svc = Services.Factory.Instantiate<Services.Interfaces.IGroupService>();
-                basedContent = (await svc.GetUsers(groupId, sortActifsFirst: true, includeSelf: true))?.ToList();
+                basedContent = (await svc.GetUsers(groupId, exculdeCurrent: false))?.ToList();
 
                 // Empty or null service results are not cached, so the next unforced load asks the
                 // service again.

@@ -13,8 +13,6 @@ using WelvaDex.Core.Translate;
 using WelvaDex.Core.Utils;
 using WelvaDex.Core.Utils.Device;
 using WelvaDex.Core.Utils.Notifications.Data;
-using WelvaDex.Core.Utils.UI;
-using WelvaDex.Core.Utils.Validation;
 using WelvaDex.Data.Api;
 using WelvaDex.Data.Models;
 using System;
@@ -221,7 +219,7 @@ namespace WelvaDex.App.ViewModels.Menu
                 Context = Messaging.Timeline.ChangeGroupAndTopicMessage.GroupSelectionContext.speedAccess
             });
 
-            InsightsEvents(ApplicationInsightsEvents.SwitchTopicFromSpeedAccess, new System.Collections.Generic.Dictionary<string, string>()
+            InsightsEvents(ApplicationInsightsEvents.speedSwitchToGroup, new System.Collections.Generic.Dictionary<string, string>()
             {
                 { "groupId", Session.Current.Group.Id.ToString() }
             });
@@ -316,7 +314,7 @@ namespace WelvaDex.App.ViewModels.Menu
                 CanGoBack = true
             })
             {
-                Title = "SWITCH_GROUP".InternationalizeString(Area.Basic)
+                Title = "SWITCH_GROUP".InternationalizeString(Area.none)
             });
         }
 

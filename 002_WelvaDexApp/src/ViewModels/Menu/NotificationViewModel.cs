@@ -7,7 +7,6 @@ using WelvaDex.App.Services.Interfaces;
 using WelvaDex.Core.UI;
 using System.Threading.Tasks;
 using WelvaDex.Core.Utils.Device;
-using WelvaDex.App.Dependencies;
 using WelvaDex.App.Messaging.Notifications;
 using WelvaDex.Core.Utils;
 using WelvaDex.Core.Utils.Notifications;

@@ -1,6 +1,5 @@
 using System;
 using WelvaDex.App.Caching.Interfaces;
-using WelvaDex.App.Dependencies;
 using WelvaDex.App.Messaging.Notifications;
 using WelvaDex.App.Services;
 using WelvaDex.App.Services.Interfaces;

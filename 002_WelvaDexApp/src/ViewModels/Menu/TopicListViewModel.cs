@@ -18,7 +18,6 @@ using WelvaDex.Core.Extensions;
 using Xamarin.Forms;
 using WelvaDex.Core.Utils;
 using WelvaDex.Core.Translate;
-using WelvaDex.App.Dependencies;
 
 namespace WelvaDex.App.ViewModels.Menu
 {
@@ -167,9 +166,9 @@ namespace WelvaDex.App.ViewModels.Menu
         private async Task AddTopicActionAsync()
         {
             // Create and show popup to create a topic
-            PromptPopup promptPopup = new PromptPopup("TOPIC_CREATION_TITLE_POPUP".InternationalizeString(Area.Topic),
-                                                      "TOPIC_CREATION_QUESTION".InternationalizeString(Area.Topic),
-                                                      "TOPIC_CREATION_BUTTON_POPUP".InternationalizeString(Area.Topic),
+            PromptPopup promptPopup = new PromptPopup("TOPIC_CREATION_TITLE_POPUP".InternationalizeString(Area.topic),
+                                                      "TOPIC_CREATION_QUESTION".InternationalizeString(Area.topic),
+                                                      "TOPIC_CREATION_BUTTON_POPUP".InternationalizeString(Area.topic),
                                                       async (string topicName) =>
                                                       {
                                                           // Call to API
@@ -195,7 +194,7 @@ namespace WelvaDex.App.ViewModels.Menu
             {
                 // Call creation topic service
                 Data.Models.Topic topic = await Services.Factory.Instantiate<ITopicService>().CreateTopic(Core.Application.Current.Session.Group.Id,
-                                                                                               topicName);
+                                                                                               topicName, false);
 
                 // Send message to main view model to refresh view
                 MessagingServiceFactory.Current.SendMessage("timeline.changeTopic",

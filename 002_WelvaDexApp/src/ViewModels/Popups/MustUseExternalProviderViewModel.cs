@@ -18,9 +18,9 @@ namespace WelvaDex.App.ViewModels.Popups
         public string Email { get; set; }
         public SignInProvider ExternalProvider { get; set; }
 
-        public bool IsFacebook => ExternalProvider == SignInProvider.FACEBOOk;
-        public bool IsGoogle => ExternalProvider == SignInProvider.GOOGLE;
-        public bool IsLocalAccount => ExternalProvider == SignInProvider.LOGIN;
+        public bool IsFacebook => ExternalProvider == SignInProvider.Facebook;
+        public bool IsGoogle => ExternalProvider == SignInProvider.Google;
+        public bool IsLocalAccount => ExternalProvider == SignInProvider.Login;
 
         /// <summary>
         /// Gets the Connect Command
@@ -36,11 +36,11 @@ namespace WelvaDex.App.ViewModels.Popups
             // Does nothing when no SignIn page is in the navigation stack.
             if (page == null) return;
 
-            if (ExternalProvider == SignInProvider.FACEBOOk)
+            if (ExternalProvider == SignInProvider.Facebook)
                 page.ViewModel.FacebookSignInCommand?.Execute(null);
-            else if (ExternalProvider == SignInProvider.GOOGLE)
+            else if (ExternalProvider == SignInProvider.Google)
                 page.ViewModel.GoogleSignInCommand?.Execute(null);
-            else if (ExternalProvider == SignInProvider.LOGIN)
+            else if (ExternalProvider == SignInProvider.Login)
             {
                 // For a local account the e-mail is filled in before sign-in starts.
                 page.ViewModel.Email = Email;

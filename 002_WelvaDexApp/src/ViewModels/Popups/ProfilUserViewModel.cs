@@ -1,6 +1,3 @@
-using WelvaDex.App.ViewModels.Common;
-using WelvaDex.Core.Push.Notification;
-using WelvaDex.Core.Utils.Reflection;
 
 namespace WelvaDex.App.ViewModels.Popups
 {

@@ -1,9 +1,6 @@
 using WelvaDex.App.Services;
-using WelvaDex.App.ViewModels.Common;
-using WelvaDex.App.Views.Home;
 using WelvaDex.Core;
 using WelvaDex.Core.Extensions;
-using WelvaDex.Core.Push.Notification;
 using WelvaDex.Data.Models;
 using System;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using WelvaDex.App.Services.Interfaces;
-using WelvaDex.App.ViewModels.Common;
 using WelvaDex.App.Views.Login;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.Utils;

@@ -15,6 +15,8 @@ namespace WelvaDex.App.ViewModels.Profile
         {
         }
 
+        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Core.Translate.Area.profile);
+
         protected override async Task SendFile(MediaFile file)
         {
             // Upload progress updates Progression, and the result flag is passed to the completion

@@ -10,13 +10,11 @@ using WelvaDex.App.ViewModels.Topic;
 using Xamarin.Forms;
 using WelvaDex.Data.Models;
 
-using WelvaDex.App.ViewModels.Common;
 
 using WelvaDex.Core;
-using WelvaDex.Core.Push.Notification;
+using static WelvaDex.Core.Push.Notification;
 using WelvaDex.Core.Utils;
 using WelvaDex.Core.Utils.IO;
-using WelvaDex.Core.Utils.Reflection;
 using WelvaDex.App.Popups;
 
 using WelvaDex.App.Services;
@@ -118,7 +116,7 @@ namespace WelvaDex.App.ViewModels.Profile
         /// <summary>
         /// Command to close the current view
         /// </summary>
-        public ICommand CloseCommand => ReturnCommand(ref closeCommand, async () => { await Application.Current.MainPage.Navigation.PopModalAsync(); });
+        public ICommand CloseCommand => ReturnCommand(ref closeCommand, async () => { await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync(); });
 
         /// <summary>
         /// Show the profile tab
@@ -186,7 +184,7 @@ namespace WelvaDex.App.ViewModels.Profile
 
             // Roles are loaded one after another because each call sets both refresh flags and
             // clears them on exit.
-            foreach (var role in new[] { TopicRoleKind.MEMBER, TopicRoleKind.OWNER })
+            foreach (var role in new[] { TopicRoleKind.none, TopicRoleKind.owner })
                 await GetRemoteDatas(role, force);
         }
 
@@ -237,8 +235,8 @@ namespace WelvaDex.App.ViewModels.Profile
         private async Task GetRemoteDatas(TopicRoleKind role, bool force)
         {
             // Exactly one refresh flag is raised, matching the role that is loading.
-            IsRefreshingMembershipList = role == TopicRoleKind.MEMBER;
-            IsRefreshingOwnershipList = role == TopicRoleKind.OWNER;
+            IsRefreshingMembershipList = role == TopicRoleKind.none;
+            IsRefreshingOwnershipList = role == TopicRoleKind.owner;
 
             try
             {
@@ -262,7 +260,7 @@ namespace WelvaDex.App.ViewModels.Profile
                 }
 
                 // When topics stays null the current collection is kept rather than cleared.
-                if (role == TopicRoleKind.OWNER && topics != null)
+                if (role == TopicRoleKind.owner && topics != null)
                 {
                     LeaderOf = topics.ToObservableCollection(t =>
                     {
@@ -273,7 +271,7 @@ namespace WelvaDex.App.ViewModels.Profile
                         return item;
                     });
                 }
-                else if (role == TopicRoleKind.MEMBER && topics != null)
+                else if (role == TopicRoleKind.none && topics != null)
                 {
                     MemberOf = topics.ToObservableCollection(t =>
                     {
@@ -297,7 +295,7 @@ namespace WelvaDex.App.ViewModels.Profile
         /// <summary>
         /// Method to refresh member list
         /// </summary>
-        private async Task refreshMembershipListAction() { await GetRemoteDatas(TopicRoleKind.MEMBER, true); }
+        private async Task refreshMembershipListAction() { await GetRemoteDatas(TopicRoleKind.none, true); }
 
         #endregion Refresh membership
 
@@ -306,7 +304,7 @@ namespace WelvaDex.App.ViewModels.Profile
         /// <summary>
         /// Method to refresh ownership list
         /// </summary>
-        private async Task refreshOwnershipListAction() { await GetRemoteDatas(TopicRoleKind.OWNER, true); }
+        private async Task refreshOwnershipListAction() { await GetRemoteDatas(TopicRoleKind.owner, true); }
 
         #endregion Refresh ownership
 

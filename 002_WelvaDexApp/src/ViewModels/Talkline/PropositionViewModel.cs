@@ -179,7 +179,7 @@ namespace WelvaDex.App.ViewModels.Talkline
             if (!isUpperOfChannel)
             {
                 // Same membership rule as posting an alternative, but with translated messages.
-                ShowError("OPERATION_ABORTED".InternationalizeString(), "TOPIC_CAPTURE_JOIN_BEFORE".InternationalizeString(Core.Translate.Area.Talkline));
+                ShowError("OPERATION_ABORTED".InternationalizeString(), "TOPIC_CAPTURE_JOIN_BEFORE".InternationalizeString(Core.Translate.Area.talkline));
                 return;
             }
 
@@ -209,7 +209,7 @@ namespace WelvaDex.App.ViewModels.Talkline
                   { "groupId", Core.Application.Current.Session.Group?.Id.ToString() ?? "Unknown" },
                   { "topicId", Core.Application.Current.Session.Topic?.Id.ToString() ?? "Unknown" }
               };
-            this.InsightsEvents(ApplicationInsightsEvents.TimelineTalklineMessagePost, insightsDico);
+            this.InsightsEvents(ApplicationInsightsEvents.captureMessage, insightsDico);
         }
     }
 }

@@ -1,4 +1,3 @@
-using WelvaDex.Core.Utils.Tools;
 
 namespace WelvaDex.App.ViewModels.Timeline
 {
@@ -22,12 +21,12 @@ namespace WelvaDex.App.ViewModels.Timeline
         createTopic,
 
         /// <summary>
-        /// Only this and userInvited set useTopicSuffix.
+        /// Only this and userInvited set hasExtraData.
         /// </summary>
-        [ActionDescriptionFormat("EVENT_USER_UPDATE_TOPIC", "EVENT_CURRENT_USER_UPDATE_TOPIC", useTopicSuffix: true)]
+        [ActionDescriptionFormat("EVENT_USER_UPDATE_TOPIC", "EVENT_CURRENT_USER_UPDATE_TOPIC", hasExtraData: true)]
         renameTopic,
 
-        [ActionDescriptionFormat("EVENT_USER_INVITE_TOPIC", "EVENT_CURRENT_USER_INVITE_TOPIC", useTopicSuffix: true)]
+        [ActionDescriptionFormat("EVENT_USER_INVITE_TOPIC", "EVENT_CURRENT_USER_INVITE_TOPIC", hasExtraData: true)]
         userInvited,
 
     }

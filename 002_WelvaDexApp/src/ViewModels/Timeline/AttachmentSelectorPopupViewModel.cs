@@ -29,7 +29,7 @@ namespace WelvaDex.App.ViewModels.Timeline
         }
 
 
-        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Area.Timeline);
+        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Area.timeline);
 
         protected override async Task SendFile(MediaFile file)
         {   
@@ -41,7 +41,7 @@ namespace WelvaDex.App.ViewModels.Timeline
                 if(success == false)
                     return;
 
-                var attachmentsInsights = ApplicationInsightsEvents.AttachmentAdded;  
+                var attachmentsInsights = ApplicationInsightsEvents.postAttachment;  
 
                 // Session group or topic may be null here, so "Unknown" is sent instead.
                 var insightsData = new Dictionary<string, string>()  { {"groupId", Core.Application.Current.Session.Group?.Id.ToString() ?? "Unknown"}, {"topicId", Core.Application.Current.Session.Topic?.Id.ToString() ?? "Unknown"} };

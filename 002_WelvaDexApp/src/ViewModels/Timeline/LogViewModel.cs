@@ -35,13 +35,13 @@ namespace WelvaDex.App.ViewModels.Timeline
 
                 // Events by the signed-in user use the first-person format, which takes no name.
                 var isCurrentUser = this.Author.KeeperToken == Core.Application.Current.Session.User.Sub;
-                var toFormat = (isCurrentUser ? attribute.CurrentUserFormat : attribute.Format).InternationalizeString(Area.Timeline);
+                var toFormat = (isCurrentUser ? attribute.CurrentUserFormat : attribute.Format).InternationalizeString(Area.timeline);
 
                 // Events with extra data by others take the name as {0} and the extra data as {1};
                 // pending members show a generic label instead of a name.
                 if (attribute.HasExtraData && !isCurrentUser)
                     return string.Format(toFormat,
-                        this.Author.IsPendingUpper ? "A_NEW_UPPER".InternationalizeString(Area.Timeline) : this.Author.FirstName, this.ExtraData);
+                        this.Author.IsPendingUpper ? "A_NEW_UPPER".InternationalizeString(Area.timeline) : this.Author.FirstName, this.ExtraData);
 
                 // For the current user null is passed, so the format must not rely on {0}.
                 return string.Format(toFormat, isCurrentUser ? null : this.Author.FirstName);
@@ -58,19 +58,19 @@ namespace WelvaDex.App.ViewModels.Timeline
 
             switch (topicEvent.Type)
             {
-                case TopicEventKind.CreateTopic:
+                case TopicEventKind.createTopic:
                     inst.Action = ActionKind.createTopic;
                     break;
-                case TopicEventKind.ChangeName:
+                case TopicEventKind.topicNameUpdated:
                     inst.Action = ActionKind.renameTopic;
                     break;
-                case TopicEventKind.GetIn:
+                case TopicEventKind.userJoin:
                     inst.Action = ActionKind.joinTopic;
                     break;
-                case TopicEventKind.Left:
+                case TopicEventKind.userLeft:
                     inst.Action = ActionKind.leftTopic;
                     break;
-                case TopicEventKind.Invited:
+                case TopicEventKind.userInvited:
                     inst.Action = ActionKind.userInvited;
                     break;
                 // Unmapped event kinds become unknown, which Content renders through its attribute

@@ -369,22 +369,22 @@ namespace WelvaDex.App.ViewModels.Timeline
             {
                 var cancelTitle = "CANCEL".InternationalizeString();
 
-                var deleteTitle = "DELETE_MESSAGE_ACTION".InternationalizeString(Core.Translate.Area.GBL);
+                var deleteTitle = "DELETE_MESSAGE_ACTION".InternationalizeString(Core.Translate.Area.none);
 
-                var deleteMediaAction = "DELETE_MEDIA_ACTION".InternationalizeString(Core.Translate.Area.GBL);
+                var deleteMediaAction = "DELETE_MEDIA_ACTION".InternationalizeString(Core.Translate.Area.none);
 
-                var editTitle = "EDIT_MESSAGE_ACTION".InternationalizeString(Core.Translate.Area.GBL);
+                var editTitle = "EDIT_MESSAGE_ACTION".InternationalizeString(Core.Translate.Area.none);
 
                 var copyTitle = "Copy message";
 
-                var shareTitle = "SHARE_MESSAGE_ACTION".InternationalizeString(Core.Translate.Area.GBL);
+                var shareTitle = "SHARE_MESSAGE_ACTION".InternationalizeString(Core.Translate.Area.none);
 
                 string choice = string.Empty;
 
                 // Image messages offer only deletion. Edit, copy and share apply to text.
                 if (IsMediaImage)
                 {
-                    var deleteMediaTitle = "DELETE_MEDIA_MESSAGE".InternationalizeString(Core.Translate.Area.GBL);
+                    var deleteMediaTitle = "DELETE_MEDIA_MESSAGE".InternationalizeString(Core.Translate.Area.none);
 
                     choice = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(null, cancelTitle, deleteMediaAction);
                 }
@@ -404,7 +404,7 @@ namespace WelvaDex.App.ViewModels.Timeline
                     // state. A cancelled confirmation clears it again.
                     Deleting = true;
 
-                    var message = IsMediaImage ? "DELETE_MEDIA_MESSAGE".InternationalizeString(Core.Translate.Area.GBL) : "DELETE_MESSAGE".InternationalizeString(Core.Translate.Area.GBL);
+                    var message = IsMediaImage ? "DELETE_MEDIA_MESSAGE".InternationalizeString(Core.Translate.Area.none) : "DELETE_MESSAGE".InternationalizeString(Core.Translate.Area.none);
 
                     var confirm = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(message, cancelTitle, "I_AM_SURE".InternationalizeString()).ConfigureAwait(false);
 

@@ -196,7 +196,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 
                     await saver.SaveImageToGalleryAsync(bytes, Media.FileName);
 
-                    ShowInfo("SUCCESS".InternationalizeString(), "PICTURE_SAVED_IN_GALLERY".InternationalizeString(Core.Translate.Area.GBL));
+                    ShowInfo("SUCCESS".InternationalizeString(), "PICTURE_SAVED_IN_GALLERY".InternationalizeString(Core.Translate.Area.none));
                 }
             }
             catch(Exception e)

@@ -41,7 +41,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 		private string message;
 		private bool hasNotifications;
 		private bool isRefreshing;
-		private string connectedUsers = "TOPIC_ONLY_ONE".InternationalizeString(Area.Topic);
+		private string connectedUsers = "TOPIC_ONLY_ONE".InternationalizeString(Area.topic);
 		private bool isMember;
 		private bool showJoinBand;
 		private bool joining;
@@ -128,7 +128,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 		{
 			// The typing state is only released on blur when the box is empty or still holds the
 			// placeholder text, so a half-written message keeps the typing layout.
-			if (Message != null && (Message.Length == 0 || Message.Equals("WRITE_SOMETHING".InternationalizeString(Area.Timeline))))
+			if (Message != null && (Message.Length == 0 || Message.Equals("WRITE_SOMETHING".InternationalizeString(Area.timeline))))
 			{
 				IsTypingMessage = evt.IsFocused;
 			}
@@ -141,13 +141,13 @@ namespace WelvaDex.App.ViewModels.Timeline
 				// label is shown instead of a list; this also covers an empty ActiveGroupUsers.
 				if (!response.ActiveGroupUsers.Any(x => x.Id != Session.Current.GroupUser.Id))
 				{
-					ConnectedUsers = "TOPIC_ONLY_ONE".InternationalizeString(Area.Topic);
+					ConnectedUsers = "TOPIC_ONLY_ONE".InternationalizeString(Area.topic);
 					return;
 				}
 
 				// The current user is rendered with a localized label rather than their name;
 				// other users appear as first and last name joined by ", ".
-				string s = string.Join(", ", response.ActiveGroupUsers.Distinct().Select(u => u.Id == Session.Current.GroupUser.Id ? "CURRENT_UPPER_TOPIC_HEADER".InternationalizeString(Area.Timeline) : u.FirstName + " " + u.LastName));
+				string s = string.Join(", ", response.ActiveGroupUsers.Distinct().Select(u => u.Id == Session.Current.GroupUser.Id ? "CURRENT_UPPER_TOPIC_HEADER".InternationalizeString(Area.timeline) : u.FirstName + " " + u.LastName));
 				ConnectedUsers = s;
 			}
 			finally
@@ -222,7 +222,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 						if (msg.GroupId == 0)
 						{   // groupe passé en paramètre non trouvé. Et groupId non affecté par une autre méthode
 							hasError = true;
-							ShowError("NO_ACCESS".InternationalizeString(Area.Common));
+							ShowError("NO_ACCESS".InternationalizeString(Area.none));
 							return;
 						}
 
@@ -234,12 +234,12 @@ namespace WelvaDex.App.ViewModels.Timeline
 						{// si topicId pas affecté, on prend le premier topic ouvert du groupe
 							// Without a target topic, the first topic of the group that is ACTIVE
 							// and not locked is chosen; zero means none qualified.
-							msg.TopicId = msg.Group.Topics.FirstOrDefault(x => x.State == TopicState.ACTIVE && x.Locked == false)?.Id ?? 0;
+							msg.TopicId = msg.Group.Topics.FirstOrDefault(x => x.State == TopicState.none && x.Locked == false)?.Id ?? 0;
 						}
 						if (msg.TopicId == 0)
 						{   // aucune topic trouvé pour ce groupe
 							hasError = true;
-							ShowError("NO_ACCESS".InternationalizeString(Area.Common));
+							ShowError("NO_ACCESS".InternationalizeString(Area.none));
 							RefreshCommand.Execute(null);
 							return;
 						}
@@ -508,7 +508,7 @@ namespace WelvaDex.App.ViewModels.Timeline
             // which DisplayContent treats as empty content.
             if (topicId == 0)
             {
-                ShowError("NO_TOPIC_FOR_USER".InternationalizeString(Area.Topic), "NO_TOPIC_FOR_USER_DESC".InternationalizeString(Area.Topic));
+                ShowError("NO_TOPIC_FOR_USER".InternationalizeString(Area.topic), "NO_TOPIC_FOR_USER_DESC".InternationalizeString(Area.topic));
                 return await Task.FromResult<TimelinePageViewModel>(null);
             }
 
@@ -531,7 +531,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 
             if (topic == null)
             {
-                ShowError("UNABLE_CONNECT_TOPIC".InternationalizeString(Area.Topic), "TOPIC_NOT_FOUND".InternationalizeString(Area.Topic));
+                ShowError("UNABLE_CONNECT_TOPIC".InternationalizeString(Area.topic), "TOPIC_NOT_FOUND".InternationalizeString(Area.topic));
                 return await Task.FromResult<TimelinePageViewModel>(null);
             }
 
@@ -560,7 +560,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 				RefreshCommand.Execute(null);
 				await BrodcastCurrentTopic();
 
-				InsightsEvents(Core.Insights.ApplicationInsightsEvents.TopicJoined, new Dictionary<string, string>()
+				InsightsEvents(Core.Insights.ApplicationInsightsEvents.topicJoin, new Dictionary<string, string>()
 				{
 					{ "groupId", Core.Application.Current.Session.Group.Id.ToString() },
 					{ "topicId", topicId.ToString() },
@@ -612,7 +612,7 @@ namespace WelvaDex.App.ViewModels.Timeline
             {
                 var message = await Factory.Instantiate<ITimelineService>().PostInCurrentTopic(Message);
 
-                InsightsEvents(Core.Insights.ApplicationInsightsEvents.MessagePostedInTopic, new Dictionary<string, string>()
+                InsightsEvents(Core.Insights.ApplicationInsightsEvents.postMessage, new Dictionary<string, string>()
 				{
 					{ "groupId", Core.Application.Current.Session.Group?.Id.ToString() ?? "Unknown" },
 					{ "topicId", Core.Application.Current.Session.Topic?.Id.ToString() ?? "Unknown" },

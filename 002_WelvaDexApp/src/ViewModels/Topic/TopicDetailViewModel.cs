@@ -1,4 +1,3 @@
-using WelvaDex.App.Extensions;
 using WelvaDex.App.Messaging.Group;
 using WelvaDex.App.Messaging.Topic;
 using WelvaDex.App.Messaging.Timeline;
@@ -337,7 +336,7 @@ namespace WelvaDex.App.ViewModels.Topic
         async Task BecomeMemberAction(long topicMemberId)
         {
             await ServiceFactory.Instantiate<ITopicService>().ChangeMemberRole(topicMemberId, false);
-            InsightsEvents(ApplicationInsightsEvents.NewMemberAdded, new System.Collections.Generic.Dictionary<string, string>
+            InsightsEvents(ApplicationInsightsEvents.topicMemberUnpromoteAdmin, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "topicId", Session.Current.Topic.Id.ToString() },
                 { "groupId", Session.Current.Group.Id.ToString() }
@@ -349,7 +348,7 @@ namespace WelvaDex.App.ViewModels.Topic
         async Task BecomeOwnerAction(long topicMemberId)
         {
             await ServiceFactory.Instantiate<ITopicService>().ChangeMemberRole(topicMemberId, true);
-            InsightsEvents(ApplicationInsightsEvents.NewOwnerAdded, new System.Collections.Generic.Dictionary<string, string>
+            InsightsEvents(ApplicationInsightsEvents.topicMemberPromoteAdmin, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "topicId", Session.Current.Topic.Id.ToString() },
                 { "groupId", Session.Current.Group.Id.ToString() }
@@ -363,7 +362,7 @@ namespace WelvaDex.App.ViewModels.Topic
 
             // Continues only when the confirming button was chosen; cancel or dismissal returns a
             // different string.
-            if (await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(string.Format("TOPIC_REMOVE_VALIDATION".InternationalizeString(Area.Topic), displayName), "CANCEL".InternationalizeString(), iAmSure) != iAmSure)
+            if (await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(string.Format("TOPIC_REMOVE_VALIDATION".InternationalizeString(Area.topic), displayName), "CANCEL".InternationalizeString(), iAmSure) != iAmSure)
                 return;
 
             try
@@ -467,18 +466,18 @@ namespace WelvaDex.App.ViewModels.Topic
             {
                 var iAmSure = "I_AM_SURE".InternationalizeString();
 
-                if (await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(string.Format("REALLY_LEAVE_TOPIC".InternationalizeString(Area.Topic), Title), "CANCEL".InternationalizeString(), iAmSure) != iAmSure)
+                if (await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(string.Format("REALLY_LEAVE_TOPIC".InternationalizeString(Area.topic), Title), "CANCEL".InternationalizeString(), iAmSure) != iAmSure)
                     return;
 
                 // The busy popup is shown and this modal closed before the leave call;
                 // FinalizeTopicLeaveAsync pops the popup in its finally, even if it fails.
-                await CurrentNavigation.PushPopupOnMainThreadAsync(new BusyPopup("LEAVING_TOPIC".InternationalizeString(Area.Topic)));
+                await CurrentNavigation.PushPopupOnMainThreadAsync(new BusyPopup("LEAVING_TOPIC".InternationalizeString(Area.topic)));
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
                 await ServiceFactory.Instantiate<ITopicService>().Leave(id);
                 // Cache keys built from the topic id; they must match the keys the cache writers
                 // use, or stale topic data remains.
                 Core.Caching.Empty($"topic{id}", $"topicDetails{id}", $"timeline{id}");
-                InsightsEvents(ApplicationInsightsEvents.TopicLeaved, new System.Collections.Generic.Dictionary<string, string>
+                InsightsEvents(ApplicationInsightsEvents.topicLeave, new System.Collections.Generic.Dictionary<string, string>
                 {
                     { "groupId", Core.Application.Current.Session.Group.Id.ToString() },
                     { "topicId", Core.Application.Current.Session.Topic.Id.ToString()}
@@ -560,7 +559,7 @@ namespace WelvaDex.App.ViewModels.Topic
                 // The view is reloaded before the events are sent, so CanJoinTopic and the lists
                 // show membership right after the join.
                 await InitializeView(id, true);
-                InsightsEvents(ApplicationInsightsEvents.TopicJoined, new System.Collections.Generic.Dictionary<string, string>
+                InsightsEvents(ApplicationInsightsEvents.topicJoin, new System.Collections.Generic.Dictionary<string, string>
                 {
                     { "groupId", Core.Application.Current.Session.Group.Id.ToString() },
                     { "topicId", Core.Application.Current.Session.Topic.Id.ToString()}
@@ -610,8 +609,8 @@ namespace WelvaDex.App.ViewModels.Topic
             editing = true;
             try
             {
-                var prompt = new PromptPopup("EDIT_TOPIC_NAME_TITLE".InternationalizeString(Area.Topic),
-                            "EDIT_TOPIC_NAME_MSG".InternationalizeString(Area.Topic),
+                var prompt = new PromptPopup("EDIT_TOPIC_NAME_TITLE".InternationalizeString(Area.topic),
+                            "EDIT_TOPIC_NAME_MSG".InternationalizeString(Area.topic),
                             "EDIT".InternationalizeString(), async (topicName) => await onValidNewTopicNameAction(topicName),
                             Title);
 

@@ -1,4 +1,3 @@
-using WelvaDex.App.Extensions;
 using WelvaDex.App.ViewModels.Popups;
 using WelvaDex.Core;
 using WelvaDex.Core.Translate;
@@ -19,7 +18,7 @@ namespace WelvaDex.App.ViewModels.Topic
         {
         }
 
-        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Area.Member);
+        public override string Title => "ATTACHMENT_SOURCE".InternationalizeString(Area.user);
 
         protected override async Task SendFile(MediaFile file)
         {

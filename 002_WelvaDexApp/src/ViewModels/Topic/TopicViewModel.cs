@@ -69,7 +69,7 @@ namespace WelvaDex.App.ViewModels.Topic
                 // The title is rebuilt only through this callback, so MemberCountTitle follows
                 // MemberCount; e.g. 1 gives "1 Upper", 3 gives "3 Uppers", and 0 also gives "0
                 // Upper".
-                SetProperty(ref memberCount, value, action: () =>
+                SetProperty(ref memberCount, value, changeAction: () =>
                 {
                     MemberCountTitle = string.Format("{0} Upper{1}", memberCount, memberCount > 1 ? "s" : "");
                 });

@@ -103,14 +103,14 @@ namespace WelvaDex.App.ViewModels.Walkthrough
 
                                     if (permissionStatus != PermissionStatus.Granted)
                                     {
-                                        await ((ParentElement as Screen.BasePage).DisplayAlert("WLKTH_MICROPHONE_REQUIRED".InternationalizeString(Area.Walkthrough), "WLKTH_MICROPHONE_REQUIRED_TEXT".InternationalizeString(Area.Walkthrough), "OK"));
+                                        await ((ParentElement as Screen.BasePage).DisplayAlert("WLKTH_MICROPHONE_REQUIRED".InternationalizeString(Area.walkthrough), "WLKTH_MICROPHONE_REQUIRED_TEXT".InternationalizeString(Area.walkthrough), "OK"));
                                         return;
                                     }
                                 }
                             }
                             catch
                             {
-                                await ((ParentElement as Screen.BasePage).DisplayAlert("WLKTH_MICROPHONE_REQUIRED".InternationalizeString(Area.Walkthrough), "WLKTH_MICROPHONE_REQUIRED_TEXT".InternationalizeString(Area.Walkthrough), "OK"));
+                                await ((ParentElement as Screen.BasePage).DisplayAlert("WLKTH_MICROPHONE_REQUIRED".InternationalizeString(Area.walkthrough), "WLKTH_MICROPHONE_REQUIRED_TEXT".InternationalizeString(Area.walkthrough), "OK"));
                                 return;
                             }
                         }

@@ -1,4 +1,3 @@
-using WelvaDex.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,4 @@
-using WelvaDex.App.Events.Group;
 using WelvaDex.App.ViewModels.Group;
-using WelvaDex.Data.Models.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,10 +1,7 @@
-using WelvaDex.App.Services.Data;
 using WelvaDex.App.ViewModels.Invitations;
-using WelvaDex.App.Views.Groups;
 using WelvaDex.Core;
 using WelvaDex.Core.UI.Controls;
 using WelvaDex.Core.UI.Controls.Fonts;
-using WelvaDex.Data.Models.Controller;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -19,9 +16,18 @@ namespace WelvaDex.App.Views.Invitation
         /// </summary>
         public TopicInvitePage()
         {
-            // Must run first: it builds the XAML tree, so named elements such as emailInvalid and
+            // Must run first: it builds the XAML tree, so named elements such as InvalidEmail and
             // lst are null before it.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Opens the page for the topic and role of the context; the view model keeps the context
+        /// for the invitation it sends and the callback it runs afterwards.
+        /// </summary>
+        public TopicInvitePage(InvitationContext context) : this()
+        {
+            ViewModel.SetContext(context);
         }
     }
 }

@@ -1,16 +1,12 @@
 using System;
 
-using WelvaDex.App.Helpers;
 using WelvaDex.App.ViewModels;
 using WelvaDex.App.ViewModels.Login;
-using WelvaDex.Core.Logic;
 using WelvaDex.Core.Utils;
-using WelvaDex.Core.Services;
 using WelvaDex.Core.Translate;
 using WelvaDex.Core.UI.Controls;
 using WelvaDex.Core.UI.Controls.Fonts;
 using WelvaDex.Data.Models;
-using WelvaDex.Data.Source.Settings;
 
 using Microsoft.AppCenter.Analytics;
 
@@ -19,7 +15,6 @@ using Xamarin.Forms.Xaml;
 
 namespace WelvaDex.App.Views.Login
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateUserAccount : ViewModelBasePage<CreateUserAccountViewModel>
     {
         private const string RegularFont = "MavenPro-Regular";
@@ -29,12 +24,9 @@ namespace WelvaDex.App.Views.Login
         private static readonly Color LightTextColor = Color.FromHex("#F5F6F7");
         private static readonly Color FulfilledColor = Color.FromHex("#228B22");
 
-        #region CTOR
-        public CreateUserAccount()
-        {
-            InitializeComponent();
-        }
-        #endregion
+        private EntryNoBorder firstnameField;
+        private EntryNoBorder lastnameField;
+        private EntryNoBorder passwordField;
 
         #region Layout
         /// <summary>
@@ -69,7 +61,7 @@ namespace WelvaDex.App.Views.Login
             });
             content.Children.Add(new Label
             {
-                Text = Translate(Area.Login, "CREATE_FIRST_LINE"),
+                Text = Translate(Area.login, "CREATE_FIRST_LINE"),
                 FontFamily = RegularFont,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(10),
@@ -78,17 +70,17 @@ namespace WelvaDex.App.Views.Login
 
             var form = new StackLayout();
 
-            firstnameField = CreateEntry("FirstName", Translate(Area.Login, "CREATE_FIRSTNAME_PLACEHOLDER"), false);
-            form.Children.Add(CreateNameSection(Translate(Area.Login, "CREATE_FIRSTNAME_PLACEHOLDER"), firstnameField));
+            firstnameField = CreateEntry("FirstName", Translate(Area.login, "CREATE_FIRSTNAME_PLACEHOLDER"), false);
+            form.Children.Add(CreateNameSection(Translate(Area.login, "CREATE_FIRSTNAME_PLACEHOLDER"), firstnameField));
 
-            lastnameField = CreateEntry("LastName", Translate(Area.Login, "CREATE_LASTNAME_PLACEHOLDER"), false);
-            form.Children.Add(CreateNameSection(Translate(Area.Login, "CREATE_LASTNAME_PLACEHOLDER"), lastnameField));
+            lastnameField = CreateEntry("LastName", Translate(Area.login, "CREATE_LASTNAME_PLACEHOLDER"), false);
+            form.Children.Add(CreateNameSection(Translate(Area.login, "CREATE_LASTNAME_PLACEHOLDER"), lastnameField));
 
             form.Children.Add(CreateComplexitySection());
 
             var passwordSection = new StackLayout();
-            passwordSection.Children.Add(CreateCaption(Translate(Area.Login, "LOGIN_PASSWD_PLACEHOLDER")));
-            passwordField = CreateEntry("Password", Translate(Area.Login, "LOGIN_PASSWD_PLACEHOLDER"), true);
+            passwordSection.Children.Add(CreateCaption(Translate(Area.login, "LOGIN_PASSWD_PLACEHOLDER")));
+            passwordField = CreateEntry("Password", Translate(Area.login, "LOGIN_PASSWD_PLACEHOLDER"), true);
             passwordSection.Children.Add(CreateFieldFrame(passwordField));
             form.Children.Add(passwordSection);
 
@@ -132,7 +124,7 @@ namespace WelvaDex.App.Views.Login
             // This binding has no converter, which makes the checklist the visible counterpart of
             // the name sections.
             section.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPasswordFocused", BindingMode.TwoWay));
-            section.Children.Add(CreateCaption(Translate(Area.Account, "ACC_PWD_COMPLEX_TITLE")));
+            section.Children.Add(CreateCaption(Translate(Area.login, "ACC_PWD_COMPLEX_TITLE")));
 
             var row = new StackLayout { Orientation = StackOrientation.Horizontal };
             row.Children.Add(new StackLayout
@@ -185,7 +177,7 @@ namespace WelvaDex.App.Views.Login
 
             var label = new Label
             {
-                Text = Translate(Area.Account, key),
+                Text = Translate(Area.login, key),
                 FontFamily = RegularFont,
                 FontSize = 13,
                 TextColor = Resource<Color>("secondary")
@@ -265,7 +257,7 @@ namespace WelvaDex.App.Views.Login
             // Next is wired through TapCommandProperty rather than a gesture recognizer, so
             // GradientFrame must derive from TappeableNControlView for NextCommand to run.
             next.SetBinding(TappeableNControlView.TapCommandProperty, "NextCommand");
-            next.SetValue(GradientFrame.OrientationProperty, OrientationValues.LeftToRight);
+            next.SetValue(GradientFrame.OrientationProperty, OrientationValues.Horizontal);
             Grid.SetColumn(next, 1);
 
             var nextContent = new StackLayout
@@ -337,11 +329,13 @@ namespace WelvaDex.App.Views.Login
 
         /// <summary>
         /// The cast throws if the key is missing (null into a value type) or if it holds another
-        /// type; for example, frameRadius must be a float and gradientFrameRadius an int.
+        /// type; for example, frameRadius must be a float and gradientFrameRadius an int. Those two
+        /// are OnPlatform resources, which convert to the value for the running platform.
         /// </summary>
         private static T Resource<T>(string key)
         {
-            return (T)Application.Current.Resources[key];
+            var value = Application.Current.Resources[key];
+            return value is OnPlatform<T> onPlatform ? (T)onPlatform : (T)value;
         }
 
         private static string Translate(string key)

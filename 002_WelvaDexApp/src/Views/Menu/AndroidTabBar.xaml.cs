@@ -3,6 +3,7 @@ namespace WelvaDex.App.Views.Menu {
     using Xamarin.Forms.Xaml;
     
     
+    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class AndroidTabBar : global::Xamarin.Forms.ContentView {
         
         /// <summary>

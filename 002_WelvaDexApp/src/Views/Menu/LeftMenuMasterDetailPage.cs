@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using WelvaDex.App.Services;
 using WelvaDex.App.Services.Interfaces;
-using WelvaDex.App.Utils;
 using WelvaDex.App.ViewModels;
 using WelvaDex.App.ViewModels.Timeline;
 using WelvaDex.Core;
@@ -45,7 +44,7 @@ namespace WelvaDex.App.Views.Menu
 
             Toast.Display(notification.Title, notification.Message, new NotificationOptions()
             {
-                AnimationKind = NotificationAnimation.Slide,
+                AnimationKind = NotificationAnimation.slideFromLeftToRight,
                 Icon = ImageSourceExtensions.FromResource(typeof(LocalAssetExtension), $"{nameof(WelvaDex)}.Core.UI.Assets.Icons.notif.png"),
                 BackgroundColor = Xamarin.Forms.Application.Current.Resources.GetColor("actionColor", "#a9a9a9"),
                 OnTapAction = notification.ExtraData == null ? (Action)null : () => { Factory.NotificationService.ExecuteActionAsync(notification); }
@@ -91,9 +90,9 @@ namespace WelvaDex.App.Views.Menu
 
                     IGroupVoiceInteraction g = GroupVoiceInteractionFactory.Instance;
                     g.Connect(Session.Current.GroupUser.Upper.AsteriskUserLogin, Session.Current.GroupUser.Upper.AsteriskUserSecret, Session.Current.Group.AsteriskServerIP);
-                    g.Join(Session.Current.Topic.ConfCallNumber, JoinOptions.Both);
+                    g.Join(Session.Current.Topic.ConfCallNumber, JoinOptions.none);
 
-                    WelvaDex.Core.Application.Current.InsightsEvents(ApplicationInsightsEvents.TalklineJoined);
+                    WelvaDex.Core.Application.Current.InsightsEvents(ApplicationInsightsEvents.joinAudioTopic);
 
                     // The popup is popped on both success and failure so a failed join never
                     // leaves it on screen.
@@ -105,7 +104,7 @@ namespace WelvaDex.App.Views.Menu
                 {
                     await NavigationExtensions.PopPopupOnMainThreadAsync(CurrentNavigation.Navigation);
 
-                    Toast.Error("TALKLINE_ERROR_MESSAGE".InternationalizeString(Area.Group));
+                    Toast.Error("TALKLINE_ERROR_MESSAGE".InternationalizeString(Area.groups));
 
                     // Only whether the credentials are blank is reported, never their values.
                     Crashes.TrackError(ex, new Dictionary<string, string>()

@@ -5,5 +5,13 @@ namespace WelvaDex.App.Views.Profile {
     
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class UserProfilePage : ViewModelBasePage<WelvaDex.App.ViewModels.Profile.UserProfileViewModel> {
+        
+        /// <summary>
+        /// Builds its own view model through the base; the page is shown modally without a
+        /// navigation bar.
+        /// </summary>
+        public UserProfilePage() {
+            this.InitializeComponent();
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using WelvaDex.App.ViewModels.Topic;
-using WelvaDex.Core.UI.Pages;
 using Xamarin.Forms.Xaml;
 
 namespace WelvaDex.App.Views.Topic

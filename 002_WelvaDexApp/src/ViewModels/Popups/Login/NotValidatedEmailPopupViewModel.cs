@@ -1,5 +1,4 @@
 using WelvaDex.App.Popups.Login;
-using WelvaDex.App.ViewModels.Common;
 using WelvaDex.Core.Extensions;
 using WelvaDex.Core.Translate;
 using Xamarin.Forms;
@@ -46,7 +45,7 @@ namespace WelvaDex.App.ViewModels.Popups.Login
             if (isEmailSent) return;
             isEmailSent = true;
 
-            popup.SendBackButton.Text = "UNCONFIRMED_EMAIL_SENDBACK_DOING".InternationalizeString(Area.WELVADEX_LOGIN);
+            popup.SendBackButton.Text = "UNCONFIRMED_EMAIL_SENDBACK_DOING".InternationalizeString(Area.login);
             popup.CancelButton.IsEnabled = popup.SendBackButton.IsEnabled = false;
 
             // Falls back to the given colour when the resource key is missing.
@@ -61,7 +60,7 @@ namespace WelvaDex.App.ViewModels.Popups.Login
             // Enabled again after success, but further taps return early because the e-mail was
             // already sent.
             popup.SendBackButton.IsEnabled = true;
-            popup.SendBackButton.Text = "UNCONFIRMED_EMAIL_SENDBACK_SUCCESS".InternationalizeString(Area.WELVADEX_LOGIN);
+            popup.SendBackButton.Text = "UNCONFIRMED_EMAIL_SENDBACK_SUCCESS".InternationalizeString(Area.login);
 
 
             // Leaves the success text on screen for 750 ms before closing.

@@ -72,7 +72,7 @@ namespace WelvaDex.App.ViewModels.Walkthrough.Pages
         /// </summary>
         public static string InternationalizeStringWithEmoji(this String translate)
         {
-            var preByteText = translate.InternationalizeString(Area.Walkthrough);
+            var preByteText = translate.InternationalizeString(Area.walkthrough);
             return Encoding.UTF8.GetString(Encoding.Convert(Encoding.Unicode, Encoding.UTF8, Encoding.Unicode.GetBytes(preByteText)));
         }
     }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using WelvaDex.App.ViewModels.Group;
+using WelvaDex.App.ViewModels.Invitations;
 using WelvaDex.Core.Utils.Device;
 
 namespace WelvaDex.App.Views.Group.InvitePages

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using WelvaDex.App.ViewModels;
-using WelvaDex.App.ViewModels.Group;
+using WelvaDex.App.ViewModels.Invitations;
 
 namespace WelvaDex.App.Views.Group.InvitePages
 {

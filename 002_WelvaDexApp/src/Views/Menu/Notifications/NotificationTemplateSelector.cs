@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using WelvaDex.Data.Models.Query.BellNotifications;
 
 namespace WelvaDex.App.Views.Menu.Notifications
 {

@@ -1,4 +1,3 @@
-using WelvaDex.App.Helpers;
 using WelvaDex.App.ViewModels.Menu;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
