@@ -36,6 +36,7 @@ namespace WelvaDex.Tests
             app.StartAsync().Wait();
             Url = WelvaDex.Stubs.Server.Program.BaseUrl(app);
             WelvaDex.Stubs.Android.Start.PointAt(Url);
+            _ = WelvaDex.Core.Application.Current;
         }
 
         /// <summary>
