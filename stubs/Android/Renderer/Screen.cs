@@ -66,23 +66,28 @@ namespace WelvaDex.Stubs.Android.Renderer
                     dialog.Buttons.Add((args.Accept, () => args.SetResult(true)));
                 if (args.Cancel != null)
                     dialog.Buttons.Add((args.Cancel, () => args.SetResult(false)));
-                dialogs.Add(dialog);
+                Open(dialog);
             });
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) =>
             {
                 var dialog = new Dialog { Title = args.Title, Cancel = () => args.SetResult(args.Cancel) };
                 foreach (var button in new[] { args.Destruction }.Concat(args.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { args.Cancel }).Where(b => b != null))
                     dialog.Buttons.Add((button, () => args.SetResult(button)));
-                dialogs.Add(dialog);
+                Open(dialog);
             });
             MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) =>
             {
                 var dialog = new Dialog { Title = args.Title, Message = args.Message, Prompt = args, Typed = args.InitialValue, Cancel = () => args.SetResult(null) };
                 dialog.Buttons.Add((args.Accept, () => args.SetResult(dialog.Typed ?? string.Empty)));
                 dialog.Buttons.Add((args.Cancel, () => args.SetResult(null)));
-                dialogs.Add(dialog);
+                Open(dialog);
             });
         }
+
+        /// <summary>
+        /// Dialogs may be asked for from any thread; the screen changes on the main thread.
+        /// </summary>
+        private void Open(Dialog dialog) => WelvaDex.Stubs.Android.Platform.MainThread.Post(() => dialogs.Add(dialog));
 
         #region Pages on screen
 
@@ -213,11 +218,11 @@ namespace WelvaDex.Stubs.Android.Renderer
             switch (element)
             {
                 case Entry entry:
-                    Line(depth, Number(new Item { Type = t => entry.Text = t }, disabled),
+                    Line(depth, Number(new Item { Type = t => { Focus(entry); entry.Text = t; } }, disabled),
                         $"[entry] \"{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}\"{Hint(entry.Placeholder)}{disabled}");
                     return;
                 case Editor editor:
-                    Line(depth, Number(new Item { Type = t => editor.Text = t }, disabled), $"[editor] \"{editor.Text}\"{Hint(editor.Placeholder)}{disabled}");
+                    Line(depth, Number(new Item { Type = t => { Focus(editor); editor.Text = t; } }, disabled), $"[editor] \"{editor.Text}\"{Hint(editor.Placeholder)}{disabled}");
                     return;
                 case Button button:
                     Line(depth, Number(new Item { Tap = () => ((IButtonController)button).SendClicked() }, disabled), $"[button] {button.Text}{disabled}");
@@ -256,6 +261,20 @@ namespace WelvaDex.Stubs.Android.Renderer
                 Walk(child, depth);
         }
 
+        private VisualElement focused;
+
+        /// <summary>
+        /// Typing goes to the view with the focus (the keyboard's): the focus moves to it first.
+        /// </summary>
+        private void Focus(VisualElement element)
+        {
+            if (focused == element)
+                return;
+            ((IElementController)focused)?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            focused = element;
+            ((IElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+        }
+
         private static string Hint(string placeholder) => string.IsNullOrEmpty(placeholder) ? string.Empty : $" ({placeholder})";
 
         /// <summary>
@@ -276,18 +295,43 @@ namespace WelvaDex.Stubs.Android.Renderer
             }
         }
 
+        /// <summary>
+        /// The first few texts shown inside a view, joined.
+        /// </summary>
         private static string FirstText(Element element)
         {
-            foreach (var child in element.LogicalChildren)
+            IEnumerable<string> Texts(Element parent)
+            {
+                foreach (var child in parent.LogicalChildren)
+                {
+                    if (child is VisualElement visual && !visual.IsVisible)
+                        continue;
+                    var value = OwnText(child) ?? (child as Button)?.Text;
+                    if (value != null)
+                        yield return value;
+                    foreach (var inner in Texts(child))
+                        yield return inner;
+                }
+            }
+
+            // Without text, the kinds of the pictures inside say what it is.
+            var texts = Texts(element).Take(3).ToList();
+            if (texts.Count == 0)
+                texts = Leaves(element).Select(v => $"({v.GetType().Name})").Distinct().Take(2).ToList();
+            return texts.Count == 0 ? null : string.Join(" ", texts);
+        }
+
+        private static IEnumerable<Element> Leaves(Element parent)
+        {
+            foreach (var child in parent.LogicalChildren)
             {
                 if (child is VisualElement visual && !visual.IsVisible)
                     continue;
-                var value = OwnText(child) ?? (child as Button)?.Text ?? FirstText(child);
-                if (value != null)
-                    return value;
+                if (child.LogicalChildren.Count == 0 && !(child is BoxView))
+                    yield return child;
+                foreach (var leaf in Leaves(child))
+                    yield return leaf;
             }
-
-            return null;
         }
 
         /// <summary>
