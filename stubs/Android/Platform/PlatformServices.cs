@@ -36,8 +36,13 @@ namespace WelvaDex.Stubs.Android.Platform
             foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "WelvaDex*.dll"))
             {
                 var name = AssemblyName.GetAssemblyName(file);
-                if (!loaded.Any(a => a.GetName().Name == name.Name))
-                    Assembly.Load(name);
+                // Files this program does not depend on (e.g. a test beside it) are left alone.
+                try
+                {
+                    if (!loaded.Any(a => a.GetName().Name == name.Name))
+                        Assembly.Load(name);
+                }
+                catch (FileNotFoundException) { }
             }
 
             return AppDomain.CurrentDomain.GetAssemblies();

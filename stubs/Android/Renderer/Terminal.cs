@@ -19,6 +19,7 @@ namespace WelvaDex.Stubs.Android.Renderer
         private readonly object gate = new object();
         private TaskCompletionSource<string> question;
         private bool asleep;
+        private string lastScreen = string.Empty;
 
         public Terminal(Screen screen, TextReader input, TextWriter output)
         {
@@ -97,7 +98,7 @@ namespace WelvaDex.Stubs.Android.Renderer
         private void Print()
         {
             MainThread.WaitUntilIdle();
-            output.Write(MainThread.Invoke(screen.Show));
+            output.Write(lastScreen = MainThread.Invoke(screen.Show));
             lock (gate)
             {
                 if (question != null)
@@ -107,7 +108,17 @@ namespace WelvaDex.Stubs.Android.Renderer
 
         private string Execute(string[] parts, string line)
         {
-            int Number() => parts.Length > 1 && int.TryParse(parts[1], out var n) ? n : -1;
+            int Number() => parts.Length > 1 && int.TryParse(parts[1], out var n) ? n : Find();
+            // A view may also be named by a quoted piece of its line: tap "SIGN_IN", type "EMAIL" text.
+            int Find()
+            {
+                var quoted = System.Text.RegularExpressions.Regex.Match(line, "^\\S+ \"([^\"]*)\" ?(.*)$");
+                if (!quoted.Success)
+                    return -1;
+                parts = new[] { parts[0], parts[1], quoted.Groups[2].Value };
+                var found = System.Text.RegularExpressions.Regex.Match(lastScreen, "^\\s*(\\d+)\\..*" + System.Text.RegularExpressions.Regex.Escape(quoted.Groups[1].Value), System.Text.RegularExpressions.RegexOptions.Multiline);
+                return found.Success ? int.Parse(found.Groups[1].Value) : -1;
+            }
             switch (parts[0])
             {
                 case "show":
@@ -117,7 +128,8 @@ namespace WelvaDex.Stubs.Android.Renderer
                 case "hold":
                     return screen.Hold(Number());
                 case "type":
-                    return screen.Type(Number(), parts.Length > 2 ? parts[2] : string.Empty);
+                    var field = Number();
+                    return screen.Type(field, parts.Length > 2 ? parts[2] : string.Empty);
                 case "back":
                     return screen.Back();
                 case "sleep":

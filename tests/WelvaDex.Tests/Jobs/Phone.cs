@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace WelvaDex.Tests.Jobs
+{
+    /// <summary>
+    /// Runs the device stand-in (the program of the start command) against the test's server,
+    /// with a script on its standard input, and gives back what it printed.
+    /// </summary>
+    public class Phone
+    {
+        public string Data { get; } = Path.Combine(Path.GetTempPath(), "welvadex-phone-" + Guid.NewGuid().ToString("N"));
+
+        public string Run(string script, params string[] args)
+        {
+            Env.Ready();
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "WelvaDex.Stubs.Android.dll"), "--server", Env.Url, "--data", Data })
+                start.ArgumentList.Add(arg);
+            foreach (var arg in args)
+                start.ArgumentList.Add(arg);
+
+            using (var process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(script.Replace("\r", "") + "\nquit\n");
+                process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(180000), "the device did not end");
+                return output + error.Result;
+            }
+        }
+    }
+}
