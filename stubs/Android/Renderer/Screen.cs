@@ -242,6 +242,10 @@ namespace WelvaDex.Stubs.Android.Renderer
                     return;
             }
 
+            // The dots (unread marks): a small bare circle, a picture's visible badges.
+            if (element is GradientCircle circle && circle.Content == null && circle.WidthRequest < 20 || element is RoundPicture picture && picture.Badges.Any(b => b.IsVisible))
+                Line(depth, null, "(dot)");
+
             var tap = TapAction(element);
             var hold = LongPressEffect.GetCommand(element) != null ? () => LongPressEffect.LongPressAction(element) : (Action)null;
             var own = OwnText(element);

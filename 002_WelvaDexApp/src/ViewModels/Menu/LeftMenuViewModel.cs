@@ -192,9 +192,9 @@ namespace WelvaDex.App.ViewModels.Menu
             this.CurrentUser = UserViewModel.FromUserInfos(Application.Current.Session?.GroupUser);
             this.CurrentGroup = GroupViewModel.FromDataModel(Application.Current.Session.Group);
 
+            await this.NotificationList.InitViewModel();
             await this.InitSpeedAccess();
             await this.TopicList.InitViewModel();
-            await this.NotificationList.InitViewModel();
         }
 
         void Current_OnGroupUserChanged(object sender, GroupUserChangeEventArgs e)

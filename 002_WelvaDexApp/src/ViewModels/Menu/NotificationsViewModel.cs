@@ -128,6 +128,7 @@ namespace WelvaDex.App.ViewModels.Menu
         public override async Task InitViewModel()
         {
             await DisplayContent(force: false);
+            MessagingServiceFactory.Current.SendMessage("leftMenu.notificationDot.refresh");
         }
 
         private async Task readAllAction()

@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using WelvaDex.Data.Api.Services;
+using WelvaDex.Data.Models;
+using Xunit;
+
+namespace WelvaDex.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 35–40: notifications and push, through the device program. The device's user has a
+    /// group "Home" (topic Kitchen) and is invited by another user to the topics Plans and Ideas
+    /// of the group "Work", where that user then posts "Hello there".
+    /// </summary>
+    public class NotificationJobsTests
+    {
+        class World
+        {
+            public string Me, Token;
+            public long Plans;
+
+            public string SignIn(string group = "1") => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + "tap \"WLKTH_LETS_GO_BTN\"\n"
+                + $"type \"LOGIN_EMAIL\" {Me}\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap {group}\n";
+        }
+
+        static async Task<World> WorldAsync()
+        {
+            var world = new World { Me = $"n{Guid.NewGuid():N}@example.org" };
+            world.Token = await Env.SignUpAsync(world.Me);
+            await new UppperService().InitializeAccount();
+            await new TopicService().CreateTopic((await new GroupService().CreateGroup("Home", GroupKind.family)).Id, "Kitchen", false);
+            await Env.SignUpAsync($"o{Guid.NewGuid():N}@example.org");
+            await new UppperService().InitializeAccount();
+            var work = (await new GroupService().CreateGroup("Work", GroupKind.business)).Id;
+            foreach (var name in new[] { "Plans", "Ideas" })
+            {
+                var topic = await new TopicService().CreateTopic(work, name, false);
+                await new TopicService().InviteUserOnTopic(topic.Id, new[] { world.Me }, false);
+                world.Plans = world.Plans == 0 ? topic.Id : world.Plans;
+            }
+            await new TimelineService().PostMessage(world.Plans, "Hello there");
+            Env.Use(world.Token);
+            return world;
+        }
+
+        /// <summary>
+        /// The device's user's notifications on the server, read ones marked "*".
+        /// </summary>
+        static async Task<string> ServerAsync(World world)
+        {
+            Env.Use(world.Token);
+            return string.Join("|", (await new NotificationService().GetAllNotificationsAsync()).Select(n => (n.Read ? "*" : "") + n.Message.Split(' ').Last()));
+        }
+
+        /// <summary>
+        /// The push of the message's notification, as its data comes from the server.
+        /// </summary>
+        static async Task<string> PushAsync() =>
+            $"{{\"title\":\"Plans\",\"body\":\"Hello there\",\"talsavex\":{{\"data\":{(await new NotificationService().GetAllNotificationsAsync()).First().Data}}}}}";
+
+        /// <summary>
+        /// What the screen showed after the last command starting so.
+        /// </summary>
+        static string Shown(string output, string command) => output.Split("\n> ").Last(p => p.StartsWith(command));
+
+        [Fact]
+        public async Task TheMenuListsTheNotificationsWithUnreadMarks()
+        {
+            var world = await WorldAsync();
+            var output = new Phone().Run(world.SignIn() + "tap \"NavigationMenu\"\ntap \"NOTIFICATIONS\"\n");
+            Assert.Contains("(dot)\n  1.   [tap] BoxView: (icon NavigationMenu)", Shown(output, "tap 1"));
+            var panel = Shown(output, "tap \"NOTIFICATIONS\"");
+            Assert.Matches("MORE_GROUPS[^$]*in Plans: Hello there[^\n]*UiCheck[^$]*invited you to Ideas[^\n]*UiCheck[^$]*invited you to Plans[^$]*\\(dot\\)\n *NOTIFICATIONS", panel);
+        }
+
+        [Fact]
+        public async Task OpeningANotificationSwitchesToItsGroupAndTopicAndReadsIt()
+        {
+            var world = await WorldAsync();
+            var output = new Phone().Run(world.SignIn() + "tap 1\ntap \"NOTIFICATIONS\"\ntap \"Hello there\"\n");
+            Assert.Contains("Kitchen", Shown(output, "tap 1"));
+            Assert.Matches("Plans[^$]*Hello there", Shown(output, "tap \"Hello"));
+            Assert.Equal("*there|Ideas|*Plans", await ServerAsync(world));
+        }
+
+        [Fact]
+        public async Task OneNotificationIsReadThenATopicOpenedThenAll()
+        {
+            var world = await WorldAsync();
+            var phone = new Phone();
+            var output = phone.Run(world.SignIn("2") + "tap 1\ntap \"Ideas\"\ntap 1\ntap \"NOTIFICATIONS\"\ntap \"IcoFontIcon: (icon UiCheck)\"\n");
+            Assert.Contains("Ideas", Shown(output, "tap \"Ideas"));
+            Assert.Equal("*there|*Ideas|Plans", await ServerAsync(world));
+            phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Read all\"\n");
+            Assert.Equal("*there|*Ideas|*Plans", await ServerAsync(world));
+        }
+
+        [Fact]
+        public async Task OneNotificationIsDeletedThenAll()
+        {
+            var world = await WorldAsync();
+            var phone = new Phone();
+            phone.Run(world.SignIn() + "tap 1\ntap \"NOTIFICATIONS\"\ntap \"IcoFontIcon: (icon UiDelete)\"\n");
+            Assert.Equal("Ideas|Plans", await ServerAsync(world));
+            Assert.Contains("Nothing to display", Shown(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Clear\"\n"), "tap \"Clear"));
+            Assert.Equal("", await ServerAsync(world));
+        }
+
+        [Fact]
+        public async Task APushWhileTheAppRunsShowsAToastAndDotsThatOpensItsTopic()
+        {
+            var world = await WorldAsync();
+            var push = await PushAsync();
+            await new NotificationService().ReadAllAsync();
+            var output = new Phone().Run(world.SignIn() + $"tap 1\npush {push}\ntap \"[toast]\"\n");
+            var token = Regex.Match(output, @"\[push\] registered, token (\S+)").Groups[1].Value;
+            Assert.Matches($"registered for {Regex.Escape(world.Me)} .*push handle {token}", Env.Printed);
+            Assert.DoesNotContain("(dot)", Shown(output, "tap 1"));
+            Assert.Matches(@"\[toast\] Plans / Hello there[^$]*\(dot\)", Shown(output, "push"));
+            Assert.Matches("Plans[^$]*Hello there", Shown(output, "tap \"[toast]"));
+        }
+
+        [Fact]
+        public async Task StartingFromAPushOpensItsTopic()
+        {
+            var world = await WorldAsync();
+            var phone = new Phone();
+            phone.Run(world.SignIn());
+            var output = phone.Run("", "--notification", await PushAsync());
+            Assert.Matches("Plans[^$]*Hello there", output);
+            Assert.Equal("*there|Ideas|*Plans", await ServerAsync(world));
+        }
+    }
+}
