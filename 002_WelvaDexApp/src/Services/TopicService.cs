@@ -131,7 +131,9 @@ namespace WelvaDex.App.Services
 			Caching.Factory.TopicCacheService.EmptyTopicDetails(topicId);
 			// The topic is removed from history and saved before choosing a redirect target, so
 			// the removed topic can never be picked below.
-			Core.Application.Current.LastRun.GroupHistory.FirstOrDefault(gh => gh.GroupId == groupId)?.RemoveTopic(topicId);
+			var history = Core.Application.Current.LastRun.GroupHistory;
+			history.FirstOrDefault(gh => gh.GroupId == groupId)?.RemoveTopic(topicId);
+			Core.Application.Current.LastRun.GroupHistory = history;
 			Core.Application.Current.LastRun.Save();
 
 			// When the user is looking at some other topic, only the cleanup above is needed.

@@ -218,11 +218,11 @@ namespace WelvaDex.Stubs.Android.Renderer
             switch (element)
             {
                 case Entry entry:
-                    Line(depth, Number(new Item { Type = t => { Focus(entry); entry.Text = t; } }, disabled),
+                    Line(depth, Number(new Item { Type = t => { Focus(entry); entry.Text = t.Length > entry.MaxLength ? t.Substring(0, entry.MaxLength) : t; } }, disabled),
                         $"[entry] \"{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}\"{Hint(entry.Placeholder)}{disabled}");
                     return;
                 case Editor editor:
-                    Line(depth, Number(new Item { Type = t => { Focus(editor); editor.Text = t; } }, disabled), $"[editor] \"{editor.Text}\"{Hint(editor.Placeholder)}{disabled}");
+                    Line(depth, Number(new Item { Type = t => { Focus(editor); editor.Text = t.Length > editor.MaxLength ? t.Substring(0, editor.MaxLength) : t; } }, disabled), $"[editor] \"{editor.Text}\"{Hint(editor.Placeholder)}{disabled}");
                     return;
                 case Button button:
                     Line(depth, Number(new Item { Tap = () => ((IButtonController)button).SendClicked() }, disabled), $"[button] {button.Text}{disabled}");
@@ -389,6 +389,9 @@ namespace WelvaDex.Stubs.Android.Renderer
                     // scrolls into view.
                     var item = source?.ElementAtOrDefault(index);
                     var at = index;
+                    // A new ItemsSource gets new cells, the old ones unbound: an item's cell is built again.
+                    if (item != null && known.TryGetValue(item, out var old) && old.BindingContext != item)
+                        known.Remove(item);
                     var cell = item == null || item is ValueType ? cells[index] : known.GetValue(item, _ =>
                     {
                         var created = cells[at];

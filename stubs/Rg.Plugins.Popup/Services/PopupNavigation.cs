@@ -23,6 +23,18 @@ namespace Rg.Plugins.Popup.Services
         public static PopupNavigation Instance { get; } = new PopupNavigation();
 
         /// <summary>
+        /// On the main thread the change is made at once (the next line sees it in PopupStack);
+        /// from another thread it is posted to the main thread.
+        /// </summary>
+        private static Task OnMainThread(Action action)
+        {
+            if (Device.IsInvokeRequired)
+                return Device.InvokeOnMainThreadAsync(action);
+            try { action(); return Task.CompletedTask; }
+            catch (Exception ex) { return Task.FromException(ex); }
+        }
+
+        /// <summary>
         /// The open popups, bottom first, the one on top last. A copy: later pushes and pops do
         /// not change it.
         /// </summary>
@@ -37,7 +49,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 lock (stack)
                 {
@@ -53,7 +65,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PopAsync(bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 PopupPage page;
                 lock (stack)
@@ -71,7 +83,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PopAllAsync(bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 PopupPage[] pages;
                 lock (stack)
@@ -88,7 +100,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 lock (stack)
                 {

@@ -1,0 +1,255 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using WelvaDex.Data.Api.Services;
+using WelvaDex.Data.Models;
+using Xunit;
+
+namespace WelvaDex.Tests.Jobs
+{
+    /// <summary>
+    /// Topic jobs (browse, open, create, details, join, leave, edit, members, invitations) through
+    /// the device program; the data is set up with the 006 services as the users concerned.
+    /// </summary>
+    public class TopicJobsTests
+    {
+        static string NewEmail(string name) => $"{name}-{Guid.NewGuid():N}@example.org";
+
+        /// <summary>
+        /// Alice's group with her topic "Holidays", the others signed up and invited to it as members;
+        /// the session is Alice's at the end.
+        /// </summary>
+        static async Task<(Group Group, Topic Topic)> SetUpAsync(string alice, params string[] members)
+        {
+            foreach (var member in members)
+                await Env.SignUpAsync(member);
+            await Env.SignUpAsync(alice);
+            var group = await new GroupService().CreateGroup("Smiths", GroupKind.family);
+            var topic = await new TopicService().CreateTopic(group.Id, "Holidays", false);
+            if (members.Any())
+                await new TopicService().InviteUserOnTopic(topic.Id, members, false);
+            return (group, topic);
+        }
+
+        /// <summary>
+        /// First launch, sign-in with the password, the only group: the timeline of its first topic.
+        /// </summary>
+        static string SignIn(string email) => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4))
+            + $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nshow\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
+
+        /// <summary>
+        /// What the device printed for the last run of this command line.
+        /// </summary>
+        static string After(string shown, string command)
+        {
+            var from = shown.LastIndexOf("> " + command + "\n");
+            var to = shown.IndexOf("\n> ", from + 1);
+            return shown.Substring(from, (to < 0 ? shown.Length : to) - from);
+        }
+
+        static string Menu(string shown) => shown.Split("-- TimelinePage")[0];
+
+        static string Token(string email) => new AuthService().TryAuthorizeAsync(email, "secret-1").Result.Token;
+
+        [Fact]
+        public async Task TopicListIsSearchedAndShowsAllTopicsOnToggle()
+        {
+            var alice = NewEmail("alice");
+            var bob = NewEmail("bob");
+            var (group, _) = await SetUpAsync(alice, bob);
+            Env.Use(Token(bob));
+            await new TopicService().CreateTopic(group.Id, "Cooking", false);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntype \"SEARCH_TOPIC\" HOL\ntype \"SEARCH_TOPIC\" xyz\ntype \"SEARCH_TOPIC\"\ntap \"Followed topics\"\n");
+            Assert.Contains("Holidays", Menu(After(shown, "type \"SEARCH_TOPIC\" HOL")));
+            Assert.DoesNotContain("Holidays", Menu(After(shown, "type \"SEARCH_TOPIC\" xyz")));
+            Assert.DoesNotContain("Cooking", After(shown, "type \"SEARCH_TOPIC\""));
+            Assert.Contains("Cooking", After(shown, "tap \"Followed topics\""));
+        }
+
+        [Fact]
+        public async Task AnotherTopicIsOpenedFromTheList()
+        {
+            var alice = NewEmail("alice");
+            var (group, _) = await SetUpAsync(alice);
+            await new TopicService().CreateTopic(group.Id, "Recipes", false);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntap \"Recipes\"\n");
+            Assert.Contains("TimelinePage ==\n       (icon NavigationMenu)\n  1.   [tap] BoxView: (icon NavigationMenu)\n       Recipes", After(shown, "tap \"Recipes\""));
+        }
+
+        [Fact]
+        public async Task TopicIsCreatedFromTheMenuWithFiftyCharactersAtMostAndMembersInvited()
+        {
+            var alice = NewEmail("alice");
+            var erin = NewEmail("erin");
+            var (group, _) = await SetUpAsync(alice);
+            var name = "Recipes and other things to cook on the weekend, for all";
+
+            var shown = new Phone().Run(SignIn(alice) + $"tap 1\ntap \"BoxView: (icon Plus)\"\ntype 1 {name}\ntap 2\ntap \"Email\"\ntype \"LOGIN_EMAIL\" {erin}\ntap \"PlusCircle\"\ntap \"Invite now\"\n");
+            Assert.Contains("== TopicInvitePage", After(shown, "tap 2"));
+            var topic = (await new TopicService().GetGroupTopics(group.Id)).Single(t => t.Name != "Holidays");
+            Assert.Equal(name.Substring(0, 50), topic.Name);
+            Assert.Contains($"invited {erin} to topic #{topic.Id}\n", Env.Printed);
+        }
+
+        [Fact]
+        public async Task TopicDetailsShowItsOwnersAndMembers()
+        {
+            var alice = NewEmail("alice");
+            var (_, topic) = await SetUpAsync(alice, NewEmail("bob"));
+            await new TopicService().UpdateSummary(topic.Id, "Where we go");
+
+            var shown = After(new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\n"), "tap \"Holidays (icon Eye)\"");
+            Assert.Matches(@"== TopicDetails ==[\s\S]*Holidays[\s\S]*""Where we go""[\s\S]*TOPIC_LEADERS[\s\S]*ALICE[\s\S]*TOPIC_MEMBERS\s*\(2\)[\s\S]*BOB", shown);
+        }
+
+        [Fact]
+        public async Task TopicIsJoinedFromItsTimeline()
+        {
+            var alice = NewEmail("alice");
+            var bob = NewEmail("bob");
+            var (group, _) = await SetUpAsync(alice, bob);
+            Env.Use(Token(bob));
+            var cooking = await new TopicService().CreateTopic(group.Id, "Cooking", false);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntap \"Followed topics\"\ntap \"Cooking\"\ntap \"TOPIC_JOIN_NOW\"\n");
+            Assert.Contains("EVENT_CURRENT_USER_JOIN_TOPIC", After(shown, "tap \"TOPIC_JOIN_NOW\""));
+            Assert.Contains($"{alice} joined topic #{cooking.Id}\n", Env.Printed);
+        }
+
+        [Fact]
+        public async Task TopicIsLeftAfterConfirmationForAnotherTopicButNotByItsSoleOwner()
+        {
+            var bob = NewEmail("bob");
+            var (group, topic) = await SetUpAsync(NewEmail("alice"), bob);
+            Env.Use(Token(bob));
+            await new TopicService().CreateTopic(group.Id, "Cooking", false);
+
+            var shown = new Phone().Run(SignIn(bob) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\ntap \"Cooking (icon Eye)\"\n");
+            Assert.Contains("== dialog: REALLY_LEAVE_TOPIC", After(shown, "tap \"TOPIC_LEAVE\""));
+            Assert.Contains("Cooking (icon Eye)", After(shown, "tap \"I_AM_SURE\""));
+            Assert.Contains($"{bob} left topic #{topic.Id}\n", Env.Printed);
+            Assert.DoesNotContain("TOPIC_LEAVE", After(shown, "tap \"Cooking (icon Eye)\""));
+        }
+
+        [Fact]
+        public async Task LeavingTheLastTopicOpensTheGroupSelector()
+        {
+            var bob = NewEmail("bob");
+            await SetUpAsync(NewEmail("alice"), bob);
+
+            var shown = new Phone().Run(SignIn(bob) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\n");
+            Assert.Contains("== NavigationPage > GroupSelectorPage", After(shown, "tap \"I_AM_SURE\""));
+        }
+
+        [Fact]
+        public async Task TopicIsRenamed()
+        {
+            var alice = NewEmail("alice");
+            var (_, topic) = await SetUpAsync(alice);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"PencilAlt\"\ntype 1 Summer holidays\ntap \"EDIT\"\n");
+            Assert.Contains("Summer holidays", After(shown, "tap \"EDIT\""));
+            Assert.Equal("Summer holidays", (await new TopicService().GetTopic(topic.Id)).Name);
+        }
+
+        [Fact]
+        public async Task TopicSummaryIsSaved()
+        {
+            var alice = NewEmail("alice");
+            var (_, topic) = await SetUpAsync(alice);
+
+            new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntype \"TOPIC_SUMMARY\" Where we go\ntap \"SAVE\"\n");
+            Assert.Equal("Where we go", (await new TopicService().GetTopic(topic.Id)).Summary);
+        }
+
+        [Fact]
+        public async Task TopicIsMadePrivateThenPublic()
+        {
+            var alice = NewEmail("alice");
+            var (_, topic) = await SetUpAsync(alice);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_PRIVATE\"\nshow\ntap \"TOPIC_PRIVATE\"\n");
+            Assert.Contains("[switch] on", After(shown, "show"));
+            Assert.Contains("[switch] off", After(shown, "tap \"TOPIC_PRIVATE\""));
+            Assert.False((await new TopicService().GetTopic(topic.Id)).Locked);
+        }
+
+        [Fact]
+        public async Task TopicPictureIsUploadedThenRemoved()
+        {
+            var alice = NewEmail("alice");
+            var (_, topic) = await SetUpAsync(alice);
+
+            var shown = new Phone().Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap \"Camera\"\ntap \"Gallery\"\n{Path.Combine(AppContext.BaseDirectory, "Placeholder.png")}\ntap \"Trash\"\n");
+            Assert.Contains("(icon Trash)", After(shown, Path.Combine(AppContext.BaseDirectory, "Placeholder.png")));
+            Assert.DoesNotContain("(icon Trash)", After(shown, "tap \"Trash\""));
+            Assert.Contains($"topic #{topic.Id} picture set\n[http] PUT /api/topics/{topic.Id}/picture -> 200", Env.Printed);
+            Assert.Contains($"topic #{topic.Id} picture removed\n", Env.Printed);
+        }
+
+        [Fact]
+        public async Task MemberIsPromotedThenDemotedWhileAnotherOwnerRemains()
+        {
+            var alice = NewEmail("alice");
+            var bob = NewEmail("bob");
+            var (_, topic) = await SetUpAsync(alice, bob);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"Crown\"\ntap 13\n");
+            Assert.Matches(@"TOPIC_LEADERS[\s\S]*BOB[\s\S]*13\.     \[tap\] GradientCircle: \(icon User\)[\s\S]*TOPIC_MEMBERS", After(shown, "tap \"Crown\""));
+            Assert.DoesNotContain("(icon User)", After(shown, "tap 13"));
+            Assert.All((await new TopicService().GetTopic(topic.Id)).Users, u => Assert.Equal(bob, u.GroupUser.Upper.Email));
+        }
+
+        [Fact]
+        public async Task MemberIsRemovedAfterConfirmation()
+        {
+            var alice = NewEmail("alice");
+            var bob = NewEmail("bob");
+            var (_, topic) = await SetUpAsync(alice, bob);
+
+            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"GradientCircle: (icon Trash)\"\ntap \"I_AM_SURE\"\n");
+            Assert.Contains("== dialog: TOPIC_REMOVE_VALIDATION", After(shown, "tap \"GradientCircle: (icon Trash)\""));
+            Assert.DoesNotContain("BOB", After(shown, "tap \"I_AM_SURE\""));
+            Assert.Contains($"{bob} removed from topic #{topic.Id}\n", Env.Printed);
+        }
+
+        [Fact]
+        public async Task OwnersAreInvitedByEmailGroupMemberAndPhoneContact()
+        {
+            var alice = NewEmail("alice");
+            var (bob, dave, erin) = (NewEmail("bob"), NewEmail("dave"), NewEmail("erin"));
+            var (group, topic) = await SetUpAsync(alice);
+            await Env.SignUpAsync(bob);
+            Env.Use(Token(alice));
+            await new TopicService().InviteUserOnTopic((await new TopicService().CreateTopic(group.Id, "Cooking", false)).Id, new[] { bob }, false);
+            var phone = new Phone();
+            Directory.CreateDirectory(phone.Data);
+            File.WriteAllText(Path.Combine(phone.Data, "contacts.json"), $"[{{\"FirstName\":\"Dave\",\"LastName\":\"Doe\",\"Email\":\"{dave}\"}},{{\"FirstName\":\"No\",\"LastName\":\"Mail\"}}]");
+
+            var shown = phone.Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap 8\ntap \"BoxView: (NControlView)\"\ntap \"Email\"\ntype \"LOGIN_EMAIL\" not-an-email\ntap \"PlusCircle\"\ntype \"LOGIN_EMAIL\" {erin.ToUpper()}\ntap \"PlusCircle\"\ntap \"Contacts\"\ntap \"BoxView: (NControlView)\"\ntap \"Invite now\"\n");
+            Assert.Contains("Invalid email address", After(shown, "tap \"PlusCircle\""));
+            Assert.DoesNotContain("Mail", After(shown, "tap \"Contacts\""));
+            foreach (var email in new[] { bob, dave, erin })
+                Assert.Contains($"invited {email} to topic #{topic.Id} as owner\n", Env.Printed);
+        }
+
+        [Fact]
+        public async Task RemovedMemberIsToldAndLeavesTheTopic()
+        {
+            var bob = NewEmail("bob");
+            var (_, topic) = await SetUpAsync(NewEmail("alice"), bob);
+            var member = (await new TopicService().GetTopic(topic.Id)).Users.Single(u => u.GroupUser.Upper.Email == bob);
+
+            var running = Task.Run(() => new Phone().Run(SignIn(bob) + string.Concat(Enumerable.Repeat("show\n", 20)) + "tap \"OK\"\n"));
+            while (!Env.Printed.Contains($"[ws] {bob}: UserService.SetCurrentTopic"))
+                await Task.Delay(100);
+            await new TopicService().RemoveUserFromTopic(member.Id);
+            var shown = await running;
+            Assert.Contains("== popup UpperRemovedFromTopicPopup", shown);
+            Assert.Contains("GroupSelectorPage", After(shown, "tap \"OK\""));
+        }
+    }
+}
