@@ -1,4 +1,4 @@
-// Stand-in for WelvaDex's outside servers (REST API, sign-in server, realtime websocket, forum, avatar lookup), one in-memory process on a loopback address.
+// Stand-in for WelvaDex's outside servers (REST API, sign-in server, realtime websocket, speech recognition, forum, avatar lookup), one in-memory process on a loopback address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace WelvaDex.Stubs.Server
 
     public static class Program
     {
-        public const string Title = "WelvaDex stand-in server: the REST API, sign-in server, realtime websocket, forum and avatar lookup the client talks to (state in memory)";
+        public const string Title = "WelvaDex stand-in server: the REST API, sign-in server, realtime websocket, speech recognition, forum and avatar lookup the client talks to (state in memory)";
 
         public static readonly JsonSerializerOptions Json = new JsonSerializerOptions { PropertyNamingPolicy = null, DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull,
             Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -75,6 +75,7 @@ namespace WelvaDex.Stubs.Server
             AuthRoutes.Map(app, store);
             OutsideRoutes.Map(app, store);
             realtime.Map(app);
+            new Speech(store).Map(app);
 
             app.MapFallback(ctx =>
             {
@@ -96,6 +97,7 @@ namespace WelvaDex.Stubs.Server
             yield return $"  APIServiceEndpoint  = {url}/api/";
             yield return $"  AuthServiceEndpoint = {url}/auth/";
             yield return $"  realtime websocket  = {ws}   (the client appends /ws/?access_token=...)";
+            yield return $"  SpeechServiceEndpoint = {ws}   (the client appends {Speech.Route})";
             yield return $"  forum (Discourse)   = {url}/forum/";
             yield return $"  avatar (Gravatar)   = {url}/gravatar/";
         }

@@ -149,11 +149,12 @@ namespace WelvaDex.App.ViewModels
             try
             {
                 await CurrentNavigation.PushPopupOnMainThreadAsync(new SpeechConnexionInitializingPopup());
+                // The SIP client is initialized first: the speech client's ready event connects it.
+                var events = TopicVoiceConferenceEvents.Get();
+                GroupVoiceInteractionFactory.Instance.Initialize(events);
                 // ConfigureAwait(false) means the following steps may run off the UI thread, hence
                 // the explicit main-thread call for sleep prevention.
                 await Core.Application.Current.Session.TranscriptionClient.InitializeClient().ConfigureAwait(false);
-                var events = TopicVoiceConferenceEvents.Get();
-                GroupVoiceInteractionFactory.Instance.Initialize(events);
                 ThreadManagerFactory.ExecuteOnMainThread(delegate
                 {
                     DependencyService.Get<IDeviceSleep>()?.PreventSleep(true);
@@ -167,6 +168,7 @@ namespace WelvaDex.App.ViewModels
             catch (Exception ex1)
             {
                 TalklineActivated = false;
+                await CurrentNavigation.PopPopupOnMainThreadAsync();
                 ShowError(AppTranslations.TALKLINE_ERROR_MESSAGE);
                 Core.Application.Current.PropagateException(ex1, new Dictionary<string, string>() { { "Action", "Initialize talkline" } });
 

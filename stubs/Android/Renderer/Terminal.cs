@@ -11,7 +11,7 @@ namespace WelvaDex.Stubs.Android.Renderer
 {
     public class Terminal
     {
-        public const string HELP = "commands: show | type N text | tap N | hold N | back | sleep | resume | push <notification json> | quit";
+        public const string HELP = "commands: show | type N text | tap N | hold N | back | wait \"text\" | sleep | resume | push <notification json> | quit";
 
         private readonly Screen screen;
         private readonly TextReader input;
@@ -77,7 +77,12 @@ namespace WelvaDex.Stubs.Android.Renderer
                     string message;
                     try
                     {
-                        message = MainThread.Invoke(() => Execute(parts, line.Trim()));
+                        // wait "text": the person waits, up to a minute, until the screen shows the text.
+                        var awaited = parts[0] == "wait" ? line.Trim().Substring(4).Trim().Trim('"') : null;
+                        var watch = System.Diagnostics.Stopwatch.StartNew();
+                        while (awaited != null && !MainThread.Invoke(screen.Show).Contains(awaited) && watch.Elapsed.TotalSeconds < 60)
+                            System.Threading.Thread.Sleep(250);
+                        message = awaited == null ? MainThread.Invoke(() => Execute(parts, line.Trim())) : null;
                     }
                     catch (Exception ex)
                     {
