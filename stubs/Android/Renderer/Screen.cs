@@ -389,6 +389,9 @@ namespace WelvaDex.Stubs.Android.Renderer
                     // scrolls into view.
                     var item = source?.ElementAtOrDefault(index);
                     var at = index;
+                    // A new list of the same items gets new cells: the old ones are left unbound.
+                    if (item != null && !(item is ValueType) && known.TryGetValue(item, out var old) && old != cells[index])
+                        known.Remove(item);
                     var cell = item == null || item is ValueType ? cells[index] : known.GetValue(item, _ =>
                     {
                         var created = cells[at];

@@ -23,6 +23,17 @@ namespace Rg.Plugins.Popup.Services
         public static PopupNavigation Instance { get; } = new PopupNavigation();
 
         /// <summary>
+        /// On the main thread the change is done at once, so the stack shows it when the call returns.
+        /// </summary>
+        private static Task OnMainThread(Action action)
+        {
+            if (Device.IsInvokeRequired)
+                return Device.InvokeOnMainThreadAsync(action);
+            try { action(); return Task.CompletedTask; }
+            catch (Exception ex) { return Task.FromException(ex); }
+        }
+
+        /// <summary>
         /// The open popups, bottom first, the one on top last. A copy: later pushes and pops do
         /// not change it.
         /// </summary>
@@ -37,7 +48,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 lock (stack)
                 {
@@ -53,7 +64,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PopAsync(bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 PopupPage page;
                 lock (stack)
@@ -71,7 +82,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PopAllAsync(bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 PopupPage[] pages;
                 lock (stack)
@@ -88,7 +99,7 @@ namespace Rg.Plugins.Popup.Services
 
         public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 lock (stack)
                 {

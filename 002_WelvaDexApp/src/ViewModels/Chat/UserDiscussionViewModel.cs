@@ -28,7 +28,7 @@ namespace WelvaDex.App.ViewModels.Chat
 
         private void OnTapElementAsync()
         {
-
+            MessagingServiceFactory.Current.SendMessage("chatroom.moveToDiscussion", GroupUser);
         }
 
         public override void InitializeFromModel(GroupUser response)

@@ -93,6 +93,8 @@ namespace WelvaDex.App.ViewModels.Menu
 
         public NotificationsViewModel NotificationList { get; private set; }
 
+        public ContactsViewModel Contacts { get; private set; }
+
         #region commands
 
         ICommand userProfileCommand;
@@ -162,6 +164,7 @@ namespace WelvaDex.App.ViewModels.Menu
             this.Panels = new ObservableCollection<BaseMenuViewModel>();
             this.Panels.Add(this.NotificationList = new NotificationsViewModel());
             this.Panels.Add(this.TopicList = new TopicListViewModel());
+            this.Panels.Add(this.Contacts = new ContactsViewModel());
 
             Session.Current.OnGroupUserChanged += Current_OnGroupUserChanged;
             MessagingServiceFactory.Current.Subscribe<Data.Models.Group>("group.editCurrent", (svc, group) => this.CurrentGroup = GroupViewModel.FromDataModel(group));
@@ -195,6 +198,7 @@ namespace WelvaDex.App.ViewModels.Menu
             await this.InitSpeedAccess();
             await this.TopicList.InitViewModel();
             await this.NotificationList.InitViewModel();
+            await this.Contacts.InitViewModel();
         }
 
         void Current_OnGroupUserChanged(object sender, GroupUserChangeEventArgs e)

@@ -77,7 +77,7 @@ namespace WelvaDex.App.ViewModels.Profile
             }
         }
 
-        public UserViewModel User { get => user; set => SetProperty(ref user, value); }
+        public UserViewModel User { get => user; set => SetProperty(ref user, value, () => CanDeleteAvatar = user?.HasGroupAvatar == true); }
         public bool PushEnabled { get => pushEnabled; set => SetProperty(ref pushEnabled, value); }
         public string Summary { get => summary; set => SetProperty(ref summary, value); }
         /// <summary>

@@ -13,5 +13,7 @@ namespace WelvaDex.App.Views.Profile {
         public UserProfilePage() {
             this.InitializeComponent();
         }
+
+        async void OnSaveSummaryClicked(object sender, System.EventArgs e) => await ViewModel.SaveSummary();
     }
 }

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Net.WebSockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using WelvaDex.Data.Api.Services;
+using WelvaDex.Data.Models;
+using Xunit;
+
+namespace WelvaDex.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 46-50 through the device program: the profile, the avatar, the summary, the feedback,
+    /// the contacts panel and its chat room.
+    /// </summary>
+    public class ProfileJobsTests
+    {
+        const string Profile = "tap \"NavigationMenu\"\ntap \"StackLayout: (NControlView)\"\n";
+
+        static string NewEmail() => $"u{Guid.NewGuid():N}@example.org";
+
+        static string SignIn(string email) =>
+            string.Concat(System.Linq.Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + "tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" " + email +
+            "\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
+
+        /// <summary>
+        /// A confirmed account, signed in as the session's, owning a group with the topic "Kitchen".
+        /// </summary>
+        static async Task<Topic> Owner(string email)
+        {
+            await Env.SignUpAsync(email);
+            var group = await new GroupService().CreateGroup("Home", GroupKind.family);
+            return await new TopicService().CreateTopic(group.Id, "Kitchen", false);
+        }
+
+        /// <summary>
+        /// What the device showed after this command line.
+        /// </summary>
+        static string Screen(string shown, string command)
+        {
+            var after = shown.Substring(shown.IndexOf("> " + command + "\n", StringComparison.Ordinal));
+            var end = after.IndexOf("\n> ", 1, StringComparison.Ordinal);
+            return end < 0 ? after : after.Substring(0, end);
+        }
+
+        [Fact]
+        public async Task ProfileFromTheMenuShowsItsTabs()
+        {
+            var email = NewEmail();
+            await Owner(email);
+            var shown = new Phone().Run(SignIn(email) + Profile + "tap \"LEADER_OF_TAB\"\ntap \"SETTINGS_TAB\"\n");
+            Assert.Contains(email, Screen(shown, "tap \"StackLayout: (NControlView)\""));
+            Assert.Contains("Kitchen", Screen(shown, "tap \"LEADER_OF_TAB\""));
+            var settings = Screen(shown, "tap \"SETTINGS_TAB\"");
+            Assert.Contains("== UserProfilePage ==", settings);
+            Assert.Contains("LANGUAGE", settings);
+            Assert.Contains("1.0.0 (1.0.0.0)", settings);
+        }
+
+        [Fact]
+        public async Task AvatarIsUploadedThenRemoved()
+        {
+            var email = NewEmail();
+            var topic = await Owner(email);
+            var png = Path.Combine(AppContext.BaseDirectory, "Placeholder.png");
+            var shown = new Phone().Run(SignIn(email) + Profile + $"tap \"UPLOAD_PHOTO\"\ntap \"Gallery\"\n{png}\ntap \"REMOVE_PHOTO\"\n");
+            Assert.DoesNotContain("[button] REMOVE_PHOTO", Screen(shown, "tap \"StackLayout: (NControlView)\""));
+            Assert.Contains("[button] REMOVE_PHOTO", Screen(shown, png));
+            Assert.DoesNotContain("[button] REMOVE_PHOTO", Screen(shown, "tap \"REMOVE_PHOTO\""));
+            Assert.Null((await new GroupService().GetUserInfosForGroup(topic.GroupId)).Picture);
+        }
+
+        [Fact]
+        public async Task SummaryIsSaved()
+        {
+            var email = NewEmail();
+            var topic = await Owner(email);
+            new Phone().Run(SignIn(email) + Profile + "type \"SUMMARY\" I cook on Sundays\ntap \"SAVE\"\n");
+            Assert.Equal("I cook on Sundays", (await new GroupService().GetUserInfosForGroup(topic.GroupId)).Summary);
+        }
+
+        [Fact]
+        public async Task FeedbackIsPostedToTheForumButNotWhenBlank()
+        {
+            var email = NewEmail();
+            await Owner(email);
+            using var client = new HttpClient();
+            async Task<JArray> Posts() => (JArray)JObject.Parse(await client.GetStringAsync(Env.Url.TrimEnd('/') + "/forum/posts.json"))["latest_posts"];
+            var before = (await Posts()).Count;
+            var send = "tap \"SEND_FEEDBACK_TITLE\"\n";
+            var shown = new Phone().Run(SignIn(email) + Profile + "tap \"SETTINGS_TAB\"\n" + send + send + "type \"FEEDBACK_CONTENT\" Lovely app, thanks\ntap 3\n" + send);
+            var posts = await Posts();
+            Assert.Equal(before + 1, posts.Count);
+            Assert.StartsWith(":smile: App feedback", (string)posts[before]["title"]);
+            Assert.Contains(">Lovely app, thanks", (string)posts[before]["raw"]);
+            Assert.Contains("[toast] THX_FEEDBACK", shown.Substring(shown.LastIndexOf("> " + send, StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public async Task ContactsShowTheMembersPresenceAndATapOpensTheChatRoom()
+        {
+            var second = NewEmail();
+            var secondToken = await Env.SignUpAsync(second);
+            var email = NewEmail();
+            var topic = await Owner(email);
+            Assert.True(await new TopicService().InviteUserOnTopic(topic.Id, new[] { second }, true));
+            Env.Use(secondToken);
+            var member = await new GroupService().GetUserInfosForGroup(topic.GroupId);
+
+            // The second member comes online once the first one's menu has its members.
+            using var socket = new ClientWebSocket();
+            var online = Task.Run(async () =>
+            {
+                for (int i = 0; i < 1200 && !Env.Printed.Contains($"GET /api/groups/{topic.GroupId}/users"); i++)
+                    await Task.Delay(50);
+                await socket.ConnectAsync(new Uri(Env.Url.Replace("http", "ws").TrimEnd('/') + "/ws/?access_token=" + secondToken), CancellationToken.None);
+            });
+            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\ntap \"[item 2]\"\n");
+            await online;
+
+            var name = "Ann " + second.Split('@')[0].ToUpper();
+            Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "tap \"CONTACTS\""));
+            var chat = Screen(shown, "tap \"[item 2]\"");
+            Assert.Contains("> NavigationPage > ChatroomPage ==", chat);
+            Assert.Contains(name, chat);
+            Assert.Contains($"GET /api/chatrooms/with/{member.Id} -> 200", Env.Printed);
+        }
+    }
+}
