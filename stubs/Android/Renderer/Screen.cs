@@ -43,6 +43,7 @@ namespace WelvaDex.Stubs.Android.Renderer
         }
 
         private readonly List<Item> items = new List<Item>();
+        private readonly List<Refractored.XamForms.PullToRefresh.PullToRefreshLayout> pulls = new List<Refractored.XamForms.PullToRefresh.PullToRefreshLayout>();
         private readonly List<Dialog> dialogs = new List<Dialog>();
         private readonly ConditionalWeakTable<object, View> carouselPages = new ConditionalWeakTable<object, View>();
         private readonly ConditionalWeakTable<ListView, ConditionalWeakTable<object, Cell>> listCells = new ConditionalWeakTable<ListView, ConditionalWeakTable<object, Cell>>();
@@ -191,6 +192,10 @@ namespace WelvaDex.Stubs.Android.Renderer
                 }
             }
 
+            // Pulls are numbered last, so the views keep their numbers.
+            foreach (var pull in pulls)
+                Line(0, Number(new Item { Tap = () => pull.SendRefresh() }), "[pull] (pulls the list down to refresh it)");
+            pulls.Clear();
             return text.ToString();
         }
 
@@ -242,6 +247,8 @@ namespace WelvaDex.Stubs.Android.Renderer
                     return;
             }
 
+            if (element is Refractored.XamForms.PullToRefresh.PullToRefreshLayout pull && pull.IsPullToRefreshEnabled)
+                pulls.Add(pull);
             var tap = TapAction(element);
             var hold = LongPressEffect.GetCommand(element) != null ? () => LongPressEffect.LongPressAction(element) : (Action)null;
             var own = OwnText(element);

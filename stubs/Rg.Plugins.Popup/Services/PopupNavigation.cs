@@ -35,20 +35,21 @@ namespace Rg.Plugins.Popup.Services
             }
         }
 
+        /// <summary>
+        /// The popup is on the stack when this returns (callers look for it right away); it gets
+        /// Appearing on the main thread.
+        /// </summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            lock (stack)
             {
-                lock (stack)
-                {
-                    if (stack.Contains(page))
-                        throw new InvalidOperationException("The popup is already on the popup stack.");
+                if (stack.Contains(page))
+                    throw new InvalidOperationException("The popup is already on the popup stack.");
 
-                    stack.Add(page);
-                }
+                stack.Add(page);
+            }
 
-                page.SendAppearing();
-            });
+            return Device.InvokeOnMainThreadAsync(() => page.SendAppearing());
         }
 
         public Task PopAsync(bool animate = true)

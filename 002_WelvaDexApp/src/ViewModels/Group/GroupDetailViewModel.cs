@@ -61,8 +61,7 @@ namespace WelvaDex.App.ViewModels.Group
         {
             get { return owners; }
             // Replacing either list raises HasMember and TotalUpper as well, because both are
-            // computed from the collections. Adding or removing items in place does not raise
-            // them.
+            // computed from the collections (a removal in place raises them too).
             set { SetProperty(ref owners, value, () => { OnPropertyChanged(nameof(HasMember), nameof(TotalUpper)); }); }
         }
 
@@ -171,6 +170,7 @@ namespace WelvaDex.App.ViewModels.Group
 
                     Owners.Remove(owner);
                 }
+                OnPropertyChanged(nameof(HasMember), nameof(TotalUpper));
             });
             await InitializeView(id);
         }
@@ -290,7 +290,7 @@ namespace WelvaDex.App.ViewModels.Group
             removing = true;
             try
             {
-                await Services.Factory.Instantiate<ITopicService>().RemoveImage(id);
+                await Services.Factory.Instantiate<IGroupService>().RemoveImage(id);
                 await InitializeView(id, true);
             }
             finally
@@ -360,6 +360,7 @@ namespace WelvaDex.App.ViewModels.Group
         public async Task DeleteUpper(long upperId)
         {
             await Services.Factory.Instantiate<IGroupService>().RemoveUser(upperId).ConfigureAwait(false);
+            Caching.Factory.Instantiate<IGroupCacheService>().EmptyGroupDetails(id);
             MessagingServiceFactory.Current.SendMessage<long>("group.upperMoved", upperId);
         }
 
