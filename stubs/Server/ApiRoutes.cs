@@ -439,7 +439,8 @@ namespace WelvaDex.Stubs.Server
                 return Ok(store.MessageJson(m));
             }));
 
-            On("DELETE", "contributions/{id:long}", c => MessageAction(c, true, (m, t, member) =>
+            // A message already deleted stays deleted: the other members' apps delete it again on the live deletion.
+            On("DELETE", "contributions/{id:long}", c => store.Messages.Any(m => m.Id == c.Id() && m.Deleted) ? Ok() : MessageAction(c, true, (m, t, member) =>
             {
                 m.Deleted = true;
                 m.Edited = Store.Now;

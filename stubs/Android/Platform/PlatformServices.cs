@@ -84,8 +84,10 @@ namespace WelvaDex.Stubs.Android.Platform
             return await response.Content.ReadAsStreamAsync();
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication()
-            => throw new NotSupportedException("Isolated storage is not used by the app");
+        /// <summary>
+        /// The app's private storage (Forms keeps its downloaded images' cache there): DATA/IsolatedStorage.
+        /// </summary>
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage(Path.Combine(Host.DataFolder, "IsolatedStorage"));
 
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[browser] {uri}");
 
@@ -111,6 +113,32 @@ namespace WelvaDex.Stubs.Android.Platform
         /// </summary>
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
             => new SizeRequest(new Size(100, 20));
+    }
+
+    /// <summary>
+    /// A folder as the app's isolated storage; paths are relative to it.
+    /// </summary>
+    public class IsolatedStorage : IIsolatedStorageFile
+    {
+        private readonly string root;
+
+        public IsolatedStorage(string root) => this.root = root;
+
+        private string Full(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access)
+            => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>

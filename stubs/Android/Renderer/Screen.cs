@@ -385,16 +385,15 @@ namespace WelvaDex.Stubs.Android.Renderer
                 var source = list.ItemsSource?.Cast<object>().ToList();
                 for (int index = 0; index < cells.Count; index++)
                 {
-                    // A cell is built once per item and appears when first shown, as when it
-                    // scrolls into view.
+                    // A cell appears when first shown, as when it scrolls into view; a new items
+                    // source builds new cells, which appear again.
                     var item = source?.ElementAtOrDefault(index);
-                    var at = index;
-                    var cell = item == null || item is ValueType ? cells[index] : known.GetValue(item, _ =>
+                    var cell = cells[index];
+                    if (!(item == null || item is ValueType) && (!known.TryGetValue(item, out var shown) || shown != cell))
                     {
-                        var created = cells[at];
-                        created.SendAppearing();
-                        return created;
-                    });
+                        known.AddOrUpdate(item, cell);
+                        cell.SendAppearing();
+                    }
                     var row = index;
                     var summary = cell is TextCell textCell ? $": {textCell.Text} {textCell.Detail}".TrimEnd() : string.Empty;
                     Line(depth, Number(new Item { Tap = () => list.NotifyRowTapped(row, cell) }), $"[item {row + 1}]{summary}");

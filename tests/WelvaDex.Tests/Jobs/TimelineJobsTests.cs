@@ -1,0 +1,221 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using WelvaDex.Core;
+using WelvaDex.Core.InternalWebsockets.Services;
+using WelvaDex.Data.Api.Services;
+using WelvaDex.Data.Models;
+using Xunit;
+
+namespace WelvaDex.Tests.Jobs
+{
+    public class TimelineJobsTests
+    {
+        /// <summary>
+        /// A confirmed account (signed in on the test's session) with a group and one topic.
+        /// </summary>
+        static async Task<(Topic, string)> TopicAsync(string email)
+        {
+            var token = await Env.SignUpAsync(email);
+            var group = await new GroupService().CreateGroup("Family", GroupKind.family);
+            return (await new TopicService().CreateTopic(group.Id, "General", false), token);
+        }
+
+        [Fact]
+        public async Task TimelineShowsMessagesAndEventsLoadsOlderPagesAndRefreshes()
+        {
+            var (topic, _) = await TopicAsync("tl-read@example.org");
+            for (var i = 1; i <= 25; i++)
+                await new TimelineService().PostMessage(topic.Id, $"m{i:00}");
+            using (var device = new LiveDevice(new Phone(), "tl-read@example.org"))
+            {
+                device.Until(s => s.Contains("TODAY") && s.Contains("m25") && s.Contains("m01") && s.Contains("EVENT_CURRENT_USER_CREATE_TOPIC"));
+                Assert.Contains("Loading previous messages", device.Printed);
+                await new TimelineService().PostMessage(topic.Id, "late news");
+                device.Send("sleep\nresume");
+                device.Until(s => s.Contains("late news") && s.Contains("m25"));
+            }
+        }
+
+        [Fact]
+        public async Task TypedMessageIsPostedAndABlankOneIsNot()
+        {
+            var (topic, _) = await TopicAsync("tl-post@example.org");
+            using (var device = new LiveDevice(new Phone(), "tl-post@example.org"))
+            {
+                device.Send("type \"WRITE_SOMETHING\"\ntap \"PaperPlane\"\ntype \"WRITE_SOMETHING\" Hello world\ntap \"PaperPlane\"");
+                device.Until(s => s.Contains("[hold] StackLayout: Ann TL-POST"));
+                Assert.DoesNotContain("SpeechConnexionInitializingPopup", device.Printed);
+                Assert.DoesNotContain("\n! ", device.Printed);
+            }
+            Assert.Equal(new[] { "Hello world" }, (await new TimelineService().GetMessages(topic.Id)).Rows.Select(m => m.Content));
+        }
+
+        [Fact]
+        public async Task AttachedPictureIsPostedAndItsImageLoads()
+        {
+            var (topic, _) = await TopicAsync("tl-pic@example.org");
+            using (var device = new LiveDevice(new Phone(), "tl-pic@example.org"))
+            {
+                device.Send("tap \"Clip\"\ntap \"Gallery\"\n" + Path.Combine(AppContext.BaseDirectory, "Placeholder.png"));
+                device.Until(s => s.Contains("[tap] StackLayout: Ann TL-PIC"));
+                var picture = Assert.Single((await new TimelineService().GetMessages(topic.Id)).Rows).Attachment;
+                device.Until(s => Env.Printed.Contains($"GET /api/{picture.URL} -> 200"));
+            }
+        }
+
+        [Fact]
+        public async Task OwnMessageIsEdited()
+        {
+            var (topic, _) = await TopicAsync("tl-edit@example.org");
+            var message = await new TimelineService().PostMessage(topic.Id, "first try");
+            using (var device = new LiveDevice(new Phone(), "tl-edit@example.org"))
+            {
+                device.Send("hold \"first try\"\ntap \"EDIT_MESSAGE_ACTION\"\ntype 1 second try\ntap \"EDIT_MESSAGE_BUTTON\"");
+                device.Until(s => s.Contains("EDITED_MSG") && s.Contains("TimelinePage"));
+            }
+            Assert.Equal("second try", (await new TimelineService().GetMessage(message.Id)).Content);
+        }
+
+        [Fact]
+        public async Task OwnMessageIsDeletedOnceConfirmed()
+        {
+            var (topic, _) = await TopicAsync("tl-del@example.org");
+            var message = await new TimelineService().PostMessage(topic.Id, "to delete");
+            using (var device = new LiveDevice(new Phone(), "tl-del@example.org"))
+            {
+                device.Send("hold \"to delete\"\ntap \"DELETE_MESSAGE_ACTION\"\ntap \"I_AM_SURE\"");
+                device.Until(s => s.Contains("TimelinePage") && !s.Contains("to delete"));
+            }
+            Assert.True((await new TimelineService().GetMessage(message.Id)).Deleted);
+        }
+
+        [Fact]
+        public async Task OwnMessageIsCopiedAndShared()
+        {
+            var (topic, _) = await TopicAsync("tl-copy@example.org");
+            await new TimelineService().PostMessage(topic.Id, "pass it on");
+            using (var device = new LiveDevice(new Phone(), "tl-copy@example.org"))
+            {
+                device.Send("hold \"pass it on\"\ntap \"Copy\"\nhold \"pass it on\"\ntap \"SHARE_MESSAGE_ACTION\"");
+                device.Until(s => device.Printed.Contains("[clipboard] pass it on") && device.Printed.Contains("[share] pass it on"));
+            }
+        }
+
+        [Fact]
+        public async Task PictureIsViewedAndSavedInTheGallery()
+        {
+            var (topic, _) = await TopicAsync("tl-view@example.org");
+            await new TimelineService().PostFile(topic.Id, File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Placeholder.png")), "photo.png");
+            var phone = new Phone();
+            using (var device = new LiveDevice(phone, "tl-view@example.org"))
+            {
+                device.Send("tap \"(icon Image)\"");
+                device.Until(s => s.Contains("== popup ReviewMediaImagePopup"));
+                device.Send("tap \"Download\"");
+                device.Until(s => device.Printed.Contains("PICTURE_SAVED_IN_GALLERY"));
+            }
+            Assert.True(new FileInfo(Path.Combine(phone.Data, "Pictures", "photo.png")).Length > 0);
+        }
+
+        [Fact]
+        public async Task SecondUserIsSeenConnectedAndTheirMessagesArriveChangeAndVanishLive()
+        {
+            var (topic, alice) = await TopicAsync("tl-live-a@example.org");
+            var bob = await Env.SignUpAsync("tl-live-b@example.org");
+            Env.Use(alice);
+            Assert.True(await new TopicService().InviteUserOnTopic(topic.Id, new[] { "tl-live-b@example.org" }, false));
+
+            using (var device = new LiveDevice(new Phone(), "tl-live-a@example.org"))
+            {
+                device.Until(s => s.Contains("TOPIC_ONLY_ONE"));
+                Env.Use(bob);
+                Session.Current.InternalWebsocketClient.CloseConnection();
+                try
+                {
+                    await UserSevice.SetCurrentTopicAsync(topic.Id);
+                    device.Until(s => s.Contains("CURRENT_UPPER_TOPIC_HEADER, Ann tl-live-b"));
+                    var message = await new TimelineService().PostMessage(topic.Id, "hi from bob");
+                    device.Until(s => s.Contains("hi from bob"));
+                    await new TimelineService().EditMessage(message.Id, "bob edited");
+                    device.Until(s => s.Contains("bob edited"));
+                    await new TimelineService().Remove(message.Id);
+                    device.Until(s => !s.Contains("bob edited"));
+                }
+                finally
+                {
+                    Session.Current.InternalWebsocketClient.CloseConnection();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The device program (as Phone runs it) driven line by line while the test acts: it signs
+        /// in with the account's password and opens its first group's timeline.
+        /// </summary>
+        sealed class LiveDevice : IDisposable
+        {
+            readonly Process process;
+            readonly StringBuilder output = new StringBuilder();
+
+            public LiveDevice(Phone phone, string email)
+            {
+                Env.Ready();
+                var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "WelvaDex.Stubs.Android.dll"), "--server", Env.Url, "--data", phone.Data })
+                    start.ArgumentList.Add(arg);
+                process = Process.Start(start);
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+
+                Send(string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"");
+                Until(s => s.Contains("LOGIN_PASSWD"));
+                Send("type \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"");
+                Until(s => s.Contains("GroupSelectorPage"));
+                Send("tap 1");
+                Until(s => s.Contains("WRITE_SOMETHING") && s.Contains("[item 1]"));
+            }
+
+            public string Printed { get { lock (output) return output.ToString(); } }
+
+            public void Send(string lines)
+            {
+                process.StandardInput.Write(lines + "\n");
+                process.StandardInput.Flush();
+            }
+
+            /// <summary>
+            /// Shows the screen again until it satisfies the condition (at most a minute); gives it.
+            /// </summary>
+            public string Until(Func<string, bool> condition)
+            {
+                for (var deadline = DateTime.Now.AddMinutes(1); DateTime.Now < deadline; Thread.Sleep(300))
+                {
+                    var from = Printed.Length;
+                    Send("show\nshow");
+                    string[] shown;
+                    while ((shown = Printed.Substring(from).Split("> show")).Length < 3 && DateTime.Now < deadline)
+                        Thread.Sleep(50);
+                    if (shown.Length > 2 && condition(shown[1]))
+                        return shown[1];
+                }
+                throw new Xunit.Sdk.XunitException("The device never showed it:\n" + Printed);
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited)
+                    Send("quit");
+                if (!process.WaitForExit(30000))
+                    process.Kill();
+                process.Dispose();
+            }
+        }
+    }
+}
