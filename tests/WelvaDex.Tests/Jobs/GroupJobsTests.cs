@@ -14,7 +14,7 @@ namespace WelvaDex.Tests.Jobs
 
         // The device's sign-in with e-mail and password, from the first launch's walkthrough.
         static string SignIn(string email) => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) +
-            $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\n";
+            $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\n";
 
         // The screen the device showed after the last script line starting so.
         static string After(string shown, string line)

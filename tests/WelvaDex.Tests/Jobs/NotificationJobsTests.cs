@@ -21,7 +21,7 @@ namespace WelvaDex.Tests.Jobs
             public long Plans;
 
             public string SignIn(string group = "1") => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + "tap \"WLKTH_LETS_GO_BTN\"\n"
-                + $"type \"LOGIN_EMAIL\" {Me}\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap {group}\n";
+                + $"type \"LOGIN_EMAIL\" {Me}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap {group}\n";
         }
 
         static async Task<World> WorldAsync()

@@ -24,7 +24,7 @@ namespace WelvaDex.Tests.Jobs
 
         static string SignIn(string email) =>
             string.Concat(System.Linq.Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + "tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" " + email +
-            "\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
+            "\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
 
         /// <summary>
         /// A confirmed account, signed in as the session's, owning a group with the topic "Kitchen".

@@ -36,7 +36,7 @@ namespace WelvaDex.Tests.Jobs
         /// First launch, sign-in with the password, the only group: the timeline of its first topic.
         /// </summary>
         static string SignIn(string email) => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4))
-            + $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nshow\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
+            + $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
 
         /// <summary>
         /// What the device printed for the last run of this command line.
