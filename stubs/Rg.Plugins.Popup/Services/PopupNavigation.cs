@@ -53,15 +53,15 @@ namespace Rg.Plugins.Popup.Services
         /// </summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return OnMainThread(() =>
+            lock (stack)
             {
                 if (stack.Contains(page))
-                    throw new InvalidOperationException("The popup is already on the popup stack.");
+                    return Task.FromException(new InvalidOperationException("The popup is already on the popup stack."));
 
                 stack.Add(page);
             }
 
-            return Device.InvokeOnMainThreadAsync(() => page.SendAppearing());
+            return OnMainThread(() => page.SendAppearing());
         }
 
         public Task PopAsync(bool animate = true)
