@@ -9,7 +9,7 @@ namespace WelvaDex.Stubs.Android
     public static class Program
     {
         private const string USAGE = "usage: WelvaDex.Stubs.Android --server http://127.0.0.1:PORT [--data DIR] [--audio FILE.wav] [--notification JSON]\n"
-                                   + "  (or the environment: WELVADEX_SERVER, WELVADEX_DATA, WELVADEX_AUDIO)";
+                                   + "  (or the environment: WELVADEX_SERVER, WELVADEX_DATA, WELVADEX_AUDIO; WELVADEX_OFFLINE=1 starts without a connection)";
 
         public static int Main(string[] args)
         {
@@ -36,6 +36,8 @@ namespace WelvaDex.Stubs.Android
             }
 
             Host.SetUpPlatform(string.IsNullOrWhiteSpace(data) ? null : data);
+            if (Environment.GetEnvironmentVariable("WELVADEX_OFFLINE") == "1")
+                ((Plugin.Connectivity.ConnectivityImplementation)Plugin.Connectivity.CrossConnectivity.Current).IsConnected = false;
             GroupVoiceInteraction.AudioFile = string.IsNullOrWhiteSpace(audio) ? null : System.IO.Path.GetFullPath(audio);
             Console.WriteLine($"[device] data in {Host.DataFolder}, server {server}");
 

@@ -71,6 +71,13 @@ namespace WelvaDex.Stubs.Android
                         options.SetNotificationData(PushNotification.FromJson(notificationJson).ExtraData?.Data);
 
                     var app = new App.App(options);
+                    // As the platform does when a new main page is set: the modal pages above the old one go.
+                    app.PropertyChanged += (sender, e) =>
+                    {
+                        if (e.PropertyName == nameof(app.MainPage))
+                            while (app.MainPage.Navigation.ModalStack.Count > 0)
+                                app.MainPage.Navigation.PopModalAsync(false);
+                    };
                     app.SendStart();
                     return app;
                 }

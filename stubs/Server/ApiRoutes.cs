@@ -40,7 +40,8 @@ namespace WelvaDex.Stubs.Server
 
         public static void Map(WebApplication app, Store store, Realtime realtime)
         {
-            void On(string method, string pattern, Func<Call, IResult> handler) =>
+            // An open route also takes a call without a valid bearer token (Account and Me null).
+            void On(string method, string pattern, Func<Call, IResult> handler, bool open = false) =>
                 app.MapMethods("/api/" + pattern, new[] { method }, (RequestDelegate)(async ctx =>
                 {
                     var (fields, files) = await ReadForm(ctx.Request);
@@ -48,9 +49,9 @@ namespace WelvaDex.Stubs.Server
                     lock (store.Gate)
                     {
                         var account = store.AccountByToken(Bearer(ctx.Request));
-                        result = account == null
+                        result = account == null && !open
                             ? Results.Text("Invalid or missing bearer token", "text/plain", null, 401)
-                            : handler(new Call { Ctx = ctx, Account = account, Me = store.EnsureUpper(account), Form = fields, Files = files });
+                            : handler(new Call { Ctx = ctx, Account = account, Me = account == null ? null : store.EnsureUpper(account), Form = fields, Files = files });
                     }
                     await result.ExecuteAsync(ctx);
                     await realtime.Flush();
@@ -532,12 +533,14 @@ namespace WelvaDex.Stubs.Server
                 return Ok(new { id = device.Id, creationDate = device.Created, registrationId = device.RegistrationId, handle = device.Handle });
             });
 
+            // Open: the registration id is the device's own key, and the device unregisters once its push
+            // token is gone, which may be after its sign-out.
             On("DELETE", "device/register/{id}", c =>
             {
                 var removed = store.Devices.RemoveAll(d => d.RegistrationId == c.Route("id"));
                 Print($"[api] device {c.Route("id")} {(removed > 0 ? "unregistered" : "was not registered")}");
                 return Ok();
-            });
+            }, open: true);
 
             // ------------------------------------------------------------ chat rooms
 

@@ -34,9 +34,9 @@ namespace WelvaDex.Core.History
 
         public string SerializeAndSecure()
         {
-            // Returns null when either field is blank, which includes external sign-ins that store
-            // a null password.
-            if (string.IsNullOrWhiteSpace(this.Email) || string.IsNullOrWhiteSpace(this.Password))
+            // Returns null when the email is blank; external sign-ins keep the email with a null
+            // password.
+            if (string.IsNullOrWhiteSpace(this.Email))
             {
                 return null;
             }

@@ -9,7 +9,7 @@ using Xamarin.Forms;
 namespace Rg.Plugins.Popup.Services
 {
     /// <summary>
-    /// Changes to the stack run on the main thread; a pushed popup gets Appearing, a removed one
+    /// Removals run on the main thread; a pushed popup gets Appearing there, a removed one
     /// Disappearing. The animate arguments are accepted and nothing moves.
     /// </summary>
     public class PopupNavigation
@@ -35,20 +35,20 @@ namespace Rg.Plugins.Popup.Services
             }
         }
 
+        /// <summary>
+        /// The popup is on the stack at once: a caller may look for it before the main thread runs.
+        /// </summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            lock (stack)
             {
-                lock (stack)
-                {
-                    if (stack.Contains(page))
-                        throw new InvalidOperationException("The popup is already on the popup stack.");
+                if (stack.Contains(page))
+                    throw new InvalidOperationException("The popup is already on the popup stack.");
 
-                    stack.Add(page);
-                }
+                stack.Add(page);
+            }
 
-                page.SendAppearing();
-            });
+            return Device.InvokeOnMainThreadAsync(() => page.SendAppearing());
         }
 
         public Task PopAsync(bool animate = true)

@@ -209,7 +209,7 @@ namespace WelvaDex.App.ViewModels.Login
             if (string.IsNullOrWhiteSpace(LastName))
             {
                 ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.login),
-                           "FIRST_NAME_REQUIRED".InternationalizeString(Area.login));
+                           "LAST_NAME_REQUIRED".InternationalizeString(Area.login));
 
                 View.FocusToLastName();
                 return;

@@ -320,7 +320,7 @@ namespace WelvaDex.App.ViewModels.Login
             {
               // A missing topic falls back to the group's first topic, or to 0 when the group has
               // none; the group itself is still opened.
-              topicId = svc.GetFirstTopic(groupId)?.Id ?? 0;
+              topicId = (await svc.GetFirstTopic(groupId))?.Id ?? 0;
             }
           }
         }
@@ -341,8 +341,7 @@ namespace WelvaDex.App.ViewModels.Login
       }
       else
       {
-        Core.Application.Current.LastRun.GroupId = groupId;
-        Core.Application.Current.LastRun.TopicId = topicId;
+        Core.Session.Current.SwitchToGroup(await svc.GetGroup(groupId), await Factory.Instantiate<ITopicService>().GetTopic(topicId), await svc.GetCurrentGroupUser(groupId));
         LeftMenuMasterDetailPage.Display();
       }
     }
