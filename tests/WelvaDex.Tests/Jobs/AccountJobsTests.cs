@@ -16,7 +16,7 @@ namespace WelvaDex.Tests.Jobs
 
         static string NewEmail() => $"u{Guid.NewGuid():N}@example.org";
 
-        static string SignIn(string email, string password) => $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_PASSWD\" {password}\ntap \"LOGIN_SIGNIN\"\n";
+        static string SignIn(string email, string password) => $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" {password}\ntap \"LOGIN_SIGNIN\"\n";
 
         /// <summary>
         /// The screen printed last.
@@ -81,9 +81,9 @@ namespace WelvaDex.Tests.Jobs
         public async Task CreatingAnAccountSignsInOnceTheEmailIsConfirmed()
         {
             var email = NewEmail();
-            var run = Task.Run(() => new Phone().Run(Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\ntap \"NEXT\"\n"
+            var run = Task.Run(() => new Phone().Run(Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"CreateUserAccount\"\ntap \"NEXT\"\n"
                 + "type \"CREATE_FIRSTNAME\" Ann\ntap \"NEXT\"\ntype \"CREATE_LASTNAME\" Lee\ntype \"LOGIN_PASSWD\" Secret-1\ntap \"NEXT\"\n"
-                + string.Concat(Enumerable.Repeat("show\n", 30))));
+                + "wait \"GroupCreationPopup\"\n"));
             for (int i = 0; i < 1200 && !Env.Printed.Contains($"account {email} created"); i++)
                 await Task.Delay(100);
             await Env.ConfirmAsync(email);
