@@ -223,11 +223,11 @@ namespace WelvaDex.Stubs.Android.Renderer
             switch (element)
             {
                 case Entry entry:
-                    Line(depth, Number(new Item { Type = t => { Focus(entry); entry.Text = t.Length > entry.MaxLength ? t.Substring(0, entry.MaxLength) : t; } }, disabled),
+                    Line(depth, Number(new Item { Type = TypeInto(entry) }, disabled),
                         $"[entry] \"{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}\"{Hint(entry.Placeholder)}{disabled}");
                     return;
                 case Editor editor:
-                    Line(depth, Number(new Item { Type = t => { Focus(editor); editor.Text = t.Length > editor.MaxLength ? t.Substring(0, editor.MaxLength) : t; } }, disabled), $"[editor] \"{editor.Text}\"{Hint(editor.Placeholder)}{disabled}");
+                    Line(depth, Number(new Item { Type = TypeInto(editor) }, disabled), $"[editor] \"{editor.Text}\"{Hint(editor.Placeholder)}{disabled}");
                     return;
                 case Button button:
                     Line(depth, Number(new Item { Tap = () => ((IButtonController)button).SendClicked() }, disabled), $"[button] {button.Text}{disabled}");
@@ -277,6 +277,12 @@ namespace WelvaDex.Stubs.Android.Renderer
         /// <summary>
         /// Typing goes to the view with the focus (the keyboard's): the focus moves to it first.
         /// </summary>
+        /// <summary>
+        /// Typing focuses the field, and its MaxLength cuts the text as Android does.
+        /// </summary>
+        private Action<string> TypeInto(InputView field)
+            => t => { Focus(field); field.Text = t.Length > field.MaxLength ? t.Substring(0, field.MaxLength) : t; };
+
         private void Focus(VisualElement element)
         {
             if (focused == element)
