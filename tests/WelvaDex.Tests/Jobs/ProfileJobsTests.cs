@@ -20,11 +20,7 @@ namespace WelvaDex.Tests.Jobs
     {
         const string Profile = "tap \"NavigationMenu\"\ntap \"StackLayout: (NControlView)\"\n";
 
-        static string NewEmail() => $"u{Guid.NewGuid():N}@example.org";
-
-        static string SignIn(string email) =>
-            string.Concat(System.Linq.Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + "tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" " + email +
-            "\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
+        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\n";
 
         /// <summary>
         /// A confirmed account, signed in as the session's, owning a group with the topic "Kitchen".
@@ -49,7 +45,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task ProfileFromTheMenuShowsItsTabs()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             await Owner(email);
             var shown = new Phone().Run(SignIn(email) + Profile + "tap \"LEADER_OF_TAB\"\ntap \"SETTINGS_TAB\"\n");
             Assert.Contains(email, Screen(shown, "tap \"StackLayout: (NControlView)\""));
@@ -63,7 +59,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task AvatarIsUploadedThenRemoved()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             var topic = await Owner(email);
             var png = Path.Combine(AppContext.BaseDirectory, "Placeholder.png");
             var shown = new Phone().Run(SignIn(email) + Profile + $"tap \"UPLOAD_PHOTO\"\ntap \"Gallery\"\n{png}\ntap \"REMOVE_PHOTO\"\n");
@@ -76,7 +72,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task SummaryIsSaved()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             var topic = await Owner(email);
             new Phone().Run(SignIn(email) + Profile + "type \"SUMMARY\" I cook on Sundays\ntap \"SAVE\"\n");
             Assert.Equal("I cook on Sundays", (await new GroupService().GetUserInfosForGroup(topic.GroupId)).Summary);
@@ -85,7 +81,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task FeedbackIsPostedToTheForumButNotWhenBlank()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             await Owner(email);
             using var client = new HttpClient();
             async Task<JArray> Posts() => (JArray)JObject.Parse(await client.GetStringAsync(Env.Url.TrimEnd('/') + "/forum/posts.json"))["latest_posts"];
@@ -102,9 +98,9 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task ContactsShowTheMembersPresenceAndATapOpensTheChatRoom()
         {
-            var second = NewEmail();
+            var second = Env.NewEmail();
             var secondToken = await Env.SignUpAsync(second);
-            var email = NewEmail();
+            var email = Env.NewEmail();
             var topic = await Owner(email);
             Assert.True(await new TopicService().InviteUserOnTopic(topic.Id, new[] { second }, true));
             Env.Use(secondToken);
@@ -118,11 +114,11 @@ namespace WelvaDex.Tests.Jobs
                     await Task.Delay(50);
                 await socket.ConnectAsync(new Uri(Env.Url.Replace("http", "ws").TrimEnd('/') + "/ws/?access_token=" + secondToken), CancellationToken.None);
             });
-            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\ntap \"[item 2]\"\n");
+            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\nwait \"Available\"\ntap \"[item 2]\"\n");
             await online;
 
             var name = "Ann " + second.Split('@')[0].ToUpper();
-            Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "tap \"CONTACTS\""));
+            Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "wait \"Available\""));
             var chat = Screen(shown, "tap \"[item 2]\"");
             Assert.Contains("> NavigationPage > ChatroomPage ==", chat);
             Assert.Contains(name, chat);
