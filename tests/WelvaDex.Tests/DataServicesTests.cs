@@ -21,13 +21,11 @@ namespace WelvaDex.Tests
     {
         public DataServicesTests() => Env.Ready();
 
-        static string NewEmail() => $"u{Guid.NewGuid():N}@example.org";
-
         [Fact]
         public async Task AccountIsCreatedConfirmedAndSignedIn()
         {
             var auth = new AuthService();
-            var email = NewEmail();
+            var email = Env.NewEmail();
             Assert.True(await auth.RegisterAccount(email, "Ann", "Lee", "secret-1"));
             Assert.True((await auth.IsUserRegisteredAsync(email)).IsRegistered);
             Assert.False(await auth.IsMailConfirmedAsync(email));
@@ -46,7 +44,7 @@ namespace WelvaDex.Tests
         [Fact]
         public async Task GroupIsCreatedListedAndRenamed()
         {
-            await Env.SignUpAsync(NewEmail());
+            await Env.SignUpAsync(Env.NewEmail());
             await new UppperService().InitializeAccount();
             var groups = new GroupService();
             var group = await groups.CreateGroup("Family", GroupKind.family);
@@ -60,7 +58,7 @@ namespace WelvaDex.Tests
         [Fact]
         public async Task MessagesArePostedPagedEditedAndDeleted()
         {
-            await Env.SignUpAsync(NewEmail());
+            await Env.SignUpAsync(Env.NewEmail());
             var group = await new GroupService().CreateGroup("Club", GroupKind.association);
             var topic = await new TopicService().CreateTopic(group.Id, "Talk", false);
             var timeline = new TimelineService();
@@ -76,9 +74,9 @@ namespace WelvaDex.Tests
         [Fact]
         public async Task InvitationNotifiesTheInvitedUserWhoReadsAndDeletesIt()
         {
-            var guest = NewEmail();
+            var guest = Env.NewEmail();
             var guestToken = await Env.SignUpAsync(guest);
-            await Env.SignUpAsync(NewEmail());
+            await Env.SignUpAsync(Env.NewEmail());
             var group = await new GroupService().CreateGroup("Work", GroupKind.business);
             var topic = await new TopicService().CreateTopic(group.Id, "Plans", true);
             Assert.True(await new TopicService().InviteUserOnTopic(topic.Id, new[] { guest }, false));
@@ -97,7 +95,7 @@ namespace WelvaDex.Tests
         [Fact]
         public async Task PicturesAreUploadedAndServedBack()
         {
-            await Env.SignUpAsync(NewEmail());
+            await Env.SignUpAsync(Env.NewEmail());
             var group = await new GroupService().CreateGroup("Pics", GroupKind.family);
             var png = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Placeholder.png"));
             var updated = await new GroupService().PostLogoFile(group.Id, new MemoryStream(png), "logo.png");
@@ -109,7 +107,7 @@ namespace WelvaDex.Tests
         [Fact]
         public async Task DeviceChatFeedbackAndAvatarLookupReachTheirServers()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             await Env.SignUpAsync(email);
             var group = await new GroupService().CreateGroup("Chat", GroupKind.family);
             var me = await new GroupService().GetUserInfosForGroup(group.Id);

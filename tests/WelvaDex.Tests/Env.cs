@@ -44,6 +44,11 @@ namespace WelvaDex.Tests
         /// </summary>
         public static void Ready() { }
 
+        /// <summary>
+        /// An e-mail no account has yet.
+        /// </summary>
+        public static string NewEmail(string prefix = "u") => $"{prefix}{Guid.NewGuid():N}@example.org";
+
         public static string Printed { get { lock (printed) return printed.ToString(); } }
 
         /// <summary>

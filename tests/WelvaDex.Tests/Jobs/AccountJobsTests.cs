@@ -12,10 +12,6 @@ namespace WelvaDex.Tests.Jobs
 {
     public class AccountJobsTests
     {
-        const string Walkthrough = "tap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_LETS_GO_BTN\"\n";
-
-        static string NewEmail() => $"u{Guid.NewGuid():N}@example.org";
-
         static string SignIn(string email, string password) => $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" {password}\ntap \"LOGIN_SIGNIN\"\n";
 
         /// <summary>
@@ -28,13 +24,13 @@ namespace WelvaDex.Tests.Jobs
         /// </summary>
         static async Task<(Phone, string)> SignedInPhone()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             await Env.SignUpAsync(email);
             await new UppperService().InitializeAccount();
             var group = await new GroupService().CreateGroup("Builders", GroupKind.family);
             await new TopicService().CreateTopic(group.Id, "Garden", false);
             var phone = new Phone();
-            var shown = phone.Run(Walkthrough + SignIn(email, "secret-1") + "show\ntap 1\nshow\n");
+            var shown = phone.Run(Phone.Walkthrough + SignIn(email, "secret-1") + "show\ntap 1\nshow\n");
             Assert.Contains("== GroupSelectorPage ==", shown);
             Assert.Contains("Garden", Last(shown));
             return (phone, email);
@@ -44,7 +40,7 @@ namespace WelvaDex.Tests.Jobs
         public void FirstLaunchWalksThroughToTheSignInPage()
         {
             var phone = new Phone();
-            var shown = phone.Run("tap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_\"\n");
+            var shown = phone.Run(Phone.Walkthrough);
             Assert.Contains("WLKTH_GROUP_TITLE", shown);
             Assert.Contains("WLKTH_CAP_TITLE", shown);
             Assert.Contains("== NavigationPage > SignIn", shown);
@@ -66,11 +62,11 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task SignInWithGoogleOrFacebook()
         {
-            var taken = NewEmail();
+            var taken = Env.NewEmail();
             await Env.SignUpAsync(taken);
-            var email = NewEmail();
+            var email = Env.NewEmail();
             var phone = new Phone();
-            var shown = phone.Run(Walkthrough + $"tap \"Facebook\"\n{taken}\nback\ntap \"Google\"\n{email}\n");
+            var shown = phone.Run(Phone.Walkthrough + $"tap \"Facebook\"\n{taken}\nback\ntap \"Google\"\n{email}\n");
             Assert.Contains("== popup SwitchToProviderPopup ==", shown);
             Assert.Contains("== popup GroupCreationPopup ==", Last(shown));
             Assert.Contains("== popup GroupCreationPopup ==", Last(phone.Run("")));
@@ -80,8 +76,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task CreatingAnAccountSignsInOnceTheEmailIsConfirmed()
         {
-            var email = NewEmail();
-            var run = Task.Run(() => new Phone().Run(Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"CreateUserAccount\"\ntap \"NEXT\"\n"
+            var email = Env.NewEmail();
+            var run = Task.Run(() => new Phone().Run(Phone.Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"CreateUserAccount\"\ntap \"NEXT\"\n"
                 + "type \"CREATE_FIRSTNAME\" Ann\ntap \"NEXT\"\ntype \"CREATE_LASTNAME\" Lee\ntype \"LOGIN_PASSWD\" Secret-1\ntap \"NEXT\"\n"
                 + "wait \"GroupCreationPopup\"\n"));
             for (int i = 0; i < 1200 && !Env.Printed.Contains($"account {email} created"); i++)
@@ -100,9 +96,9 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task SignInChecksTheEmailAndSendsTheConfirmationAgain()
         {
-            var email = NewEmail();
+            var email = Env.NewEmail();
             Assert.True(await new AuthService().RegisterAccount(email, "Ann", "Lee", "secret-1"));
-            var shown = new Phone().Run(Walkthrough + $"type \"LOGIN_EMAIL\" ann@\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\ntap \"SEND_FEEDBACK_TITLE\"\n");
+            var shown = new Phone().Run(Phone.Walkthrough + $"type \"LOGIN_EMAIL\" ann@\ntap \"LOGIN_SIGNIN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\ntap \"SEND_FEEDBACK_TITLE\"\n");
             Assert.Contains("[toast] BAD_EMAIL_FORMAT", shown);
             Assert.Contains("== popup NotValidatedEmailPopup ==", shown);
             Assert.Contains("UNCONFIRMED_EMAIL_SENDBACK_SUCCESS", shown);

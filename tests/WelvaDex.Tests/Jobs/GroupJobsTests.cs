@@ -10,12 +10,6 @@ namespace WelvaDex.Tests.Jobs
 {
     public class GroupJobsTests
     {
-        static string NewEmail() => $"g{Guid.NewGuid():N}@example.org";
-
-        // The device's sign-in with e-mail and password, from the first launch's walkthrough.
-        static string SignIn(string email) => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) +
-            $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\n";
-
         // The screen the device showed after the last script line starting so.
         static string After(string shown, string line)
         {
@@ -27,7 +21,7 @@ namespace WelvaDex.Tests.Jobs
         // An owner (signed in as the session) with a group of the given topics; returns the owner's e-mail and the group.
         static async Task<(string, Group)> OwnerWithGroup(string name, params string[] topics)
         {
-            var email = NewEmail();
+            var email = Env.NewEmail("g");
             await Env.SignUpAsync(email);
             var group = await new GroupService().CreateGroup(name, GroupKind.family);
             foreach (var topic in topics)
@@ -40,7 +34,7 @@ namespace WelvaDex.Tests.Jobs
         {
             var (alice, _) = await OwnerWithGroup("Smiths", "Holidays");
             var phone = new Phone();
-            Assert.Contains("== GroupSelectorPage ==", After(phone.Run(SignIn(alice)), "tap \"LOGIN_SIGNIN_BUTTON\""));
+            Assert.Contains("== GroupSelectorPage ==", After(phone.Run(Phone.SignIn(alice)), "tap \"LOGIN_SIGNIN_BUTTON\""));
             var acme = await new GroupService().CreateGroup("Acme", GroupKind.business);
             await new TopicService().CreateTopic(acme.Id, "Sales", false);
 
@@ -58,7 +52,7 @@ namespace WelvaDex.Tests.Jobs
             var acme = await new GroupService().CreateGroup("Acme", GroupKind.business);
             await new TopicService().CreateTopic(acme.Id, "Sales", false);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap 2\ntap \"NavigationMenu\"\ntap \"MORE_GROUPS\"\ntap 3\ntap \"NavigationMenu\"\ntap 2\n");
+            var shown = new Phone().Run(Phone.SignIn(alice) + "tap 2\ntap \"NavigationMenu\"\ntap \"MORE_GROUPS\"\ntap 3\ntap \"NavigationMenu\"\ntap 2\n");
             Assert.Contains("Sales", After(shown, "tap 3"));
             Assert.Contains("TimelinePage ==", After(shown, "tap 2"));
             Assert.Contains("Holidays", After(shown, "tap 2"));
@@ -67,10 +61,10 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task NewGroupAsksKindGroupNameAndTopicNameThenOffersTheInvitation()
         {
-            var alice = NewEmail();
+            var alice = Env.NewEmail("g");
             await Env.SignUpAsync(alice);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap \"GROUP_KIND_FAMILY\"\ntap \"NEXT\"\ntype 1 Smiths\ntap \"NEXT\"\n" +
+            var shown = new Phone().Run(Phone.SignIn(alice) + "tap \"GROUP_KIND_FAMILY\"\ntap \"NEXT\"\ntype 1 Smiths\ntap \"NEXT\"\n" +
                 "tap \"CREATE\"\ntype 1 Holidays\ntap \"CREATE\"\ntap \"CLOSE\"\n");
             Assert.Contains("GROUP_NAME_REQUIRED", After(shown, "type 1 Smiths"));
             Assert.Contains("TOPIC_NAME_REQUIRED", After(shown, "type 1 Holidays"));
@@ -81,12 +75,12 @@ namespace WelvaDex.Tests.Jobs
         }
 
         // The owner's group details, opened from the menu after choosing the group (its only one).
-        static string Details(string email) => SignIn(email) + "tap 1\ntap \"NavigationMenu\"\ntap 1\n";
+        static string Details(string email) => Phone.SignIn(email) + "tap 1\ntap \"NavigationMenu\"\ntap 1\n";
 
         [Fact]
         public async Task DetailsShowOwnersMembersAndTopics()
         {
-            var bob = NewEmail();
+            var bob = Env.NewEmail("g");
             await Env.SignUpAsync(bob);
             var (alice, group) = await OwnerWithGroup("Smiths", "Holidays", "Recipes");
             await new TopicService().InviteUserOnTopic(group.Topics.First().Id, new[] { bob }, false);
@@ -122,7 +116,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task AnOwnerRemovesAMemberWhoStaysGoneWhenTheDetailsReopen()
         {
-            var bob = NewEmail();
+            var bob = Env.NewEmail("g");
             await Env.SignUpAsync(bob);
             var (alice, group) = await OwnerWithGroup("Smiths", "Holidays");
             await new TopicService().InviteUserOnTopic(group.Topics.Single().Id, new[] { bob }, false);

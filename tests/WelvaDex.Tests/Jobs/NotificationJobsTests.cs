@@ -20,17 +20,16 @@ namespace WelvaDex.Tests.Jobs
             public string Me, Token;
             public long Plans;
 
-            public string SignIn(string group = "1") => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + "tap \"WLKTH_LETS_GO_BTN\"\n"
-                + $"type \"LOGIN_EMAIL\" {Me}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap {group}\n";
+            public string SignIn(string group = "1") => Phone.SignIn(Me) + $"tap {group}\n";
         }
 
         static async Task<World> WorldAsync()
         {
-            var world = new World { Me = $"n{Guid.NewGuid():N}@example.org" };
+            var world = new World { Me = Env.NewEmail("n") };
             world.Token = await Env.SignUpAsync(world.Me);
             await new UppperService().InitializeAccount();
             await new TopicService().CreateTopic((await new GroupService().CreateGroup("Home", GroupKind.family)).Id, "Kitchen", false);
-            await Env.SignUpAsync($"o{Guid.NewGuid():N}@example.org");
+            await Env.SignUpAsync(Env.NewEmail("o"));
             await new UppperService().InitializeAccount();
             var work = (await new GroupService().CreateGroup("Work", GroupKind.business)).Id;
             foreach (var name in new[] { "Plans", "Ideas" })

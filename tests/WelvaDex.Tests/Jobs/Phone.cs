@@ -11,6 +11,17 @@ namespace WelvaDex.Tests.Jobs
     /// </summary>
     public class Phone
     {
+        /// <summary>
+        /// The first launch's walkthrough, to the sign-in page.
+        /// </summary>
+        public const string Walkthrough = "tap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_LETS_GO_BTN\"\n";
+
+        /// <summary>
+        /// The walkthrough, then the sign-in with e-mail and password of an account made with Env.SignUpAsync.
+        /// </summary>
+        public static string SignIn(string email) => Walkthrough
+            + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\n";
+
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "welvadex-phone-" + Guid.NewGuid().ToString("N"));
 
         public string Run(string script, params string[] args)

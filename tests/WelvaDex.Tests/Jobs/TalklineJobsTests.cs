@@ -14,7 +14,7 @@ namespace WelvaDex.Tests.Jobs
             Process.Start("espeak-ng", new[] { "-w", wav + "-22k.wav", "hello world, this is a test of the talkline" }).WaitForExit();
             Process.Start("sox", new[] { wav + "-22k.wav", "-r", "16000", wav + ".wav" }).WaitForExit();
 
-            var shown = new Phone().Run("tap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_\"\n"
+            var shown = new Phone().Run(Phone.Walkthrough
                 + "tap \"Google\"\ntalk@example.org\nwait \"GROUP_KIND_FAMILY\"\ntap \"GROUP_KIND_FAMILY\"\ntype 1 Home\ntap \"NEXT\"\ntype 1 Talk\ntap \"CREATE\"\n"
                 + "wait \"TOPIC_INVITE_HEADER\"\ntap \"CLOSE\"\nwait \"TOPIC_MEMBERS\"\ntap \"CLOSE\"\nwait \"(icon Mic)\"\ntap \"(icon Mic)\"\nwait \"Capture\"\ntap \"Alternatives\"\nwait \"CAPTURE_ALTERNATIVES\"\ntap \"Grid:\"\ntap \"(icon Mic)\"", "--audio", wav + ".wav");
 

@@ -174,7 +174,7 @@ namespace WelvaDex.Tests.Jobs
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
 
-                Send(string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4)) + $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"");
+                Send(Phone.Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"");
                 Until(s => s.Contains("LOGIN_PASSWD"));
                 Send("type \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"");
                 Until(s => s.Contains("GroupSelectorPage"));

@@ -14,7 +14,6 @@ namespace WelvaDex.Tests.Jobs
     /// </summary>
     public class TopicJobsTests
     {
-        static string NewEmail(string name) => $"{name}-{Guid.NewGuid():N}@example.org";
 
         /// <summary>
         /// Alice's group with her topic "Holidays", the others signed up and invited to it as members;
@@ -35,8 +34,7 @@ namespace WelvaDex.Tests.Jobs
         /// <summary>
         /// First launch, sign-in with the password, the only group: the timeline of its first topic.
         /// </summary>
-        static string SignIn(string email) => string.Concat(Enumerable.Repeat("tap \"WLKTH_NEXT_BTN\"\n", 4))
-            + $"tap \"WLKTH_LETS_GO_BTN\"\ntype \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\ntap 1\n";
+        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\n";
 
         /// <summary>
         /// What the device printed for the last run of this command line.
@@ -55,8 +53,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicListIsSearchedAndShowsAllTopicsOnToggle()
         {
-            var alice = NewEmail("alice");
-            var bob = NewEmail("bob");
+            var alice = Env.NewEmail("alice-");
+            var bob = Env.NewEmail("bob-");
             var (group, _) = await SetUpAsync(alice, bob);
             Env.Use(Token(bob));
             await new TopicService().CreateTopic(group.Id, "Cooking", false);
@@ -71,7 +69,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task AnotherTopicIsOpenedFromTheList()
         {
-            var alice = NewEmail("alice");
+            var alice = Env.NewEmail("alice-");
             var (group, _) = await SetUpAsync(alice);
             await new TopicService().CreateTopic(group.Id, "Recipes", false);
 
@@ -82,8 +80,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicIsCreatedFromTheMenuWithFiftyCharactersAtMostAndMembersInvited()
         {
-            var alice = NewEmail("alice");
-            var erin = NewEmail("erin");
+            var alice = Env.NewEmail("alice-");
+            var erin = Env.NewEmail("erin-");
             var (group, _) = await SetUpAsync(alice);
             var name = "Recipes and other things to cook on the weekend, for all";
 
@@ -97,8 +95,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicDetailsShowItsOwnersAndMembers()
         {
-            var alice = NewEmail("alice");
-            var (_, topic) = await SetUpAsync(alice, NewEmail("bob"));
+            var alice = Env.NewEmail("alice-");
+            var (_, topic) = await SetUpAsync(alice, Env.NewEmail("bob-"));
             await new TopicService().UpdateSummary(topic.Id, "Where we go");
 
             var shown = After(new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\n"), "tap \"Holidays (icon Eye)\"");
@@ -108,8 +106,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicIsJoinedFromItsTimeline()
         {
-            var alice = NewEmail("alice");
-            var bob = NewEmail("bob");
+            var alice = Env.NewEmail("alice-");
+            var bob = Env.NewEmail("bob-");
             var (group, _) = await SetUpAsync(alice, bob);
             Env.Use(Token(bob));
             var cooking = await new TopicService().CreateTopic(group.Id, "Cooking", false);
@@ -122,8 +120,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicIsLeftAfterConfirmationForAnotherTopicButNotByItsSoleOwner()
         {
-            var bob = NewEmail("bob");
-            var (group, topic) = await SetUpAsync(NewEmail("alice"), bob);
+            var bob = Env.NewEmail("bob-");
+            var (group, topic) = await SetUpAsync(Env.NewEmail("alice-"), bob);
             Env.Use(Token(bob));
             await new TopicService().CreateTopic(group.Id, "Cooking", false);
 
@@ -137,8 +135,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task LeavingTheLastTopicOpensTheGroupSelector()
         {
-            var bob = NewEmail("bob");
-            await SetUpAsync(NewEmail("alice"), bob);
+            var bob = Env.NewEmail("bob-");
+            await SetUpAsync(Env.NewEmail("alice-"), bob);
 
             var shown = new Phone().Run(SignIn(bob) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\n");
             Assert.Contains("== NavigationPage > GroupSelectorPage", After(shown, "tap \"I_AM_SURE\""));
@@ -147,7 +145,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicIsRenamed()
         {
-            var alice = NewEmail("alice");
+            var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
             var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"PencilAlt\"\ntype 1 Summer holidays\ntap \"EDIT\"\n");
@@ -158,7 +156,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicSummaryIsSaved()
         {
-            var alice = NewEmail("alice");
+            var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
             new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntype \"TOPIC_SUMMARY\" Where we go\ntap \"SAVE\"\n");
@@ -168,7 +166,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicIsMadePrivateThenPublic()
         {
-            var alice = NewEmail("alice");
+            var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
             var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_PRIVATE\"\nshow\ntap \"TOPIC_PRIVATE\"\n");
@@ -180,7 +178,7 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task TopicPictureIsUploadedThenRemoved()
         {
-            var alice = NewEmail("alice");
+            var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
             var shown = new Phone().Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap \"Camera\"\ntap \"Gallery\"\n{Path.Combine(AppContext.BaseDirectory, "Placeholder.png")}\ntap \"Trash\"\n");
@@ -193,8 +191,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task MemberIsPromotedThenDemotedWhileAnotherOwnerRemains()
         {
-            var alice = NewEmail("alice");
-            var bob = NewEmail("bob");
+            var alice = Env.NewEmail("alice-");
+            var bob = Env.NewEmail("bob-");
             var (_, topic) = await SetUpAsync(alice, bob);
 
             var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"Crown\"\ntap 13\n");
@@ -206,8 +204,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task MemberIsRemovedAfterConfirmation()
         {
-            var alice = NewEmail("alice");
-            var bob = NewEmail("bob");
+            var alice = Env.NewEmail("alice-");
+            var bob = Env.NewEmail("bob-");
             var (_, topic) = await SetUpAsync(alice, bob);
 
             var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"GradientCircle: (icon Trash)\"\ntap \"I_AM_SURE\"\n");
@@ -219,8 +217,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task OwnersAreInvitedByEmailGroupMemberAndPhoneContact()
         {
-            var alice = NewEmail("alice");
-            var (bob, dave, erin) = (NewEmail("bob"), NewEmail("dave"), NewEmail("erin"));
+            var alice = Env.NewEmail("alice-");
+            var (bob, dave, erin) = (Env.NewEmail("bob-"), Env.NewEmail("dave-"), Env.NewEmail("erin-"));
             var (group, topic) = await SetUpAsync(alice);
             await Env.SignUpAsync(bob);
             Env.Use(Token(alice));
@@ -239,8 +237,8 @@ namespace WelvaDex.Tests.Jobs
         [Fact]
         public async Task RemovedMemberIsToldAndLeavesTheTopic()
         {
-            var bob = NewEmail("bob");
-            var (_, topic) = await SetUpAsync(NewEmail("alice"), bob);
+            var bob = Env.NewEmail("bob-");
+            var (_, topic) = await SetUpAsync(Env.NewEmail("alice-"), bob);
             var member = (await new TopicService().GetTopic(topic.Id)).Users.Single(u => u.GroupUser.Upper.Email == bob);
 
             var running = Task.Run(() => new Phone().Run(SignIn(bob) + string.Concat(Enumerable.Repeat("show\n", 20)) + "tap \"OK\"\n"));
