@@ -353,7 +353,7 @@ namespace WelvaDex.Stubs.Server
             IResult Page(Call c, int rows, int skip) => WithTopic(c, c.Id("topicId"), (t, me, member) =>
             {
                 var limit = PathDate(c.Route("date")).AddSeconds(1);
-                var all = store.Messages.Where(m => m.TopicId == t.Id && m.Date < limit).Select(m => (m.Date, Row: (object)new { kind = 2, data = store.MessageJson(m) }))
+                var all = store.Messages.Where(m => m.TopicId == t.Id && !m.Deleted && m.Date < limit).Select(m => (m.Date, Row: (object)new { kind = 2, data = store.MessageJson(m) }))
                     .Concat(store.Events.Where(e => e.TopicId == t.Id && e.Date < limit).Select(e => (e.Date, Row: (object)new { kind = 1, data = store.EventJson(e) })))
                     .OrderByDescending(x => x.Date).ToList();
                 return Ok(new { hasPrevious = all.Count > skip + rows, rows = all.Skip(skip).Take(rows).Select(x => x.Row).ToList() });

@@ -1,9 +1,12 @@
 using System.Globalization;
+using System.Threading.Tasks;
 using WelvaDex.App.Caching;
 using WelvaDex.App.Converters;
 using WelvaDex.App.ViewModels;
+using WelvaDex.Core.Extensions;
 using WelvaDex.Core.UI.Utils;
 using WelvaDex.Data.Models;
+using WelvaDex.Stubs.Android.Platform;
 using Xamarin.Forms;
 using Xunit;
 
@@ -12,6 +15,28 @@ namespace WelvaDex.Tests
     public class AppTests
     {
         public AppTests() => Env.Ready();
+
+        class CountingNavigation : Xamarin.Forms.Internals.NavigationProxy
+        {
+            public int Pops;
+            protected override Task<Page> OnPopModal(bool animated)
+            {
+                Pops++;
+                return ModalStack.Count > 0 ? base.OnPopModal(animated) : Task.FromResult<Page>(null);
+            }
+        }
+
+        [Fact]
+        public async Task PoppingAllModalPagesFromAnotherThreadPopsEachOnce()
+        {
+            var navigation = new CountingNavigation();
+            await navigation.PushModalAsync(new ContentPage());
+            await navigation.PushModalAsync(new ContentPage());
+            await Task.Run(() => navigation.PopAllModalOnMainThreadAsync());
+            MainThread.WaitUntilIdle();
+            Assert.Empty(navigation.ModalStack);
+            Assert.Equal(2, navigation.Pops);
+        }
 
         [Fact]
         public void CachedTopicsAreKeptUntilTheWholeCacheIsCleaned()

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using WelvaDex.Core;
 using WelvaDex.Core.REST;
 using WelvaDex.Core.Transcription;
 using WelvaDex.Core.Transcription.Messages;
+using WelvaDex.Core.Websocket;
 using Xunit;
 
 namespace WelvaDex.Tests
@@ -35,6 +38,23 @@ namespace WelvaDex.Tests
             Assert.Equal("denied", unauthorized.Message);
             await Assert.ThrowsAsync<HttpRequestException>(() => RESTServiceBase.HandleResponse(new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent("boom") }));
             await RESTServiceBase.HandleResponse(new HttpResponseMessage(HttpStatusCode.OK));
+        }
+
+        [Fact]
+        public async Task WebsocketClosedByTheAppReportsNoError()
+        {
+            var token = await Env.SignUpAsync(Env.NewEmail("ws-"));
+            var errors = new List<Exception>();
+            for (var i = 0; i < 20; i++)
+            {
+                var client = new WebSocketClient();
+                client.Error += (s, e) => errors.Add(e.Exception);
+                await client.Open(Settings.WSSServiceEndpoint, null, new KeyValuePair<string, string>("Authorization", "Bearer " + token));
+                client.Close();
+                client.Dispose();
+            }
+            await Task.Delay(1000);
+            Assert.Empty(errors);
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace WelvaDex.Core.Websocket
             }
             catch (Exception e)
             {
-                if (State == WebSocketState.closed)
+                if (State == WebSocketState.closed || State == WebSocketState.closing)
                     return;
                 Error?.Invoke(this, new Events.ErrorEventArgs(e));
             }

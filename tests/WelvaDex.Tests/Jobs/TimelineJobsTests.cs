@@ -47,12 +47,12 @@ namespace WelvaDex.Tests.Jobs
             var (topic, _) = await TopicAsync("tl-post@example.org");
             using (var device = new LiveDevice(new Phone(), "tl-post@example.org"))
             {
-                device.Send("type \"WRITE_SOMETHING\"\ntap \"PaperPlane\"\ntype \"WRITE_SOMETHING\" Hello world\ntap \"PaperPlane\"");
-                device.Until(s => s.Contains("[hold] StackLayout: Ann TL-POST"));
+                device.Send("type \"WRITE_SOMETHING\"\ntap \"PaperPlane\"\ntype \"WRITE_SOMETHING\" Hello world\ntap \"PaperPlane\"\ntype \"WRITE_SOMETHING\" Second one\ntap \"PaperPlane\"");
+                device.Until(s => s.Contains("Second one") && s.Contains("Hello world"));
                 Assert.DoesNotContain("SpeechConnexionInitializingPopup", device.Printed);
                 Assert.DoesNotContain("\n! ", device.Printed);
             }
-            Assert.Equal(new[] { "Hello world" }, (await new TimelineService().GetMessages(topic.Id)).Rows.Select(m => m.Content));
+            Assert.Equal(new[] { "Second one", "Hello world" }, (await new TimelineService().GetMessages(topic.Id)).Rows.Select(m => m.Content));
         }
 
         [Fact]
@@ -90,6 +90,9 @@ namespace WelvaDex.Tests.Jobs
             {
                 device.Send("hold \"to delete\"\ntap \"DELETE_MESSAGE_ACTION\"\ntap \"I_AM_SURE\"");
                 device.Until(s => s.Contains("TimelinePage") && !s.Contains("to delete"));
+                await new TimelineService().PostMessage(topic.Id, "after the deletion");
+                device.Send("sleep\nresume");
+                device.Until(s => s.Contains("after the deletion") && !s.Contains("to delete"));
             }
             Assert.True((await new TimelineService().GetMessage(message.Id)).Deleted);
         }

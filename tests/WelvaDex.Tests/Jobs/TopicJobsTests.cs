@@ -112,8 +112,9 @@ namespace WelvaDex.Tests.Jobs
             Env.Use(Token(bob));
             var cooking = await new TopicService().CreateTopic(group.Id, "Cooking", false);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntap \"Followed topics\"\ntap \"Cooking\"\ntap \"TOPIC_JOIN_NOW\"\n");
+            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntap \"Followed topics\"\ntap \"Cooking\"\ntap \"Cooking (icon Eye)\"\ntap \"CLOSE\"\ntap \"TOPIC_JOIN_NOW\"\ntap \"Cooking (icon Eye)\"\n");
             Assert.Contains("EVENT_CURRENT_USER_JOIN_TOPIC", After(shown, "tap \"TOPIC_JOIN_NOW\""));
+            Assert.Matches(@"TOPIC_MEMBERS\s*\(2\)[\s\S]*ALICE", After(shown, "tap \"Cooking (icon Eye)\""));
             Assert.Contains($"{alice} joined topic #{cooking.Id}\n", Env.Printed);
         }
 

@@ -72,7 +72,8 @@ namespace WelvaDex.App.ViewModels.Timeline
 		public string Message
 		{
 			get { return message; }
-			set { SetProperty(ref message, value); }
+			// Typed text brings back the typing state (the main button posts), also after a post ended it.
+			set { SetProperty(ref message, value, () => { if (!string.IsNullOrEmpty(value)) IsTypingMessage = true; }); }
 		}
         public string Title
         {
@@ -554,6 +555,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 			try
 			{
 				await Factory.Instantiate<ITopicService>().Join(topicId);
+				Caching.Factory.Instantiate<ITopicCacheService>().EmptyTopicDetails(topicId);
 				MessagingServiceFactory.Current.SendMessage("leftMenu.reloadTopics");
 				// The refresh reloads the timeline with force so the page reflects the new
 				// membership, then the current topic is announced.

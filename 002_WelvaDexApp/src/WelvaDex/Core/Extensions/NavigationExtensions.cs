@@ -113,7 +113,7 @@ namespace WelvaDex.Core.Extensions
 
         public static Task PopAllModalOnMainThreadAsync(this INavigation sender, bool animate)
         {
-            while (sender.ModalStack.Count > 0)
+            for (var count = sender.ModalStack.Count; count > 0; count--)
             {
                 ExecuteAction(() => { sender.PopModalAsync(animate); });
             }
