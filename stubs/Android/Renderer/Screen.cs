@@ -43,7 +43,7 @@ namespace WelvaDex.Stubs.Android.Renderer
         }
 
         private readonly List<Item> items = new List<Item>();
-        private readonly List<Refractored.XamForms.PullToRefresh.PullToRefreshLayout> pulls = new List<Refractored.XamForms.PullToRefresh.PullToRefreshLayout>();
+        private readonly List<Action> pulls = new List<Action>();
         private readonly List<Dialog> dialogs = new List<Dialog>();
         private readonly ConditionalWeakTable<object, View> carouselPages = new ConditionalWeakTable<object, View>();
         private readonly ConditionalWeakTable<ListView, ConditionalWeakTable<object, Cell>> listCells = new ConditionalWeakTable<ListView, ConditionalWeakTable<object, Cell>>();
@@ -194,7 +194,7 @@ namespace WelvaDex.Stubs.Android.Renderer
 
             // Pulls are numbered last, so the views keep their numbers.
             foreach (var pull in pulls)
-                Line(0, Number(new Item { Tap = () => pull.SendRefresh() }), "[pull] (pulls the list down to refresh it)");
+                Line(0, Number(new Item { Tap = pull }), "[pull] (pulls the list down to refresh it)");
             pulls.Clear();
             return text.ToString();
         }
@@ -252,7 +252,7 @@ namespace WelvaDex.Stubs.Android.Renderer
                 Line(depth, null, "(dot)");
 
             if (element is Refractored.XamForms.PullToRefresh.PullToRefreshLayout pull && pull.IsPullToRefreshEnabled)
-                pulls.Add(pull);
+                pulls.Add(() => pull.SendRefresh());
             var tap = TapAction(element);
             var hold = LongPressEffect.GetCommand(element) != null ? () => LongPressEffect.LongPressAction(element) : (Action)null;
             var own = OwnText(element);
@@ -390,6 +390,9 @@ namespace WelvaDex.Stubs.Android.Renderer
 
         private void WalkList(ListView list, int depth)
         {
+            // As the platform's swipe-to-refresh: enabled while the command allows it, not while refreshing.
+            if (list.IsPullToRefreshEnabled && list.RefreshAllowed && !list.IsRefreshing)
+                pulls.Add(list.SendRefreshing);
             Walk(list.HeaderElement, depth);
             var cells = list.TemplatedItems;
             if (list.IsGroupingEnabled)

@@ -2,6 +2,9 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Plugin.Connectivity;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 using WelvaDex.Core.Push;
 using WelvaDex.Stubs.Android.Devices;
 using WelvaDex.Stubs.Android.Platform;
@@ -11,7 +14,7 @@ namespace WelvaDex.Stubs.Android.Renderer
 {
     public class Terminal
     {
-        public const string HELP = "commands: show | type N text | tap N | hold N | back | wait \"text\" | sleep | resume | push <notification json> | quit";
+        public const string HELP = "commands: show | type N text | tap N | hold N | back | wait \"text\" | sleep | resume | offline | online | deny P | allow P | push <notification json> | quit";
 
         private readonly Screen screen;
         private readonly TextReader input;
@@ -148,6 +151,16 @@ namespace WelvaDex.Stubs.Android.Renderer
                         return "not asleep";
                     asleep = false;
                     Application.Current?.SendResume();
+                    return null;
+                case "offline":
+                case "online":
+                    // Set on the main thread, where the platform's broadcast receiver raises ConnectivityChanged.
+                    ((ConnectivityImplementation)CrossConnectivity.Current).IsConnected = parts[0] == "online";
+                    return null;
+                case "deny":
+                case "allow":
+                    // The user's answer to the permission's system dialog, from now on.
+                    PermissionsImplementation.Current.SetPermissionStatus(Enum.Parse<Permission>(parts[1], true), parts[0] == "allow" ? PermissionStatus.Granted : PermissionStatus.Denied);
                     return null;
                 case "push":
                     return Push(line.Substring(4).Trim());

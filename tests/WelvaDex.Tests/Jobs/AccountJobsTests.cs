@@ -40,7 +40,8 @@ namespace WelvaDex.Tests.Jobs
         public void FirstLaunchWalksThroughToTheSignInPage()
         {
             var phone = new Phone();
-            var shown = phone.Run(Phone.Walkthrough);
+            var shown = phone.Run("deny Microphone\n" + Phone.Walkthrough + "tap \"OK\"\nallow Microphone\ntap \"WLKTH_NEXT_BTN\"\ntap \"WLKTH_LETS_GO_BTN\"\n");
+            Assert.Contains("== dialog: WLKTH_MICROPHONE_REQUIRED ==", shown);
             Assert.Contains("WLKTH_GROUP_TITLE", shown);
             Assert.Contains("WLKTH_CAP_TITLE", shown);
             Assert.Contains("== NavigationPage > SignIn", shown);
@@ -109,11 +110,15 @@ namespace WelvaDex.Tests.Jobs
         public async Task ALaterStartReconnectsOrAsksForAConnection()
         {
             var (phone, _) = await SignedInPhone();
-            Assert.Contains("> TimelinePage ==", Last(phone.Run("")));
+            var shown = phone.Run("offline\nonline\n");
+            Assert.Contains("== NoConnectionPage ==", shown);
+            Assert.Contains("> TimelinePage ==", Last(shown));
             Environment.SetEnvironmentVariable("WELVADEX_OFFLINE", "1");
             try
             {
-                Assert.Contains("CNX_REQUIRED", Last(phone.Run("")));
+                shown = phone.Run("online\ntap \"CNX_RETRY\"\n");
+                Assert.Contains("CNX_REQUIRED", shown);
+                Assert.Contains("> TimelinePage ==", Last(shown));
             }
             finally
             {

@@ -38,6 +38,9 @@ namespace WelvaDex.Tests.Jobs
                 await new TimelineService().PostMessage(topic.Id, "late news");
                 device.Send("sleep\nresume");
                 device.Until(s => s.Contains("late news") && s.Contains("m25"));
+                await new TimelineService().PostMessage(topic.Id, "pulled news");
+                device.Send("tap \"[pull]\"");
+                device.Until(s => s.Contains("pulled news"));
             }
         }
 

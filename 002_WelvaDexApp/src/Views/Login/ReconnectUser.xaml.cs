@@ -47,5 +47,7 @@ namespace WelvaDex.App.Views.Login
             // Reconnection runs on every appearance, so returning to this page retries the login.
             ThreadManagerFactory.ExecuteOnMainThread(async () => { await ViewModel.ReconnectUser(); });
         }
+
+        async void OnRetryClicked(object sender, EventArgs e) => await ViewModel.ReconnectUser();
     }
 }
