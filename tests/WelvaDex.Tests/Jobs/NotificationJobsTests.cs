@@ -53,10 +53,11 @@ namespace WelvaDex.Tests.Jobs
         }
 
         /// <summary>
-        /// The push of the message's notification, as its data comes from the server.
+        /// The push of the message's notification (or of another one, titled with its topic), as
+        /// its data comes from the server.
         /// </summary>
-        static async Task<string> PushAsync() =>
-            $"{{\"title\":\"Plans\",\"body\":\"Hello there\",\"talsavex\":{{\"data\":{(await new NotificationService().GetAllNotificationsAsync()).First().Data}}}}}";
+        static async Task<string> PushAsync(string topic = "Plans", int notification = 0) =>
+            $"{{\"title\":\"{topic}\",\"body\":\"Hello there\",\"talsavex\":{{\"data\":{(await new NotificationService().GetAllNotificationsAsync()).ElementAt(notification).Data}}}}}";
 
         /// <summary>
         /// What the screen showed after the last command starting so.
@@ -91,8 +92,9 @@ namespace WelvaDex.Tests.Jobs
             var output = phone.Run(world.SignIn("2") + "tap 1\ntap \"Ideas\"\ntap 1\ntap \"NOTIFICATIONS\"\ntap \"IcoFontIcon: (icon UiCheck)\"\n");
             Assert.Contains("Ideas", Shown(output, "tap \"Ideas"));
             Assert.Equal("*there|*Ideas|Plans", await ServerAsync(world));
-            phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Read all\"\n");
+            var topics = Shown(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Read all\"\ntap \"TOPICS\"\n"), "tap \"TOPICS");
             Assert.Equal("*there|*Ideas|*Plans", await ServerAsync(world));
+            Assert.DoesNotContain("(dot)", topics);
         }
 
         [Fact]
@@ -102,7 +104,9 @@ namespace WelvaDex.Tests.Jobs
             var phone = new Phone();
             phone.Run(world.SignIn() + "tap 1\ntap \"NOTIFICATIONS\"\ntap \"IcoFontIcon: (icon UiDelete)\"\n");
             Assert.Equal("Ideas|Plans", await ServerAsync(world));
-            Assert.Contains("Nothing to display", Shown(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Clear\"\n"), "tap \"Clear"));
+            var cleared = Shown(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Clear\"\n"), "tap \"Clear");
+            Assert.Contains("Nothing to display", cleared);
+            Assert.DoesNotContain("(dot)", cleared);
             Assert.Equal("", await ServerAsync(world));
         }
 
@@ -129,6 +133,13 @@ namespace WelvaDex.Tests.Jobs
             var output = phone.Run("", "--notification", await PushAsync());
             Assert.Matches("Plans[^$]*Hello there", output);
             Assert.Equal("*there|Ideas|*Plans", await ServerAsync(world));
+            // then, while asleep, pushes of Ideas and Plans in turn (with no notification to mark read first) opened
+            // from the tray: each shows its topic
+            var pushes = $"sleep\npush {await PushAsync("Ideas", 1)}\nsleep\npush {await PushAsync()}\n";
+            output = phone.Run(string.Concat(Enumerable.Repeat(Regex.Replace(pushes, "\"NotificationId\":\\d+,", ""), 5)));
+            var opened = output.Split("\n> ").Where(p => p.StartsWith("push")).ToList();
+            Assert.Equal(10, opened.Count);
+            Assert.All(opened, p => Assert.Matches($"BoxView: {Regex.Match(p, "title\":\"(\\w+)").Groups[1].Value} \\(icon Eye\\)", p));
         }
     }
 }

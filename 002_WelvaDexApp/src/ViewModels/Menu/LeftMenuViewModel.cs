@@ -169,6 +169,12 @@ namespace WelvaDex.App.ViewModels.Menu
             Session.Current.OnGroupUserChanged += Current_OnGroupUserChanged;
             MessagingServiceFactory.Current.Subscribe<Data.Models.Group>("group.editCurrent", (svc, group) => this.CurrentGroup = GroupViewModel.FromDataModel(group));
             MessagingServiceFactory.Current.Subscribe("leftMenu.reload", async svc => await this.InitViewModel());
+            // Nothing left unread: the dots of the groups and of the topics are computed again.
+            MessagingServiceFactory.Current.Subscribe("notification.push.allRead", async svc =>
+            {
+                await this.InitSpeedAccess();
+                await this.TopicList.InitViewModel();
+            });
             MessagingServiceFactory.Current.Subscribe<long>("group.newsInGroup", (svc, groupId) =>
             {
                 // News from a group already shown as a speed-access shortcut does not raise the

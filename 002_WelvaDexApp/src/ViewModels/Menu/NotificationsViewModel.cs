@@ -144,6 +144,7 @@ namespace WelvaDex.App.ViewModels.Menu
                     // Read all method
                     Services.Interfaces.INotificationService notificationService = Services.Factory.Instantiate<Services.Interfaces.INotificationService>();
                     await notificationService.ReadAll();
+                    MessagingServiceFactory.Current.SendMessage("notification.push.allRead");
                 }
             }
             finally
@@ -160,6 +161,7 @@ namespace WelvaDex.App.ViewModels.Menu
             {
                 Services.Interfaces.INotificationService notificationService = Services.Factory.Instantiate<Services.Interfaces.INotificationService>();
                 await notificationService.DeleteAllNotificationsAsync();
+                MessagingServiceFactory.Current.SendMessage("notification.push.allRead");
 
                 // Replacing the collection must happen on the UI thread because the bound list
                 // view observes it.

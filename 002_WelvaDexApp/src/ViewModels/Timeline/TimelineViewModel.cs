@@ -463,6 +463,9 @@ namespace WelvaDex.App.ViewModels.Timeline
 			try
 			{
 				var pageContent = await GetPageRemotly(id, force);
+				// A page of a topic that is no longer the current one (a reload overtaken by a topic
+				// change) is not shown.
+				if (id != currentTopicId) return;
 				Title = pageContent?.Title;
 				Elements = TimelineEntryViewModel.FromTimelinePage(pageContent?.Page, pageContent?.PageNumber ?? 0, null);
 				IsMember = pageContent?.IsSuscriber ?? false;
@@ -535,7 +538,7 @@ namespace WelvaDex.App.ViewModels.Timeline
                 return await Task.FromResult<TimelinePageViewModel>(null);
             }
 
-			Topic = TopicViewModel.FromResponse(topic);
+			if (topicId == currentTopicId) Topic = TopicViewModel.FromResponse(topic);
 
 			var page = await Factory.Instantiate<ITimelineService>().Get(topicId, DateTime.Now.ToUniversalTime());
 			// Membership is true when one of the topic's uppers has a KeeperToken equal to the
