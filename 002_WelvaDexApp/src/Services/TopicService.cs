@@ -129,6 +129,7 @@ namespace WelvaDex.App.Services
 		{
 			Caching.Factory.TopicCacheService.EmptyTopic(topicId);
 			Caching.Factory.TopicCacheService.EmptyTopicDetails(topicId);
+			Caching.Factory.TopicCacheService.RemoveTopicFromLists(groupId, topicId);
 			// The topic is removed from history and saved before choosing a redirect target, so
 			// the removed topic can never be picked below.
 			var history = Core.Application.Current.LastRun.GroupHistory;

@@ -106,16 +106,10 @@ namespace WelvaDex.Tests.Jobs
             Env.Use(secondToken);
             var member = await new GroupService().GetUserInfosForGroup(topic.GroupId);
 
-            // The second member comes online once the first one's menu has its members.
+            // The second member is online before the first one's device starts.
             using var socket = new ClientWebSocket();
-            var online = Task.Run(async () =>
-            {
-                for (int i = 0; i < 1200 && !Env.Printed.Contains($"GET /api/groups/{topic.GroupId}/users"); i++)
-                    await Task.Delay(50);
-                await socket.ConnectAsync(new Uri(Env.Url.Replace("http", "ws").TrimEnd('/') + "/ws/?access_token=" + secondToken), CancellationToken.None);
-            });
+            await socket.ConnectAsync(new Uri(Env.Url.Replace("http", "ws").TrimEnd('/') + "/ws/?access_token=" + secondToken), CancellationToken.None);
             var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\nwait \"Available\"\ntap \"[item 2]\"\n");
-            await online;
 
             var name = "Ann " + second.Split('@')[0].ToUpper();
             Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "wait \"Available\""));

@@ -238,16 +238,29 @@ namespace WelvaDex.Tests.Jobs
         public async Task RemovedMemberIsToldAndLeavesTheTopic()
         {
             var bob = Env.NewEmail("bob-");
-            var (_, topic) = await SetUpAsync(Env.NewEmail("alice-"), bob);
-            var member = (await new TopicService().GetTopic(topic.Id)).Users.Single(u => u.GroupUser.Upper.Email == bob);
+            var (group, _) = await SetUpAsync(Env.NewEmail("alice-"), bob);
+            var (cooking, recipes) = (await new TopicService().CreateTopic(group.Id, "Cooking", false), await new TopicService().CreateTopic(group.Id, "Recipes", false));
+            foreach (var t in new[] { cooking, recipes })
+                await new TopicService().InviteUserOnTopic(t.Id, new[] { bob }, false);
+            async Task Remove(Topic t) => await new TopicService().RemoveUserFromTopic((await new TopicService().GetTopic(t.Id)).Users.Single(u => u.GroupUser.Upper.Email == bob).Id);
 
-            var running = Task.Run(() => new Phone().Run(SignIn(bob) + string.Concat(Enumerable.Repeat("show\n", 20)) + "tap \"OK\"\n"));
-            while (!Env.Printed.Contains($"[ws] {bob}: UserService.SetCurrentTopic"))
+            // Removed from Recipes while in Holidays (its menu listing it), then from Cooking while in it (back to Holidays).
+            var running = Task.Run(() => new Phone().Run(SignIn(bob) + "tap \"NavigationMenu\"\n" + string.Concat(Enumerable.Repeat("show\n", 10)) + "tap \"Grid: Cooking\"\nwait \"UpperRemovedFromTopicPopup\"\ntap \"OK\"\ntap \"NavigationMenu\"\n"));
+            var (listed, inTopic) = ($"GET /api/topics/group/{group.Id} -> 200", $"[ws] {bob}: UserService.SetCurrentTopic");
+            var inCooking = inTopic + $" {{\"CurrentTopicId\":{cooking.Id}}}";
+            while (!Env.Printed.Contains(listed) || !Env.Printed.Contains(inTopic))
                 await Task.Delay(100);
-            await new TopicService().RemoveUserFromTopic(member.Id);
+            await Remove(recipes);
+            // once Cooking is open and the menu has listed the topics again
+            while (!Env.Printed.Contains(inCooking) || Env.Printed.IndexOf(listed, Env.Printed.IndexOf(inCooking)) < 0)
+                await Task.Delay(100);
+            await Remove(cooking);
             var shown = await running;
+            Assert.DoesNotContain("Recipes", Menu(After(shown, "show")));
             Assert.Contains("== popup UpperRemovedFromTopicPopup", shown);
-            Assert.Contains("GroupSelectorPage", After(shown, "tap \"OK\""));
+            var menu = Menu(After(shown, "tap \"NavigationMenu\""));
+            Assert.Contains("Holidays", menu);
+            Assert.DoesNotContain("Cooking", menu);
         }
     }
 }

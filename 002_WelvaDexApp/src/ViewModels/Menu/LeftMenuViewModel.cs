@@ -40,7 +40,8 @@ namespace WelvaDex.App.ViewModels.Menu
         public int Position
         {
             get => this.pos;
-            set => SetProperty(ref this.pos, value);
+            // Showing the contacts panel (2) reloads its members and asks for their live statuses.
+            set => SetProperty(ref this.pos, value, () => { if (value == 2) MessagingServiceFactory.Current.SendMessage("leftMenu.reloadDiscussions"); });
         }
 
         public MenuCarouselTemplateSelector TemplateSelector { get; private set; }

@@ -158,6 +158,7 @@ namespace WelvaDex.App.Views.Menu
             Caching.Factory.TopicCacheService.EmptyTopic(req.TopicId);
             Caching.Factory.TopicCacheService.EmptyTopicDetails(req.TopicId);
             Caching.Factory.TopicCacheService.RemoveTopicFromLists(req.GroupId, req.TopicId);
+            MessagingServiceFactory.Current.SendMessage("leftMenu.reloadTopics");
         }
 
         public static void Display()
