@@ -103,16 +103,19 @@ namespace WelvaDex.Tests.Jobs
             var email = Env.NewEmail();
             var topic = await Owner(email);
             Assert.True(await new TopicService().InviteUserOnTopic(topic.Id, new[] { second }, true));
+            var work = await new TopicService().CreateTopic((await new GroupService().CreateGroup("Work", GroupKind.family)).Id, "Desk", false);
+            Assert.True(await new TopicService().InviteUserOnTopic(work.Id, new[] { second }, true));
             Env.Use(secondToken);
-            var member = await new GroupService().GetUserInfosForGroup(topic.GroupId);
+            var member = await new GroupService().GetUserInfosForGroup(work.GroupId);
 
-            // The second member is online before the first one's device starts.
+            // The second member is online before the first one's device starts; the panel stays selected while the group changes.
             using var socket = new ClientWebSocket();
             await socket.ConnectAsync(new Uri(Env.Url.Replace("http", "ws").TrimEnd('/') + "/ws/?access_token=" + secondToken), CancellationToken.None);
-            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\nwait \"Available\"\ntap \"[item 2]\"\n");
+            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\nwait \"Available\"\ntap \"MORE_GROUPS\"\ntap 3\nwait \"Desk\"\ntap \"NavigationMenu\"\nwait \"Available\"\ntap \"[item 2]\"\n");
 
             var name = "Ann " + second.Split('@')[0].ToUpper();
             Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "wait \"Available\""));
+            Assert.Matches("Work[\\s\\S]*" + Regex.Escape(name) + @"\s+Available", Screen(shown.Substring(shown.LastIndexOf("> tap \"NavigationMenu\"")), "wait \"Available\""));
             var chat = Screen(shown, "tap \"[item 2]\"");
             Assert.Contains("> NavigationPage > ChatroomPage ==", chat);
             Assert.Contains(name, chat);

@@ -131,7 +131,8 @@ namespace WelvaDex.App.ViewModels.Menu
             MessagingServiceFactory.Current.Unsubscribe("leftMenu.reloadDiscussions");
         }
 
-        public override async Task InitViewModel() => await this.DisplayContent(force: false);
+        // The members and their live statuses are asked for on each load (a group switch reloads the menu).
+        public override async Task InitViewModel() => await this.DisplayContent(force: true);
 
         void TreatUserStatus(GetActiveGroupUppers websocketResponse)
         {
