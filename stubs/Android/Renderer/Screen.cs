@@ -275,10 +275,8 @@ namespace WelvaDex.Stubs.Android.Renderer
         private VisualElement focused;
 
         /// <summary>
-        /// Typing goes to the view with the focus (the keyboard's): the focus moves to it first.
-        /// </summary>
-        /// <summary>
-        /// Typing focuses the field, and its MaxLength cuts the text as Android does.
+        /// Typing goes to the view with the focus (the keyboard's): the focus moves to it first, and its
+        /// MaxLength cuts the text as Android does.
         /// </summary>
         private Action<string> TypeInto(InputView field)
             => t => { Focus(field); field.Text = t.Length > field.MaxLength ? t.Substring(0, field.MaxLength) : t; };
