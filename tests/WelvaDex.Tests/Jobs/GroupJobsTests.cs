@@ -10,14 +10,6 @@ namespace WelvaDex.Tests.Jobs
 {
     public class GroupJobsTests
     {
-        // The screen the device showed after the last script line starting so.
-        static string After(string shown, string line)
-        {
-            var start = shown.LastIndexOf("\n> " + line, StringComparison.Ordinal) + 3;
-            var end = shown.IndexOf("\n> ", start, StringComparison.Ordinal);
-            return shown.Substring(start, (end < 0 ? shown.Length : end) - start);
-        }
-
         // An owner (signed in as the session) with a group of the given topics; returns the owner's e-mail and the group.
         static async Task<(string, Group)> OwnerWithGroup(string name, params string[] topics)
         {
@@ -34,15 +26,15 @@ namespace WelvaDex.Tests.Jobs
         {
             var (alice, _) = await OwnerWithGroup("Smiths", "Holidays");
             var phone = new Phone();
-            Assert.Contains("== GroupSelectorPage ==", After(phone.Run(Phone.SignIn(alice)), "tap \"LOGIN_SIGNIN_BUTTON\""));
+            Assert.Contains("== GroupSelectorPage ==", Phone.After(phone.Run(Phone.SignIn(alice)), "tap \"LOGIN_SIGNIN_BUTTON\""));
             var acme = await new GroupService().CreateGroup("Acme", GroupKind.business);
             await new TopicService().CreateTopic(acme.Id, "Sales", false);
 
             var shown = phone.Run("show\ntap \"pull\"\ntap 1\n");
-            Assert.DoesNotContain("Acme", After(shown, "show"));
-            Assert.Contains("Acme", After(shown, "tap \"pull\""));
-            Assert.Contains("TimelinePage ==", After(shown, "tap 1"));
-            Assert.Contains("Sales", After(shown, "tap 1"));
+            Assert.DoesNotContain("Acme", Phone.After(shown, "show"));
+            Assert.Contains("Acme", Phone.After(shown, "tap \"pull\""));
+            Assert.Contains("TimelinePage ==", Phone.After(shown, "tap 1"));
+            Assert.Contains("Sales", Phone.After(shown, "tap 1"));
         }
 
         [Fact]
@@ -53,9 +45,9 @@ namespace WelvaDex.Tests.Jobs
             await new TopicService().CreateTopic(acme.Id, "Sales", false);
 
             var shown = new Phone().Run(Phone.SignIn(alice) + "tap 2\ntap \"NavigationMenu\"\ntap \"MORE_GROUPS\"\ntap 3\ntap \"NavigationMenu\"\ntap 2\n");
-            Assert.Contains("Sales", After(shown, "tap 3"));
-            Assert.Contains("TimelinePage ==", After(shown, "tap 2"));
-            Assert.Contains("Holidays", After(shown, "tap 2"));
+            Assert.Contains("Sales", Phone.After(shown, "tap 3"));
+            Assert.Contains("TimelinePage ==", Phone.After(shown, "tap 2"));
+            Assert.Contains("Holidays", Phone.After(shown, "tap 2"));
         }
 
         [Fact]
@@ -66,10 +58,10 @@ namespace WelvaDex.Tests.Jobs
 
             var shown = new Phone().Run(Phone.SignIn(alice) + "tap \"GROUP_KIND_FAMILY\"\ntap \"NEXT\"\ntype 1 Smiths\ntap \"NEXT\"\n" +
                 "tap \"CREATE\"\ntype 1 Holidays\ntap \"CREATE\"\ntap \"CLOSE\"\n");
-            Assert.Contains("GROUP_NAME_REQUIRED", After(shown, "type 1 Smiths"));
-            Assert.Contains("TOPIC_NAME_REQUIRED", After(shown, "type 1 Holidays"));
+            Assert.Contains("GROUP_NAME_REQUIRED", Phone.After(shown, "type 1 Smiths"));
+            Assert.Contains("TOPIC_NAME_REQUIRED", Phone.After(shown, "type 1 Holidays"));
             Assert.Contains("== TopicInvitePage ==", shown);
-            Assert.Matches("== TopicDetails ==\\s+.*\\s+Holidays", After(shown, "tap \"CLOSE\""));
+            Assert.Matches("== TopicDetails ==\\s+.*\\s+Holidays", Phone.After(shown, "tap \"CLOSE\""));
             var group = (await new GroupService().GetList()).Single();
             Assert.Equal(new[] { "Smiths", "Holidays" }, new[] { group.Name, group.Topics.Single().Name });
         }
@@ -85,7 +77,7 @@ namespace WelvaDex.Tests.Jobs
             var (alice, group) = await OwnerWithGroup("Smiths", "Holidays", "Recipes");
             await new TopicService().InviteUserOnTopic(group.Topics.First().Id, new[] { bob }, false);
 
-            var shown = After(new Phone().Run(Details(alice)), "tap 1");
+            var shown = Phone.After(new Phone().Run(Details(alice)), "tap 1");
             Assert.Matches($"(?i)== GroupDetails ==[\\s\\S]*GROUP_OWNERS[\\s\\S]*{alice.Split('@')[0]}[\\s\\S]*GROUP_MEMBERS[\\s\\S]*{bob.Split('@')[0]}[\\s\\S]*GROUP_TOPICS[\\s\\S]*Holidays[\\s\\S]*Recipes", shown);
         }
 
@@ -95,8 +87,8 @@ namespace WelvaDex.Tests.Jobs
             var (alice, group) = await OwnerWithGroup("Smiths", "Holidays");
 
             var shown = new Phone().Run(Details(alice) + "tap \"PencilAlt\"\ntype 1\ntap \"EDIT\"\ntype 1 Smith family\ntap \"EDIT\"\n");
-            Assert.Contains("== popup PromptPopup ==", After(shown, "type 1 Smith family"));
-            Assert.Matches("== GroupDetails ==[\\s\\S]*Smith family", After(shown, "tap \"EDIT\""));
+            Assert.Contains("== popup PromptPopup ==", Phone.After(shown, "type 1 Smith family"));
+            Assert.Matches("== GroupDetails ==[\\s\\S]*Smith family", Phone.After(shown, "tap \"EDIT\""));
             Assert.Equal("Smith family", (await new GroupService().GetGroup(group.Id)).Name);
         }
 
@@ -107,8 +99,8 @@ namespace WelvaDex.Tests.Jobs
             var png = Path.Combine(AppContext.BaseDirectory, "Placeholder.png");
 
             var shown = new Phone().Run(Details(alice) + $"tap \"Camera\"\ntap \"Gallery\"\n{png}\ntap \"Trash\"\n");
-            Assert.Contains("(icon Trash)", After(shown, png));
-            Assert.DoesNotContain("(icon Trash)", After(shown, "tap \"Trash\""));
+            Assert.Contains("(icon Trash)", Phone.After(shown, png));
+            Assert.DoesNotContain("(icon Trash)", Phone.After(shown, "tap \"Trash\""));
             Assert.Contains($"group #{group.Id} picture set", Env.Printed);
             Assert.Null((await new GroupService().GetGroup(group.Id)).Picture);
         }
@@ -122,9 +114,9 @@ namespace WelvaDex.Tests.Jobs
             await new TopicService().InviteUserOnTopic(group.Topics.Single().Id, new[] { bob }, false);
 
             var shown = new Phone().Run(Details(alice) + "tap \"Trash\"\ntap \"CLOSE\"\ntap \"NavigationMenu\"\ntap 1\n");
-            Assert.DoesNotContain("GROUP_MEMBERS", After(shown, "tap \"Trash\""));
-            Assert.Contains("== GroupDetails ==", After(shown, "tap 1"));
-            Assert.DoesNotContain("GROUP_MEMBERS", After(shown, "tap 1"));
+            Assert.DoesNotContain("GROUP_MEMBERS", Phone.After(shown, "tap \"Trash\""));
+            Assert.Contains("== GroupDetails ==", Phone.After(shown, "tap 1"));
+            Assert.DoesNotContain("GROUP_MEMBERS", Phone.After(shown, "tap 1"));
             Assert.Single(await new GroupService().GetUserList(group.Id));
         }
     }

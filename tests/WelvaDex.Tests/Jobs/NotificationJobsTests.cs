@@ -59,18 +59,13 @@ namespace WelvaDex.Tests.Jobs
         static async Task<string> PushAsync(string topic = "Plans", int notification = 0) =>
             $"{{\"title\":\"{topic}\",\"body\":\"Hello there\",\"talsavex\":{{\"data\":{(await new NotificationService().GetAllNotificationsAsync()).ElementAt(notification).Data}}}}}";
 
-        /// <summary>
-        /// What the screen showed after the last command starting so.
-        /// </summary>
-        static string Shown(string output, string command) => output.Split("\n> ").Last(p => p.StartsWith(command));
-
         [Fact]
         public async Task TheMenuListsTheNotificationsWithUnreadMarks()
         {
             var world = await WorldAsync();
             var output = new Phone().Run(world.SignIn() + "tap \"NavigationMenu\"\ntap \"NOTIFICATIONS\"\n");
-            Assert.Contains("(dot)\n  1.   [tap] BoxView: (icon NavigationMenu)", Shown(output, "tap 1"));
-            var panel = Shown(output, "tap \"NOTIFICATIONS\"");
+            Assert.Contains("(dot)\n  1.   [tap] BoxView: (icon NavigationMenu)", Phone.After(output, "tap 1"));
+            var panel = Phone.After(output, "tap \"NOTIFICATIONS\"");
             Assert.Matches("MORE_GROUPS[^$]*in Plans: Hello there[^\n]*UiCheck[^$]*invited you to Ideas[^\n]*UiCheck[^$]*invited you to Plans[^$]*\\(dot\\)\n *NOTIFICATIONS", panel);
         }
 
@@ -79,8 +74,8 @@ namespace WelvaDex.Tests.Jobs
         {
             var world = await WorldAsync();
             var output = new Phone().Run(world.SignIn() + "tap 1\ntap \"NOTIFICATIONS\"\ntap \"Hello there\"\n");
-            Assert.Contains("Kitchen", Shown(output, "tap 1"));
-            Assert.Matches("Plans[^$]*Hello there", Shown(output, "tap \"Hello"));
+            Assert.Contains("Kitchen", Phone.After(output, "tap 1"));
+            Assert.Matches("Plans[^$]*Hello there", Phone.After(output, "tap \"Hello"));
             Assert.Equal("*there|Ideas|*Plans", await ServerAsync(world));
         }
 
@@ -90,9 +85,9 @@ namespace WelvaDex.Tests.Jobs
             var world = await WorldAsync();
             var phone = new Phone();
             var output = phone.Run(world.SignIn("2") + "tap 1\ntap \"Ideas\"\ntap 1\ntap \"NOTIFICATIONS\"\ntap \"IcoFontIcon: (icon UiCheck)\"\n");
-            Assert.Contains("Ideas", Shown(output, "tap \"Ideas"));
+            Assert.Contains("Ideas", Phone.After(output, "tap \"Ideas"));
             Assert.Equal("*there|*Ideas|Plans", await ServerAsync(world));
-            var topics = Shown(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Read all\"\ntap \"TOPICS\"\n"), "tap \"TOPICS");
+            var topics = Phone.After(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Read all\"\ntap \"TOPICS\"\n"), "tap \"TOPICS");
             Assert.Equal("*there|*Ideas|*Plans", await ServerAsync(world));
             Assert.DoesNotContain("(dot)", topics);
         }
@@ -104,7 +99,7 @@ namespace WelvaDex.Tests.Jobs
             var phone = new Phone();
             phone.Run(world.SignIn() + "tap 1\ntap \"NOTIFICATIONS\"\ntap \"IcoFontIcon: (icon UiDelete)\"\n");
             Assert.Equal("Ideas|Plans", await ServerAsync(world));
-            var cleared = Shown(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Clear\"\n"), "tap \"Clear");
+            var cleared = Phone.After(phone.Run("tap 1\ntap \"NOTIFICATIONS\"\ntap \"Clear\"\n"), "tap \"Clear");
             Assert.Contains("Nothing to display", cleared);
             Assert.DoesNotContain("(dot)", cleared);
             Assert.Equal("", await ServerAsync(world));
@@ -119,9 +114,9 @@ namespace WelvaDex.Tests.Jobs
             var output = new Phone().Run(world.SignIn() + $"tap 1\npush {push}\ntap \"[toast]\"\n");
             var token = Regex.Match(output, @"\[push\] registered, token (\S+)").Groups[1].Value;
             Assert.Matches($"registered for {Regex.Escape(world.Me)} .*push handle {token}", Env.Printed);
-            Assert.DoesNotContain("(dot)", Shown(output, "tap 1"));
-            Assert.Matches(@"\[toast\] Plans / Hello there[^$]*\(dot\)", Shown(output, "push"));
-            Assert.Matches("Plans[^$]*Hello there", Shown(output, "tap \"[toast]"));
+            Assert.DoesNotContain("(dot)", Phone.After(output, "tap 1"));
+            Assert.Matches(@"\[toast\] Plans / Hello there[^$]*\(dot\)", Phone.After(output, "push"));
+            Assert.Matches("Plans[^$]*Hello there", Phone.After(output, "tap \"[toast]"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace WelvaDex.Tests.Jobs
@@ -22,9 +23,17 @@ namespace WelvaDex.Tests.Jobs
         public static string SignIn(string email) => Walkthrough
             + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\n";
 
+        /// <summary>
+        /// What the device printed after the last command line starting so, up to the next command.
+        /// </summary>
+        public static string After(string shown, string command) => shown.Split("\n> ").Last(p => p.StartsWith(command));
+
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "welvadex-phone-" + Guid.NewGuid().ToString("N"));
 
-        public string Run(string script, params string[] args)
+        /// <summary>
+        /// Starts the device program on this phone's data, its standard streams redirected.
+        /// </summary>
+        public Process Start(params string[] args)
         {
             Env.Ready();
             var start = new ProcessStartInfo("dotnet")
@@ -37,8 +46,12 @@ namespace WelvaDex.Tests.Jobs
                 start.ArgumentList.Add(arg);
             foreach (var arg in args)
                 start.ArgumentList.Add(arg);
+            return Process.Start(start);
+        }
 
-            using (var process = Process.Start(start))
+        public string Run(string script, params string[] args)
+        {
+            using (var process = Start(args))
             {
                 var error = process.StandardError.ReadToEndAsync();
                 process.StandardInput.Write(script.Replace("\r", "") + "\nquit\n");

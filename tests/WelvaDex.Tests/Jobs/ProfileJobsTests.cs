@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Net.WebSockets;
 using System.Text.RegularExpressions;
@@ -35,12 +36,7 @@ namespace WelvaDex.Tests.Jobs
         /// <summary>
         /// What the device showed after this command line.
         /// </summary>
-        static string Screen(string shown, string command)
-        {
-            var after = shown.Substring(shown.IndexOf("> " + command + "\n", StringComparison.Ordinal));
-            var end = after.IndexOf("\n> ", 1, StringComparison.Ordinal);
-            return end < 0 ? after : after.Substring(0, end);
-        }
+        static string Screen(string shown, string command) => shown.Split("\n> ").First(p => p.StartsWith(command + "\n"));
 
         [Fact]
         public async Task ProfileFromTheMenuShowsItsTabs()
@@ -115,7 +111,7 @@ namespace WelvaDex.Tests.Jobs
 
             var name = "Ann " + second.Split('@')[0].ToUpper();
             Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "wait \"Available\""));
-            Assert.Matches("Work[\\s\\S]*" + Regex.Escape(name) + @"\s+Available", Screen(shown.Substring(shown.LastIndexOf("> tap \"NavigationMenu\"")), "wait \"Available\""));
+            Assert.Matches("Work[\\s\\S]*" + Regex.Escape(name) + @"\s+Available", Phone.After(shown, "wait \"Available\""));
             var chat = Screen(shown, "tap \"[item 2]\"");
             Assert.Contains("> NavigationPage > ChatroomPage ==", chat);
             Assert.Contains(name, chat);

@@ -170,11 +170,7 @@ namespace WelvaDex.Tests.Jobs
 
             public LiveDevice(Phone phone, string email)
             {
-                Env.Ready();
-                var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "WelvaDex.Stubs.Android.dll"), "--server", Env.Url, "--data", phone.Data })
-                    start.ArgumentList.Add(arg);
-                process = Process.Start(start);
+                process = phone.Start();
                 process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
                 process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
                 process.BeginOutputReadLine();

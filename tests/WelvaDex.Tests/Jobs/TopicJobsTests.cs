@@ -37,14 +37,9 @@ namespace WelvaDex.Tests.Jobs
         static string SignIn(string email) => Phone.SignIn(email) + "tap 1\n";
 
         /// <summary>
-        /// What the device printed for the last run of this command line.
+        /// What the device printed for the last run of this whole command line.
         /// </summary>
-        static string After(string shown, string command)
-        {
-            var from = shown.LastIndexOf("> " + command + "\n");
-            var to = shown.IndexOf("\n> ", from + 1);
-            return shown.Substring(from, (to < 0 ? shown.Length : to) - from);
-        }
+        static string After(string shown, string command) => Phone.After(shown, command + "\n");
 
         static string Menu(string shown) => shown.Split("-- TimelinePage")[0];
 
