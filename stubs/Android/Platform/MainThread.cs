@@ -94,13 +94,20 @@ namespace WelvaDex.Stubs.Android.Platform
 
         /// <summary>
         /// Waits (from another thread) until the main thread has nothing to do: its queue is empty,
-        /// no HTTP request is in flight and nothing was posted for the settle time; gives up after max.
+        /// no HTTP request is in flight and nothing was posted or ended on the thread pool for the settle time; gives up after max.
         /// </summary>
         public static void WaitUntilIdle(TimeSpan settle, TimeSpan max)
         {
             var watch = Stopwatch.StartNew();
+            var completed = ThreadPool.CompletedWorkItemCount;
             while (watch.Elapsed < max)
             {
+                // Work ending on the thread pool (a response read, a cache lookup) counts as activity too.
+                if (ThreadPool.CompletedWorkItemCount != completed)
+                {
+                    completed = ThreadPool.CompletedWorkItemCount;
+                    Interlocked.Exchange(ref lastActivity, Stopwatch.GetTimestamp());
+                }
                 var quiet = Stopwatch.GetElapsedTime(Interlocked.Read(ref lastActivity));
                 if (queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref httpInFlight) <= 0 && quiet >= settle)
                     return;

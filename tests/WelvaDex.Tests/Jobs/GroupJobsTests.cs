@@ -57,7 +57,7 @@ namespace WelvaDex.Tests.Jobs
             await Env.SignUpAsync(alice);
 
             var shown = new Phone().Run(Phone.SignIn(alice) + "tap \"GROUP_KIND_FAMILY\"\ntap \"NEXT\"\ntype 1 Smiths\ntap \"NEXT\"\n" +
-                "tap \"CREATE\"\ntype 1 Holidays\ntap \"CREATE\"\ntap \"CLOSE\"\n");
+                "tap \"CREATE\"\ntype 1 Holidays\ntap \"CREATE\"\nwait \"TopicInvitePage\"\ntap \"CLOSE\"\n");
             Assert.Contains("GROUP_NAME_REQUIRED", Phone.After(shown, "type 1 Smiths"));
             Assert.Contains("TOPIC_NAME_REQUIRED", Phone.After(shown, "type 1 Holidays"));
             Assert.Contains("== TopicInvitePage ==", shown);
@@ -67,7 +67,7 @@ namespace WelvaDex.Tests.Jobs
         }
 
         // The owner's group details, opened from the menu after choosing the group (its only one).
-        static string Details(string email) => Phone.SignIn(email) + "tap 1\ntap \"NavigationMenu\"\ntap 1\n";
+        static string Details(string email) => Phone.SignIn(email) + "tap 1\nwait \"(icon Eye)\"\ntap \"NavigationMenu\"\ntap 1\n";
 
         [Fact]
         public async Task DetailsShowOwnersMembersAndTopics()
@@ -98,8 +98,8 @@ namespace WelvaDex.Tests.Jobs
             var (alice, group) = await OwnerWithGroup("Smiths", "Holidays");
             var png = Path.Combine(AppContext.BaseDirectory, "Placeholder.png");
 
-            var shown = new Phone().Run(Details(alice) + $"tap \"Camera\"\ntap \"Gallery\"\n{png}\ntap \"Trash\"\n");
-            Assert.Contains("(icon Trash)", Phone.After(shown, png));
+            var shown = new Phone().Run(Details(alice) + $"tap \"Camera\"\ntap \"Gallery\"\n{png}\nwait \"(icon Trash)\"\ntap \"Trash\"\n");
+            Assert.Contains("(icon Trash)", Phone.After(shown, "wait \"(icon Trash)\""));
             Assert.DoesNotContain("(icon Trash)", Phone.After(shown, "tap \"Trash\""));
             Assert.Contains($"group #{group.Id} picture set", Env.Printed);
             Assert.Null((await new GroupService().GetGroup(group.Id)).Picture);

@@ -21,7 +21,7 @@ namespace WelvaDex.Tests.Jobs
     {
         const string Profile = "tap \"NavigationMenu\"\ntap \"StackLayout: (NControlView)\"\n";
 
-        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\n";
+        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\nwait \"(icon Eye)\"\n";
 
         /// <summary>
         /// A confirmed account, signed in as the session's, owning a group with the topic "Kitchen".
@@ -58,9 +58,9 @@ namespace WelvaDex.Tests.Jobs
             var email = Env.NewEmail();
             var topic = await Owner(email);
             var png = Path.Combine(AppContext.BaseDirectory, "Placeholder.png");
-            var shown = new Phone().Run(SignIn(email) + Profile + $"tap \"UPLOAD_PHOTO\"\ntap \"Gallery\"\n{png}\ntap \"REMOVE_PHOTO\"\n");
+            var shown = new Phone().Run(SignIn(email) + Profile + $"tap \"UPLOAD_PHOTO\"\ntap \"Gallery\"\n{png}\nwait \"[button] REMOVE_PHOTO\"\ntap \"REMOVE_PHOTO\"\n");
             Assert.DoesNotContain("[button] REMOVE_PHOTO", Screen(shown, "tap \"StackLayout: (NControlView)\""));
-            Assert.Contains("[button] REMOVE_PHOTO", Screen(shown, png));
+            Assert.Contains("[button] REMOVE_PHOTO", Screen(shown, "wait \"[button] REMOVE_PHOTO\""));
             Assert.DoesNotContain("[button] REMOVE_PHOTO", Screen(shown, "tap \"REMOVE_PHOTO\""));
             Assert.Null((await new GroupService().GetUserInfosForGroup(topic.GroupId)).Picture);
         }

@@ -34,7 +34,7 @@ namespace WelvaDex.Tests.Jobs
         /// <summary>
         /// First launch, sign-in with the password, the only group: the timeline of its first topic.
         /// </summary>
-        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\n";
+        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\nwait \"(icon Eye)\"\n";
 
         /// <summary>
         /// What the device printed for the last run of this whole command line.
@@ -177,8 +177,8 @@ namespace WelvaDex.Tests.Jobs
             var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
-            var shown = new Phone().Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap \"Camera\"\ntap \"Gallery\"\n{Path.Combine(AppContext.BaseDirectory, "Placeholder.png")}\ntap \"Trash\"\n");
-            Assert.Contains("(icon Trash)", After(shown, Path.Combine(AppContext.BaseDirectory, "Placeholder.png")));
+            var shown = new Phone().Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap \"Camera\"\ntap \"Gallery\"\n{Path.Combine(AppContext.BaseDirectory, "Placeholder.png")}\nwait \"(icon Trash)\"\ntap \"Trash\"\n");
+            Assert.Contains("(icon Trash)", After(shown, "wait \"(icon Trash)\""));
             Assert.DoesNotContain("(icon Trash)", After(shown, "tap \"Trash\""));
             Assert.Contains($"topic #{topic.Id} picture set\n[http] PUT /api/topics/{topic.Id}/picture -> 200", Env.Printed);
             Assert.Contains($"topic #{topic.Id} picture removed\n", Env.Printed);
