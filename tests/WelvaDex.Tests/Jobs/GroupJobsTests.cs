@@ -67,7 +67,7 @@ namespace WelvaDex.Tests.Jobs
         }
 
         // The owner's group details, opened from the menu after choosing the group (its only one).
-        static string Details(string email) => Phone.SignIn(email) + "tap 1\nwait \"(icon Eye)\"\ntap \"NavigationMenu\"\ntap 1\n";
+        static string Details(string email) => Phone.SignIn(email, "1") + "tap \"NavigationMenu\"\ntap 1\n";
 
         [Fact]
         public async Task DetailsShowOwnersMembersAndTopics()

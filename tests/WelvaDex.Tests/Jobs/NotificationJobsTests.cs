@@ -20,7 +20,7 @@ namespace WelvaDex.Tests.Jobs
             public string Me, Token;
             public long Plans;
 
-            public string SignIn(string group = "1") => Phone.SignIn(Me) + $"tap {group}\nwait \"(icon Eye)\"\n";
+            public string SignIn(string group = "1") => Phone.SignIn(Me, group);
         }
 
         static async Task<World> WorldAsync()

@@ -21,7 +21,7 @@ namespace WelvaDex.Tests.Jobs
     {
         const string Profile = "tap \"NavigationMenu\"\ntap \"StackLayout: (NControlView)\"\n";
 
-        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\nwait \"(icon Eye)\"\n";
+        static string SignIn(string email) => Phone.SignIn(email, "1");
 
         /// <summary>
         /// A confirmed account, signed in as the session's, owning a group with the topic "Kitchen".

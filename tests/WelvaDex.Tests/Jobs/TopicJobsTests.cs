@@ -34,7 +34,7 @@ namespace WelvaDex.Tests.Jobs
         /// <summary>
         /// First launch, sign-in with the password, the only group: the timeline of its first topic.
         /// </summary>
-        static string SignIn(string email) => Phone.SignIn(email) + "tap 1\nwait \"(icon Eye)\"\n";
+        static string SignIn(string email) => Phone.SignIn(email, "1");
 
         /// <summary>
         /// What the device printed for the last run of this whole command line.
