@@ -193,7 +193,7 @@ namespace WelvaDex.Stubs.Server
                     .Select(line => Regex.Match(line, @"^(.*?)\s+\(?(?:turn\s+)?(-?\d+)\)?$"))
                     .Where(m => m.Success)
                     .Select(m => (Text: Regex.Replace(Regex.Replace(m.Groups[1].Value, @"<[^>]*>|\[[^\]]*\]", ""), @"\s+", " ").Trim(), Score: double.Parse(m.Groups[2].Value)))
-                    .Where(r => r.Text != "")
+                    .Where(r => r.Text != "" && r.Text != "(null)")
                     .GroupBy(r => r.Text).Select(g => g.First())
                     .OrderByDescending(r => r.Score).Take(Math.Max(count, 1)).ToList();
             }

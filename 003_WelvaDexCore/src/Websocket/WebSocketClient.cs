@@ -19,6 +19,7 @@ namespace WelvaDex.Core.Websocket
     {
         private ClientWebSocket socket;
         private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
+        private readonly object openLock = new object();
 
         public event EventHandler<ClosedEventArgs> Closed;
         public event EventHandler<OpenedEventArgs> Opened;
@@ -29,13 +30,19 @@ namespace WelvaDex.Core.Websocket
 
         public async Task Open(string url, string origin = null, params KeyValuePair<string, string>[] customHeaders)
         {
+            // One socket at a time: an Open while connecting or open leaves that socket be.
+            lock (openLock)
+            {
+                if (State == WebSocketState.connecting || State == WebSocketState.open)
+                    return;
+                State = WebSocketState.connecting;
+            }
             socket = new ClientWebSocket();
             if (origin != null)
                 socket.Options.SetRequestHeader("Origin", origin);
             foreach (var header in customHeaders ?? new KeyValuePair<string, string>[0])
                 socket.Options.SetRequestHeader(header.Key, header.Value);
 
-            State = WebSocketState.connecting;
             try
             {
                 await socket.ConnectAsync(new Uri(url), CancellationToken.None).ConfigureAwait(false);

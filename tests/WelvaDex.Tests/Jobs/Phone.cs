@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace WelvaDex.Tests.Jobs
@@ -65,6 +67,67 @@ namespace WelvaDex.Tests.Jobs
                 Assert.True(process.WaitForExit(180000), "the device did not end");
                 return output + error.Result;
             }
+        }
+    }
+
+    /// <summary>
+    /// The device program (as Phone runs it) driven line by line while the test acts: it signs
+    /// in with the account's password and opens its first group's timeline.
+    /// </summary>
+    public sealed class LiveDevice : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+
+        public LiveDevice(Phone phone, string email)
+        {
+            process = phone.Start();
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+
+            Send(Phone.Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"");
+            Until(s => s.Contains("LOGIN_PASSWD"));
+            Send("type \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"");
+            Until(s => s.Contains("GroupSelectorPage"));
+            Send("tap 1");
+            Until(s => s.Contains("WRITE_SOMETHING") && s.Contains("[item 1]"));
+        }
+
+        public string Printed { get { lock (output) return output.ToString(); } }
+
+        public void Send(string lines)
+        {
+            process.StandardInput.Write(lines + "\n");
+            process.StandardInput.Flush();
+        }
+
+        /// <summary>
+        /// Shows the screen again until it satisfies the condition (at most a minute); gives it.
+        /// </summary>
+        public string Until(Func<string, bool> condition)
+        {
+            for (var deadline = DateTime.Now.AddMinutes(1); DateTime.Now < deadline; Thread.Sleep(300))
+            {
+                var from = Printed.Length;
+                Send("show\nshow");
+                string[] shown;
+                while ((shown = Printed.Substring(from).Split("> show")).Length < 3 && DateTime.Now < deadline)
+                    Thread.Sleep(50);
+                if (shown.Length > 2 && condition(shown[1]))
+                    return shown[1];
+            }
+            throw new Xunit.Sdk.XunitException("The device never showed it:\n" + Printed);
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+                Send("quit");
+            if (!process.WaitForExit(30000))
+                process.Kill();
+            process.Dispose();
         }
     }
 }

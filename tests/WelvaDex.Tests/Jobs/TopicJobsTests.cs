@@ -241,22 +241,23 @@ namespace WelvaDex.Tests.Jobs
             async Task Remove(Topic t) => await new TopicService().RemoveUserFromTopic((await new TopicService().GetTopic(t.Id)).Users.Single(u => u.GroupUser.Upper.Email == bob).Id);
 
             // Removed from Recipes while in Holidays (its menu listing it), then from Cooking while in it (back to Holidays).
-            var running = Task.Run(() => new Phone().Run(SignIn(bob) + "tap \"NavigationMenu\"\n" + string.Concat(Enumerable.Repeat("show\n", 10)) + "tap \"Grid: Cooking\"\nwait \"UpperRemovedFromTopicPopup\"\ntap \"OK\"\ntap \"NavigationMenu\"\n"));
             var (listed, inTopic) = ($"GET /api/topics/group/{group.Id} -> 200", $"[ws] {bob}: UserService.SetCurrentTopic");
             var inCooking = inTopic + $" {{\"CurrentTopicId\":{cooking.Id}}}";
-            while (!Env.Printed.Contains(listed) || !Env.Printed.Contains(inTopic))
-                await Task.Delay(100);
-            await Remove(recipes);
-            // once Cooking is open and the menu has listed the topics again
-            while (!Env.Printed.Contains(inCooking) || Env.Printed.IndexOf(listed, Env.Printed.IndexOf(inCooking)) < 0)
-                await Task.Delay(100);
-            await Remove(cooking);
-            var shown = await running;
-            Assert.DoesNotContain("Recipes", Menu(After(shown, "show")));
-            Assert.Contains("== popup UpperRemovedFromTopicPopup", shown);
-            var menu = Menu(After(shown, "tap \"NavigationMenu\""));
-            Assert.Contains("Holidays", menu);
-            Assert.DoesNotContain("Cooking", menu);
+            using (var device = new LiveDevice(new Phone(), bob))
+            {
+                device.Send("tap \"NavigationMenu\"");
+                device.Until(s => Menu(s).Contains("Grid: Recipes") && Env.Printed.Contains(inTopic));
+                await Remove(recipes);
+                device.Until(s => Menu(s).Contains("Grid: Cooking") && !Menu(s).Contains("Recipes"));
+                device.Send("tap \"Grid: Cooking\"");
+                // once Cooking is open and the menu has listed the topics again
+                while (!Env.Printed.Contains(inCooking) || Env.Printed.IndexOf(listed, Env.Printed.IndexOf(inCooking)) < 0)
+                    await Task.Delay(100);
+                await Remove(cooking);
+                device.Until(s => s.Contains("== popup UpperRemovedFromTopicPopup"));
+                device.Send("tap \"OK\"\ntap \"NavigationMenu\"");
+                device.Until(s => Menu(s).Contains("Holidays") && !Menu(s).Contains("Cooking"));
+            }
         }
     }
 }
