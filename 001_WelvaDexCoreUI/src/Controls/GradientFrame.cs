@@ -146,6 +146,8 @@ namespace WelvaDex.Core.UI.Controls
             }
         }
 
+        private Color fillColor = Color.Transparent;
+
         public GradientFrame() : base()
         {
             // Only the rounded path drawn in Draw should show, never a square native fill.
@@ -180,8 +182,12 @@ namespace WelvaDex.Core.UI.Controls
 
             // Reading the colour before clearing keeps it as the solid fill fallback below.
             // Clearing stops the view painting a square background under the corners.
-            var currentBackgroundColor = this.BackgroundColor;
-            this.BackgroundColor = Color.Transparent;
+            if (this.BackgroundColor != Color.Transparent)
+            {
+                this.fillColor = this.BackgroundColor;
+                this.BackgroundColor = Color.Transparent;
+            }
+            var currentBackgroundColor = this.fillColor;
 
             // A gradient needs both colours to be non-transparent. Otherwise the background colour
             // is the fill, and with neither there is no brush.
@@ -271,8 +277,8 @@ namespace WelvaDex.Core.UI.Controls
                 new CurveTo(new Point(rect.Width - this.BorderWidth, rect.Height - this.CornerRadius - this.BorderWidth),
                             new Point(rect.Width - this.BorderWidth, rect.Height - this.BorderWidth),
                             new Point(rect.Width - this.BorderWidth - this.CornerRadius, rect.Height - this.BorderWidth)),
-                new LineTo(this.CornerRadius - this.BorderWidth, rect.Height - this.BorderWidth),
-                new CurveTo(new Point(this.CornerRadius - this.BorderWidth, rect.Height - this.BorderWidth),
+                new LineTo(this.CornerRadius + this.BorderWidth, rect.Height - this.BorderWidth),
+                new CurveTo(new Point(this.CornerRadius + this.BorderWidth, rect.Height - this.BorderWidth),
                             new Point(this.BorderWidth, rect.Height - this.BorderWidth),
                             new Point(this.BorderWidth, rect.Height - this.BorderWidth - this.CornerRadius)),
                 new LineTo(this.BorderWidth, this.CornerRadius),
