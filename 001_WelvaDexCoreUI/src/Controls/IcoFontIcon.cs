@@ -15,7 +15,7 @@ namespace WelvaDex.Core.UI.Controls
                 BindingMode.TwoWay,
                 propertyChanged: (bindableObject, oldValue, newValue) => ((IcoFontIcon)bindableObject).IconChanged((IcoFont)newValue));
 
-        public IcoFont Icon { get; set; }
+        public IcoFont Icon { get => (IcoFont)GetValue(IconProperty); set => SetValue(IconProperty, value); }
 
         /// <summary>
         /// Runs only when the value differs from the previous one, so a label left at IcoFont.none
