@@ -122,6 +122,7 @@ namespace WelvaDex.Core.UI.Controls
                     // request closing. The content always animates back to 0,0 either way.
                     var isNeededClose = Math.Abs(Content.TranslationY) >= Height / 2.5;
                     Content.TranslateTo(0, 0, 250);
+                    xOffset = yOffset = 0;
                     if (isNeededClose)
                     {
                         OnQueryClose?.Invoke();
