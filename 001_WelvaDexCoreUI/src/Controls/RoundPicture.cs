@@ -300,7 +300,7 @@ namespace WelvaDex.Core.UI.Controls
             badges.Invalidate();
         }
         /// <summary>
-        /// Re-adding the transformation makes the image collection register a change, so the image
+        /// Assigning a new transformation list makes the image register a change, so the image
         /// is processed again with the new ring settings.
         /// </summary>
         void WorkBorder()
@@ -315,6 +315,7 @@ namespace WelvaDex.Core.UI.Controls
             circle.BorderHexColor = RingColor.ToHexColor();
             avatarImage.Transformations.Remove(circle);
             avatarImage.Transformations.Add(circle);
+            avatarImage.Transformations = new List<ITransformation>(avatarImage.Transformations);
         }
     }
 
