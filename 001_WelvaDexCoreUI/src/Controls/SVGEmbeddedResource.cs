@@ -112,6 +112,7 @@ namespace WelvaDex.Core.UI.Controls
         public override void Draw(ICanvas canvas, Rect rect)
         {
             base.Draw(canvas, rect);
+            if (string.IsNullOrEmpty(Resource)) return;
             var brush = new SolidBrush(new NGraphics.Color(Color));
             // Throws if the name is not among the manifest resources. A missing image stops Draw
             // instead of drawing nothing.
