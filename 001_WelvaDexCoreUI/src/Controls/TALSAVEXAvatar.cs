@@ -69,8 +69,8 @@ namespace WelvaDex.Core.UI.Controls
         void SetBitmap(string base64Image)
         {
             // The string must be valid Base64 of an encoded image; malformed text throws
-            // FormatException, and a null string throws as well.
-            bitmap = SKBitmap.Decode(Convert.FromBase64String(base64Image));
+            // FormatException, and a null string clears the image.
+            bitmap = base64Image == null ? null : SKBitmap.Decode(Convert.FromBase64String(base64Image));
             canvasView.InvalidateSurface();
         }
 
@@ -96,7 +96,8 @@ namespace WelvaDex.Core.UI.Controls
             // Matrix reset so the bitmap is placed in plain pixel coordinates; it fills a centred
             // square as tall as the view, so a 300x200 view draws it from x 50 to 250.
             canvas.ResetMatrix();
-            canvas.DrawBitmap(bitmap, new SKRect((info.Width - info.Height) / 2,0,(info.Width + info.Height) / 2,info.Height));
+            if (bitmap != null)
+                canvas.DrawBitmap(bitmap, new SKRect((info.Width - info.Height) / 2,0,(info.Width + info.Height) / 2,info.Height));
         }
     }
 }
