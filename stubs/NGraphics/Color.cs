@@ -45,13 +45,13 @@ namespace NGraphics
         }
 
         /// <summary>
-        /// The alpha channel as a number from 0 (clear) to 255 (opaque); values outside are
+        /// The alpha channel as a number from 0 (clear) to 1 (opaque); values outside are
         /// clamped.
         /// </summary>
         public double Alpha
         {
-            get { return A; }
-            set { A = (byte)Math.Round(Math.Max(0, Math.Min(255, value))); }
+            get { return A / 255.0; }
+            set { A = (byte)Math.Round(Math.Max(0, Math.Min(255, value * 255))); }
         }
 
         public bool Equals(Color other) => R == other.R && G == other.G && B == other.B && A == other.A;

@@ -33,7 +33,7 @@ namespace WelvaDex.Tests
             Assert.Equal(NGraphics.Colors.Clear, Color.Default.ToNGGraphicsColor());
             var drawn = new Color(1, 0, 0, 0.5).ToNGGraphicsColor();
             Assert.Equal(255, drawn.R);
-            Assert.InRange(drawn.Alpha, 127, 128);
+            Assert.InRange(drawn.A, 127, 128);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace WelvaDex.Core.UI.Extensions
 				return new global::NGraphics.Color(ToHexColor(color))
 				{
 					// Alpha is carried separately because the hex string holds only RGB.
-					Alpha = (color.A * 255)
+					Alpha = color.A
 				};
 			}
 			catch (Exception ex)
@@ -33,7 +33,7 @@ namespace WelvaDex.Core.UI.Extensions
 		public static Color ToXamarinColor(this global::NGraphics.Color color)
 		{
 			if (color != Colors.Clear)
-				return new Color(color.R * 255, color.G * 255, color.B * 255, color.Alpha * 255);
+				return new Color(color.R / 255.0, color.G / 255.0, color.B / 255.0, color.Alpha);
 
 			return Color.Transparent;
 		}
