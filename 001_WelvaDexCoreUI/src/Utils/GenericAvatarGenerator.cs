@@ -123,7 +123,7 @@ namespace WelvaDex.Core.UI.Utils
 
 				// With no capitals, falls back to the first character. An empty name throws here.
 				if (initialsBuilder.Length > 0)
-					return initialsBuilder.ToString().ToUpper();
+					return initialsBuilder.ToString().Substring(0, Math.Min(initialsBuilder.Length, MaxInitialsLength)).ToUpper();
 				else
 					return DisplayName.Substring(0, 1).ToUpper();
 			}
