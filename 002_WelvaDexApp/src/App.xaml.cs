@@ -235,9 +235,9 @@ namespace WelvaDex.App
 
                         // Each command runs before, apply and after in that order, then is
                         // persisted before the next command starts.
-                        await command.BeforeApplyAsync().ConfigureAwait(false);
-                        await command.ApplyAsync().ConfigureAwait(false);
-                        await command.AfterApplyAsync().ConfigureAwait(false);
+                        await command.BeforeApplyAsync();
+                        await command.ApplyAsync();
+                        await command.AfterApplyAsync();
 
                         command.Persist();
 
