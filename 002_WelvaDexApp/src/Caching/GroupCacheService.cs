@@ -52,15 +52,16 @@ namespace WelvaDex.App.Caching
         }
 
         /// <summary>
-        /// Gives an empty dictionary when the key is absent. If it exists but has expired, Get may
-        /// still return null.
+        /// Gives an empty dictionary when the key is absent, or when it exists but has expired or
+        /// cannot be read.
         /// </summary>
         Dictionary<long, GroupDetailCacheObject> GetGroupDetailsEntries()
         {
             if (!Cache.Exists(GROUP_DETAILS_KEY))
                 return new Dictionary<long, GroupDetailCacheObject>();
             
-            return Cache.Get<Dictionary<long, GroupDetailCacheObject>>(GROUP_DETAILS_KEY);
+            return Cache.Get<Dictionary<long, GroupDetailCacheObject>>(GROUP_DETAILS_KEY) ??
+                   new Dictionary<long, GroupDetailCacheObject>();
         }
 
         void CommitGroupDetailsCache(Dictionary<long, GroupDetailCacheObject> entries)
