@@ -17,21 +17,21 @@ namespace WelvaDex.App.Caching
         private const string LIST_TOPICS_CACHE_KEY = "group.topicList";
         private const string TOPIC_DETAILS_CACHE_KEY = "topic.details";
         /// <summary>
-        /// The per-role lists use this key, but Clear does not empty it, so they survive a Clear
-        /// until they expire.
+        /// The per-role lists use this key, and Clear empties it along with the other keys.
         /// </summary>
         private const string _CURRENT_USER_LIST_TOPICS_FOR_ROLE_CACHE_KEY = "profile.topicsForGroupAndrole";
 
         #region Cache service base
 
         /// <summary>
-        /// Empties the single-topic, topic-list and topic-details keys only.
+        /// Empties the single-topic, topic-list, topic-details and per-role topic-list keys.
         /// </summary>
         public override void Clear()
         {
             Cache.Empty(TOPICS_CACHE_KEY);
             Cache.Empty(LIST_TOPICS_CACHE_KEY);
             Cache.Empty(TOPIC_DETAILS_CACHE_KEY);
+            Cache.Empty(_CURRENT_USER_LIST_TOPICS_FOR_ROLE_CACHE_KEY);
         }
 
         #endregion
