@@ -43,12 +43,14 @@ namespace WelvaDex.App.Converters
                 }
 
                 // Manage parameter definition - should be like, for example: "dark:#fff; light:#000; media:w=200;h=200;du=2000"
+                string lastKey = null;
                 foreach (string p in parameters.ToString().Split(new char[] { ';' }))
                 {
                     if (p.Contains(":"))
                     {
                         // Only the text between the first and second ':' is kept as the value.
                         string[] key_value = p.Split(new char[] { ':' });
+                        lastKey = key_value[0].Trim();
 
                         // Keys are trimmed but matched case-sensitively, so "Dark" is treated as
                         // unknown.
@@ -76,6 +78,11 @@ namespace WelvaDex.App.Converters
                                 Trace.WriteLine($"IsDarkImageConverter parameters not manage {key_value[0]} parameter key. Omitted parameter.");
                                 break;
                         }
+                    }
+                    else if (lastKey == MEDIA_PARAMETERS_PARAMETER_KEY && !string.IsNullOrWhiteSpace(p))
+                    {
+                        // Further ';'-separated media settings belong to the preceding media value.
+                        param.MediaParameters += ";" + p;
                     }
                 }
 
