@@ -60,10 +60,10 @@ namespace WelvaDex.App.Services
 
             if (user.Picture != null)
             {
-                // This picks the plain thumbnail when filled is true and the filled one otherwise.
+                // This picks the filled thumbnail when filled is true and the plain one otherwise.
                 var resp = filled
-                    ? await mediaService.GetMediaThumbnailFromUId(user.Picture.Uid, height, width).ConfigureAwait(false)
-                    : await mediaService.GetFilledMediaThumbnailFromUId(user.Picture.Uid, height, width).ConfigureAwait(false);
+                    ? await mediaService.GetFilledMediaThumbnailFromUId(user.Picture.Uid, height, width).ConfigureAwait(false)
+                    : await mediaService.GetMediaThumbnailFromUId(user.Picture.Uid, height, width).ConfigureAwait(false);
                 return resp;
             }
             if (user.Upper != null)
