@@ -101,11 +101,11 @@ namespace WelvaDex.App.Services
                 // Excludes the signed-in user by comparing the account token with the session
                 // subject.
                 if (exculdeCurrent)
-                    users = users.Where(x => x.Upper.KeeperToken != Core.Application.Current.Session.User.Sub);
+                    users = users.Where(x => x.Upper?.KeeperToken != Core.Application.Current.Session.User.Sub);
                 // Users still pending account creation have a non-blank token and are filtered
                 // out.
                 if (excludePendingUsers)
-                    users = users.Where(x => string.IsNullOrWhiteSpace(x.Upper.PendingCreationToken));
+                    users = users.Where(x => string.IsNullOrWhiteSpace(x.Upper?.PendingCreationToken));
                 return users;
             }
             catch
