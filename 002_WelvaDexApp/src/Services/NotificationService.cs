@@ -164,7 +164,7 @@ namespace WelvaDex.App.Services
 			// A zero or negative id means there is no server-side notification to mark, so only
 			// the routing below runs.
 			if (notificationData.NotificationId > 0)
-				await service.SetNotificationReadAsync(notificationData.NotificationId);
+				await SetNotificationReadAsync(notificationData.NotificationId);
 			RefreshUserList();
 
 			// The user is already on the target topic, so the topic cache is kept and no
