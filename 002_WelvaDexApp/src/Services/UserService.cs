@@ -46,11 +46,13 @@ namespace WelvaDex.App.Services
 
         private async Task InitSession (TokenResponse authResult)
         {
+            bool sessionReady = false;
             try
             {
                 Core.Application.Current.Session.SetAuthorizationValues (authResult.Token, authResult.ExpirationDate);
                 var user = await service.GetUserInfosAsync(authResult.Token);
                 Core.Application.Current.Session.SetUser(user);
+                sessionReady = true;
                 var speechAPIToken = await service.GetBingSpeechAPI(authResult.Token);
                 Core.Application.Current.Session.SetBingAPIToken(speechAPIToken);
                 var notificationService = new NotificationService();
@@ -60,6 +62,8 @@ namespace WelvaDex.App.Services
             catch (Exception ex)
             {
                 ex.ToString();
+                if (!sessionReady)
+                    throw;
             }
         }
 
