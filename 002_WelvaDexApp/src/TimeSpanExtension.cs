@@ -10,30 +10,30 @@ namespace WelvaDex.App
         public static string ToHumanDisplay(this TimeSpan timeSpan)
         {
             var displayBuilder = new StringBuilder();
-            if (timeSpan.TotalDays > 0)
-                displayBuilder.AppendFormat("{0} day{1}", timeSpan.TotalDays, timeSpan.TotalDays > 1 ? "s" : "");
-            if (timeSpan.TotalHours > 0)
+            if (timeSpan.Days > 0)
+                displayBuilder.AppendFormat("{0} day{1}", timeSpan.Days, timeSpan.Days > 1 ? "s" : "");
+            if (timeSpan.Hours > 0)
             {
                 appendComma(ref displayBuilder);
-                displayBuilder.AppendFormat("{0} hour{1}", timeSpan.TotalHours, timeSpan.TotalHours > 1 ? "s" : "");
+                displayBuilder.AppendFormat("{0} hour{1}", timeSpan.Hours, timeSpan.Hours > 1 ? "s" : "");
             }
-            if (timeSpan.TotalMinutes > 0)
+            if (timeSpan.Minutes > 0)
             {
                 appendComma(ref displayBuilder);
-                displayBuilder.AppendFormat("{0} min", timeSpan.TotalMinutes);
+                displayBuilder.AppendFormat("{0} min", timeSpan.Minutes);
             }
-            if (timeSpan.TotalSeconds > 0)
+            if (timeSpan.Seconds > 0)
             {
                 appendComma(ref displayBuilder);
-                displayBuilder.AppendFormat("{0} s", timeSpan.TotalSeconds);
+                displayBuilder.AppendFormat("{0} s", timeSpan.Seconds);
             }
-            if (timeSpan.TotalMilliseconds > 0)
+            if (timeSpan.Milliseconds > 0)
             {
                 appendComma(ref displayBuilder);
-                displayBuilder.AppendFormat("{0} ms", timeSpan.TotalMilliseconds);
+                displayBuilder.AppendFormat("{0} ms", timeSpan.Milliseconds);
             }
 
-            return timeSpan.ToString();
+            return displayBuilder.Length > 0 ? displayBuilder.ToString() : timeSpan.ToString();
         }
 
         /// <summary>
