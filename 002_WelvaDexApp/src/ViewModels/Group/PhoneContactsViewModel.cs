@@ -70,7 +70,8 @@ namespace WelvaDex.App.ViewModels.Group
                         // The match ignores case and looks for the text anywhere in the display
                         // name. It filters the saved full list, not the list currently shown, so
                         // narrowing and widening the search both work.
-                        this.Contacts = this.savedContacts.Where(x => x.DisplayName.ToLower().Contains(value.ToLower()));
+                        if (this.savedContacts != null)
+                            this.Contacts = this.savedContacts.Where(x => x.DisplayName.ToLower().Contains(value.ToLower()));
                     }
                 });
             }
