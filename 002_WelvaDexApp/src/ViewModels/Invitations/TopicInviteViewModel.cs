@@ -100,6 +100,16 @@ namespace WelvaDex.App.ViewModels.Invitations
             CanInvite = val;
         }
 
+        /// <summary>
+        /// Re-evaluates the enabled state of the three list tab commands.
+        /// </summary>
+        void RefreshShowListCommands()
+        {
+            (ShowUpperListCommand as Command)?.ChangeCanExecute();
+            (ShowEmailListCommand as Command)?.ChangeCanExecute();
+            (ShowContactListCommand as Command)?.ChangeCanExecute();
+        }
+
         #region bindable properties
         #region upper properties
         string upperSearch;
@@ -137,6 +147,7 @@ namespace WelvaDex.App.ViewModels.Invitations
                 IsUppersVisible = true;
                 IsEmailsVisible = false;
                 IsContactsVisible = false;
+                RefreshShowListCommands();
             }, () => !IsUppersVisible));
 
         bool canClearUpperSearch;
@@ -179,9 +190,9 @@ namespace WelvaDex.App.ViewModels.Invitations
                 return user;
             }).ToObservableCollection();
 
-            if (!users.Any())
+            if (users == null || !users.Any())
             {
-                ShowContactListCommand.Execute(null);
+                Device.BeginInvokeOnMainThread(() => ShowContactListCommand.Execute(null));
             }
 
             return users;
@@ -218,6 +229,7 @@ namespace WelvaDex.App.ViewModels.Invitations
                 IsEmailsVisible = true;
                 IsUppersVisible = false;
                 IsContactsVisible = false;
+                RefreshShowListCommands();
             }, () => !IsEmailsVisible));
 
         ObservableCollection<EmailEntryViewModel> emails;
@@ -284,6 +296,7 @@ namespace WelvaDex.App.ViewModels.Invitations
                 IsContactsVisible = true;
                 IsEmailsVisible = false;
                 IsUppersVisible = false;
+                RefreshShowListCommands();
             }, () => !IsContactsVisible));
 
         bool canClearContactSearch;
