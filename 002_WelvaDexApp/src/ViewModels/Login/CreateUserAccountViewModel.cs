@@ -248,6 +248,12 @@ namespace WelvaDex.App.ViewModels.Login
                 // matched case-insensitively.
                 if (creationException.Message.ToLower().Contains("password")) View.FocusToPassword();
             }
+            catch (Exception)
+            {
+                await HideBusy();
+                ShowError("UNABLE_TO_CREATE_ACCOUNT".InternationalizeString(Area.login),
+                          "ERROR_OCCURED".InternationalizeString());
+            }
         }
 
     }
