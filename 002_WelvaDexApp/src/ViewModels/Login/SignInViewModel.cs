@@ -260,6 +260,12 @@ namespace WelvaDex.App.ViewModels.Login
             // external-only account.
             Email = string.Empty;
           }
+          catch (Exception ex)
+          {
+            ShowError("SERVER_ERROR".InternationalizeString(), "ERROR_OCCURED".InternationalizeString(), TimeSpan.FromSeconds(3));
+
+            Core.Application.Current.PropagateException(ex);
+          }
           finally
           {
             IsEmailDisabled = false;
@@ -435,6 +441,7 @@ namespace WelvaDex.App.ViewModels.Login
       {
         try
         {
+          Email = user.Email;
           await ShowBusy();
           string authToken = await SignInManager.RetreiveAuthTokenAsync(user.Provider, user.Email);
           // ConfigureAwait(false) means the steps that follow may run off the UI thread.
