@@ -38,7 +38,7 @@ namespace WelvaDex.App.ViewModels.Menu
             get { return this.search; }
             set
             {
-                // The filter always runs against savedUppers, the first list ever assigned, so
+                // The filter always runs against savedUppers, the list from the latest load, so
                 // clearing the search restores that list rather than the last filtered one.
                 SetProperty(ref this.search, value, () =>
                 {
@@ -73,9 +73,9 @@ namespace WelvaDex.App.ViewModels.Menu
             {
                 SetProperty(ref this.uppers, value, () =>
                 {
-                    // Only the first non-null assignment becomes the search baseline; later
-                    // assignments, including filtered or re-sorted ones, leave savedUppers as it
-                    // is.
+                    // Only the first non-null assignment after a load becomes the search baseline;
+                    // later assignments, including filtered or re-sorted ones, leave savedUppers as
+                    // it is.
                     if (this.savedUppers == null)
                         this.savedUppers = value;
                 });
@@ -175,6 +175,7 @@ namespace WelvaDex.App.ViewModels.Menu
             IEnumerable<GroupUser> fromAPI = await this.GetRemoteData(groupId: Session.Current.Group?.Id ?? 0,
                                                                       force: force);
 
+            this.savedUppers = null;
             this.Uppers = this.Render(fromAPI);
 
             // Live statuses are requested only on forced loads; an unforced load from cache shows
