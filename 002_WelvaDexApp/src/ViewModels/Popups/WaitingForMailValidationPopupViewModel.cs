@@ -63,9 +63,24 @@ namespace WelvaDex.App.ViewModels.Popups
 
             Waiting = true;
 
-            // The callback does not await, so a check can overlap the next tick; errors in it are
-            // not surfaced here.
-            checkTimer = new AppTimer(TimeSpan.FromMilliseconds(2000), () => { CheckActionAsync().ConfigureAwait(false); }, true);
+            // The timer does not await the callback, so a check can overlap the next tick; errors in
+            // it are caught here.
+            checkTimer = new AppTimer(TimeSpan.FromMilliseconds(2000), async () =>
+            {
+                try
+                {
+                    await CheckActionAsync().ConfigureAwait(false);
+                }
+                catch (Exception)
+                {
+                    // A failed sign-in is tried again on the next ticks.
+                    if (!Waiting)
+                    {
+                        Waiting = true;
+                        checkTimer.Start();
+                    }
+                }
+            }, true);
         }
 
         public override async Task InitViewModel()
