@@ -178,9 +178,12 @@ namespace WelvaDex.App.ViewModels.Profile
             var userInfos = await GetUserInfos(force);
 
             // userInfos can be null when the cache is empty and the service returns nothing, so
-            // these two lines need a result.
-            User = UserViewModel.FromUserInfos(userInfos);
-            Summary = userInfos.Summary;
+            // these two lines only run with a result.
+            if (userInfos != null)
+            {
+                User = UserViewModel.FromUserInfos(userInfos);
+                Summary = userInfos.Summary;
+            }
 
             // Roles are loaded one after another because each call sets both refresh flags and
             // clears them on exit.
