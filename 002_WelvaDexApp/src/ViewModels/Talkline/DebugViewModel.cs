@@ -89,11 +89,12 @@ namespace WelvaDex.App.ViewModels.Talkline
                     if (!delete) return;
 
                     var file = DependencyService.Get<IFileSystem>();
-                    // Unlike playback, existence and deletion are checked on FileName as given,
-                    // not on the combined "tempsaudio" path.
-                    if (!file.IsFileExists(FileName)) return;
+                    // Like playback, existence and deletion are checked on the combined
+                    // "tempsaudio" path.
+                    var path = file.ComputePath(Path.Combine("tempsaudio", FileName));
+                    if (!file.IsFileExists(path)) return;
 
-                    file.Delete(FileName);
+                    file.Delete(path);
                 }));
             }
         }
