@@ -42,10 +42,9 @@ namespace WelvaDex.App.ViewModels.Talkline
             {
                 SetProperty(ref _alternatives, value, nameof(Alternatives), () =>
                 {
-                    // The backing field is set directly, so no change notification is raised for
-                    // HasAlternatives. With one alternative it stays false; two or more are
-                    // needed.
-                    _hasAlternatives = Alternatives.Count() > 1;
+                    // HasAlternatives is set through its property so a change notification is
+                    // raised. With one alternative it stays false; two or more are needed.
+                    HasAlternatives = Alternatives.Count() > 1;
                 });
             }
         }
@@ -191,16 +190,28 @@ namespace WelvaDex.App.ViewModels.Talkline
                 Capturing = true;
             });
 
-            // If the post throws, Capturing is never reset and the command stays disabled.
-            var msg = await Factory.Instantiate<ITimelineService>().PostInCurrentTopic(Phrase);
-
-            ThreadManagerFactory.ExecuteOnMainThread(() =>
+            // If the post throws, Capturing is reset so the command is enabled again.
+            try
             {
-                Capturing = false;
-                AlreadyCaptured = true;
+                var msg = await Factory.Instantiate<ITimelineService>().PostInCurrentTopic(Phrase);
 
-                MessagingServiceFactory.Current.SendMessage("timeline.postNewMessage", MessageViewModel.FromData(msg.Id, Session.Current.GroupUser.Id, msg.Content, Session.Current.GroupUser.FirstName, Session.Current.GroupUser.LastName, false));
-            });
+                ThreadManagerFactory.ExecuteOnMainThread(() =>
+                {
+                    Capturing = false;
+                    AlreadyCaptured = true;
+
+                    MessagingServiceFactory.Current.SendMessage("timeline.postNewMessage", MessageViewModel.FromData(msg.Id, Session.Current.GroupUser.Id, msg.Content, Session.Current.GroupUser.FirstName, Session.Current.GroupUser.LastName, false));
+                });
+            }
+            catch (Exception ex)
+            {
+                ThreadManagerFactory.ExecuteOnMainThread(() =>
+                {
+                    Capturing = false;
+                });
+                ShowError("OPERATION_ABORTED".InternationalizeString(), ex.Message);
+                return;
+            }
 
 
             // Missing group or topic is reported as "Unknown" rather than skipped.
