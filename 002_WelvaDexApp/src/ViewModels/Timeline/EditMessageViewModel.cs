@@ -34,9 +34,9 @@ namespace WelvaDex.App.ViewModels.Timeline
             // Assumes the server returns an edition date; Value throws if it is missing.
             var message = await ServiceFactory.Instantiate<ITimelineService>().EditMessage(this.MessageId, this.Content);
             this.originalObject.Content = this.Content;
-            this.originalObject.EditDate = message.EditionDate.Value;
+            this.originalObject.EditDate = message.EditionDate.Value.ToLocalTime();
             // Timestamp is moved to the edit date, so the message is ordered by its last edit.
-            this.originalObject.Timestamp = message.EditionDate.Value;
+            this.originalObject.Timestamp = message.EditionDate.Value.ToLocalTime();
             this.originalObject.Edited = true;
             await closePopupAction();
         }
