@@ -71,7 +71,7 @@ namespace WelvaDex.Stubs.Android.Renderer
             });
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) =>
             {
-                var dialog = new Dialog { Title = args.Title, Cancel = () => args.SetResult(args.Cancel) };
+                var dialog = new Dialog { Title = args.Title, Cancel = () => args.SetResult(null) };
                 foreach (var button in new[] { args.Destruction }.Concat(args.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { args.Cancel }).Where(b => b != null))
                     dialog.Buttons.Add((button, () => args.SetResult(button)));
                 Open(dialog);

@@ -88,6 +88,9 @@ namespace WelvaDex.Tests.Jobs
             var message = await new TimelineService().PostMessage(topic.Id, "to delete");
             using (var device = new LiveDevice(new Phone(), "tl-del@example.org"))
             {
+                device.Send("hold \"to delete\"\ntap \"DELETE_MESSAGE_ACTION\"\nback");
+                device.Until(s => s.Contains("TimelinePage") && s.Contains("to delete"));
+                Assert.False((await new TimelineService().GetMessage(message.Id)).Deleted);
                 device.Send("hold \"to delete\"\ntap \"DELETE_MESSAGE_ACTION\"\ntap \"I_AM_SURE\"");
                 device.Until(s => s.Contains("TimelinePage") && !s.Contains("to delete"));
                 await new TimelineService().PostMessage(topic.Id, "after the deletion");

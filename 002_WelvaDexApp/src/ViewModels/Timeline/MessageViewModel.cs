@@ -408,7 +408,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 
                     var confirm = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(message, cancelTitle, "I_AM_SURE".InternationalizeString()).ConfigureAwait(false);
 
-                    if(confirm == cancelTitle)
+                    if(confirm == null || confirm == cancelTitle)
                     {
                         Deleting = false;
 
