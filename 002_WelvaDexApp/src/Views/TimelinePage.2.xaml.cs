@@ -174,10 +174,11 @@ namespace WelvaDex.App.Views
                 TextColor = Color.FromHex("#C5C4C2")
             };
             viewerIcon.SetValue(IcoFontIcon.IconProperty, IcoFont.Eye);
-            // The eye icon marks a viewer who is not a member, so it is the inverse of IsMember.
-            viewerIcon.SetBinding(IsVisibleProperty, new Binding("IsMember", converter: StaticResource<IValueConverter>("invertedBoolConverter")));
+            // The eye icon marks a viewer who is not a member, so it is the inverse of IsMember. It
+            // is bound through the trigger, as a trigger's plain value would replace the binding.
+            viewerIcon.IsVisible = false;
             viewerIcon.Triggers.Add(Trigger(typeof(IcoFontIcon), "IsInitializing", "False",
-                new Setter { Property = IsVisibleProperty, Value = true }));
+                new Setter { Property = IsVisibleProperty, Value = new Binding("IsMember", converter: StaticResource<IValueConverter>("invertedBoolConverter")) }));
             titleContent.Children.Add(viewerIcon);
 
             titleFrame = new GradientFrame

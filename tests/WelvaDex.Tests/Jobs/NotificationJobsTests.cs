@@ -134,7 +134,7 @@ namespace WelvaDex.Tests.Jobs
             output = phone.Run(string.Concat(Enumerable.Repeat(Regex.Replace(pushes, "\"NotificationId\":\\d+,", ""), 5)));
             var opened = output.Split("\n> ").Where(p => p.StartsWith("push")).ToList();
             Assert.Equal(10, opened.Count);
-            Assert.All(opened, p => Assert.Matches($"BoxView: {Regex.Match(p, "title\":\"(\\w+)").Groups[1].Value} \\(icon Eye\\)", p));
+            Assert.All(opened, p => Assert.Matches($"BoxView: {Regex.Match(p, "title\":\"(\\w+)").Groups[1].Value}", p));
         }
     }
 }

@@ -26,9 +26,9 @@ namespace WelvaDex.Tests.Jobs
             + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"\nwait \"LOGIN_PASSWD\"\ntype \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"\n";
 
         /// <summary>
-        /// The sign-in, then group N of the group selector, until its timeline has loaded (the title's eye shows then).
+        /// The sign-in, then group N of the group selector, until its timeline has loaded (its list shows then).
         /// </summary>
-        public static string SignIn(string email, string group) => SignIn(email) + $"tap {group}\nwait \"(icon Eye)\"\n";
+        public static string SignIn(string email, string group) => SignIn(email) + $"tap {group}\nwait \"TimelinePage ==\"\nwait \"[item 1]\"\n";
 
         /// <summary>
         /// What the device printed after the last command line starting so, up to the next command.

@@ -94,7 +94,7 @@ namespace WelvaDex.Tests.Jobs
             var (_, topic) = await SetUpAsync(alice, Env.NewEmail("bob-"));
             await new TopicService().UpdateSummary(topic.Id, "Where we go");
 
-            var shown = After(new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\n"), "tap \"Holidays (icon Eye)\"");
+            var shown = After(new Phone().Run(SignIn(alice) + "tap \"BoxView: Holidays\"\n"), "tap \"BoxView: Holidays\"");
             Assert.Matches(@"== TopicDetails ==[\s\S]*Holidays[\s\S]*""Where we go""[\s\S]*TOPIC_LEADERS[\s\S]*ALICE[\s\S]*TOPIC_MEMBERS\s*\(2\)[\s\S]*BOB", shown);
         }
 
@@ -107,9 +107,10 @@ namespace WelvaDex.Tests.Jobs
             Env.Use(Token(bob));
             var cooking = await new TopicService().CreateTopic(group.Id, "Cooking", false);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntap \"Followed topics\"\ntap \"Cooking\"\ntap \"Cooking (icon Eye)\"\ntap \"CLOSE\"\ntap \"TOPIC_JOIN_NOW\"\ntap \"Cooking (icon Eye)\"\n");
+            var shown = new Phone().Run(SignIn(alice) + "tap 1\ntap \"Followed topics\"\ntap \"Cooking\"\ntap \"Cooking (icon Eye)\"\ntap \"CLOSE\"\ntap \"TOPIC_JOIN_NOW\"\ntap \"BoxView: Cooking\"\n");
             Assert.Contains("EVENT_CURRENT_USER_JOIN_TOPIC", After(shown, "tap \"TOPIC_JOIN_NOW\""));
-            Assert.Matches(@"TOPIC_MEMBERS\s*\(2\)[\s\S]*ALICE", After(shown, "tap \"Cooking (icon Eye)\""));
+            Assert.DoesNotContain("(icon Eye)", After(shown, "tap \"TOPIC_JOIN_NOW\""));
+            Assert.Matches(@"TOPIC_MEMBERS\s*\(2\)[\s\S]*ALICE", After(shown, "tap \"BoxView: Cooking\""));
             Assert.Contains($"{alice} joined topic #{cooking.Id}\n", Env.Printed);
         }
 
@@ -121,11 +122,11 @@ namespace WelvaDex.Tests.Jobs
             Env.Use(Token(bob));
             await new TopicService().CreateTopic(group.Id, "Cooking", false);
 
-            var shown = new Phone().Run(SignIn(bob) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\ntap \"Cooking (icon Eye)\"\n");
+            var shown = new Phone().Run(SignIn(bob) + "tap \"BoxView: Holidays\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\ntap \"BoxView: Cooking\"\n");
             Assert.Contains("== dialog: REALLY_LEAVE_TOPIC", After(shown, "tap \"TOPIC_LEAVE\""));
-            Assert.Contains("Cooking (icon Eye)", After(shown, "tap \"I_AM_SURE\""));
+            Assert.Contains("BoxView: Cooking", After(shown, "tap \"I_AM_SURE\""));
             Assert.Contains($"{bob} left topic #{topic.Id}\n", Env.Printed);
-            Assert.DoesNotContain("TOPIC_LEAVE", After(shown, "tap \"Cooking (icon Eye)\""));
+            Assert.DoesNotContain("TOPIC_LEAVE", After(shown, "tap \"BoxView: Cooking\""));
         }
 
         [Fact]
@@ -134,7 +135,7 @@ namespace WelvaDex.Tests.Jobs
             var bob = Env.NewEmail("bob-");
             await SetUpAsync(Env.NewEmail("alice-"), bob);
 
-            var shown = new Phone().Run(SignIn(bob) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\n");
+            var shown = new Phone().Run(SignIn(bob) + "tap \"BoxView: Holidays\"\ntap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"\n");
             Assert.Contains("== NavigationPage > GroupSelectorPage", After(shown, "tap \"I_AM_SURE\""));
         }
 
@@ -144,7 +145,7 @@ namespace WelvaDex.Tests.Jobs
             var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"PencilAlt\"\ntype 1 Summer holidays\ntap \"EDIT\"\n");
+            var shown = new Phone().Run(SignIn(alice) + "tap \"BoxView: Holidays\"\ntap \"PencilAlt\"\ntype 1 Summer holidays\ntap \"EDIT\"\n");
             Assert.Contains("Summer holidays", After(shown, "tap \"EDIT\""));
             Assert.Equal("Summer holidays", (await new TopicService().GetTopic(topic.Id)).Name);
         }
@@ -155,7 +156,7 @@ namespace WelvaDex.Tests.Jobs
             var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
-            new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntype \"TOPIC_SUMMARY\" Where we go\ntap \"SAVE\"\n");
+            new Phone().Run(SignIn(alice) + "tap \"BoxView: Holidays\"\ntype \"TOPIC_SUMMARY\" Where we go\ntap \"SAVE\"\n");
             Assert.Equal("Where we go", (await new TopicService().GetTopic(topic.Id)).Summary);
         }
 
@@ -165,7 +166,7 @@ namespace WelvaDex.Tests.Jobs
             var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"TOPIC_PRIVATE\"\nshow\ntap \"TOPIC_PRIVATE\"\n");
+            var shown = new Phone().Run(SignIn(alice) + "tap \"BoxView: Holidays\"\ntap \"TOPIC_PRIVATE\"\nshow\ntap \"TOPIC_PRIVATE\"\n");
             Assert.Contains("[switch] on", After(shown, "show"));
             Assert.Contains("[switch] off", After(shown, "tap \"TOPIC_PRIVATE\""));
             Assert.False((await new TopicService().GetTopic(topic.Id)).Locked);
@@ -177,7 +178,7 @@ namespace WelvaDex.Tests.Jobs
             var alice = Env.NewEmail("alice-");
             var (_, topic) = await SetUpAsync(alice);
 
-            var shown = new Phone().Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap \"Camera\"\ntap \"Gallery\"\n{Path.Combine(AppContext.BaseDirectory, "Placeholder.png")}\nwait \"(icon Trash)\"\ntap \"Trash\"\n");
+            var shown = new Phone().Run(SignIn(alice) + $"tap \"BoxView: Holidays\"\ntap \"Camera\"\ntap \"Gallery\"\n{Path.Combine(AppContext.BaseDirectory, "Placeholder.png")}\nwait \"(icon Trash)\"\ntap \"Trash\"\n");
             Assert.Contains("(icon Trash)", After(shown, "wait \"(icon Trash)\""));
             Assert.DoesNotContain("(icon Trash)", After(shown, "tap \"Trash\""));
             Assert.Contains($"topic #{topic.Id} picture set\n[http] PUT /api/topics/{topic.Id}/picture -> 200", Env.Printed);
@@ -191,7 +192,7 @@ namespace WelvaDex.Tests.Jobs
             var bob = Env.NewEmail("bob-");
             var (_, topic) = await SetUpAsync(alice, bob);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"Crown\"\ntap 13\n");
+            var shown = new Phone().Run(SignIn(alice) + "tap \"BoxView: Holidays\"\ntap \"Crown\"\ntap 13\n");
             Assert.Matches(@"TOPIC_LEADERS[\s\S]*BOB[\s\S]*13\.     \[tap\] GradientCircle: \(icon User\)[\s\S]*TOPIC_MEMBERS", After(shown, "tap \"Crown\""));
             Assert.DoesNotContain("(icon User)", After(shown, "tap 13"));
             Assert.All((await new TopicService().GetTopic(topic.Id)).Users, u => Assert.Equal(bob, u.GroupUser.Upper.Email));
@@ -204,7 +205,7 @@ namespace WelvaDex.Tests.Jobs
             var bob = Env.NewEmail("bob-");
             var (_, topic) = await SetUpAsync(alice, bob);
 
-            var shown = new Phone().Run(SignIn(alice) + "tap \"Holidays (icon Eye)\"\ntap \"GradientCircle: (icon Trash)\"\ntap \"I_AM_SURE\"\n");
+            var shown = new Phone().Run(SignIn(alice) + "tap \"BoxView: Holidays\"\ntap \"GradientCircle: (icon Trash)\"\ntap \"I_AM_SURE\"\n");
             Assert.Contains("== dialog: TOPIC_REMOVE_VALIDATION", After(shown, "tap \"GradientCircle: (icon Trash)\""));
             Assert.DoesNotContain("BOB", After(shown, "tap \"I_AM_SURE\""));
             Assert.Contains($"{bob} removed from topic #{topic.Id}\n", Env.Printed);
@@ -223,7 +224,7 @@ namespace WelvaDex.Tests.Jobs
             Directory.CreateDirectory(phone.Data);
             File.WriteAllText(Path.Combine(phone.Data, "contacts.json"), $"[{{\"FirstName\":\"Dave\",\"LastName\":\"Doe\",\"Email\":\"{dave}\"}},{{\"FirstName\":\"No\",\"LastName\":\"Mail\"}}]");
 
-            var shown = phone.Run(SignIn(alice) + $"tap \"Holidays (icon Eye)\"\ntap 8\ntap \"BoxView: (NControlView)\"\ntap \"Email\"\ntype \"LOGIN_EMAIL\" not-an-email\ntap \"PlusCircle\"\ntype \"LOGIN_EMAIL\" {erin.ToUpper()}\ntap \"PlusCircle\"\ntap \"Contacts\"\ntap \"BoxView: (NControlView)\"\ntap \"Invite now\"\n");
+            var shown = phone.Run(SignIn(alice) + $"tap \"BoxView: Holidays\"\ntap 8\ntap \"BoxView: (NControlView)\"\ntap \"Email\"\ntype \"LOGIN_EMAIL\" not-an-email\ntap \"PlusCircle\"\ntype \"LOGIN_EMAIL\" {erin.ToUpper()}\ntap \"PlusCircle\"\ntap \"Contacts\"\ntap \"BoxView: (NControlView)\"\ntap \"Invite now\"\n");
             Assert.Contains("Invalid email address", After(shown, "tap \"PlusCircle\""));
             Assert.DoesNotContain("Mail", After(shown, "tap \"Contacts\""));
             foreach (var email in new[] { bob, dave, erin })
