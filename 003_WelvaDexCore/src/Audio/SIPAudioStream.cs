@@ -73,9 +73,9 @@ namespace WelvaDex.Core.Audio
                 currentLength = 0;
             }
 
-            // The whole array is appended while currentLength grows by dataLength, so the two can
-            // differ when the array is longer than dataLength.
-            this.byteArray.AddRange(data);
+            // Only the first dataLength bytes are appended, and currentLength grows by the same
+            // amount.
+            this.byteArray.AddRange(data.Take(dataLength));
             this.currentLength += dataLength;
         }
 
