@@ -97,7 +97,7 @@ namespace WelvaDex.Stubs.Server
         {
             if (id == "" || ended.Contains(id)) return;
             if (id != turn) StartTurn(id);
-            // The client's first chunk starts with a RIFF header in place of its first 44 bytes.
+            // The client's first chunk starts with a 44-byte RIFF header.
             if (pcm.Length >= 44 && Encoding.ASCII.GetString(pcm, 0, 4) == "RIFF") pcm = pcm[44..];
             audio.Write(pcm);
             double energy = 0;

@@ -23,6 +23,7 @@ namespace WelvaDex.Core.Audio
                 using (var writer = new BinaryWriter(mStream))
                 {
                     // RIFF header
+                    writer.Seek(44, SeekOrigin.Begin);
                     writer.Write(bytes);
 
                     writer.Seek(0, SeekOrigin.Begin);
