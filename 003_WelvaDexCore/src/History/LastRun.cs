@@ -145,6 +145,7 @@ namespace WelvaDex.Core.History
         /// Each get reads the cache and returns a new list, so changes to it are lost until the
         /// list is assigned back.
         /// </summary>
+        [JsonIgnore]
         public IList<AccessHistory> GroupHistory
         {
             get
