@@ -30,11 +30,18 @@ namespace WelvaDex.Core.InternalWebsockets
         {
             get
             {
-                // Created lazily, and again after CloseConnection sets the field to null; handlers
-                // hooked in the constructor are not reattached to a new client.
+                // Created lazily, and again after CloseConnection sets the field to null; a client
+                // created after construction gets the same handlers the constructor hooks.
                 if (_websocketClient == null)
                 {
                     _websocketClient = WebSocketFactory.GetNew();
+                    if (pingTimer != null)
+                    {
+                        _websocketClient.Opened += WebsocketClient_Opened;
+                        _websocketClient.Closed += WebsocketClient_Closed;
+                        _websocketClient.Error += WebsocketClient_Error;
+                        _websocketClient.MessageReceived += WebsocketClient_MessageReceived;
+                    }
                 }
 
                 return _websocketClient;
@@ -216,6 +223,7 @@ namespace WelvaDex.Core.InternalWebsockets
                 {
                     timeout = 0;
                     WebsocketClient.Dispose();
+                    _websocketClient = null;
                     break;
                 }
             }
