@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace WelvaDex.Core.InternalWebsockets.Models
 {
     /// <summary>
-    /// Equality is by Id alone, but the hash also mixes FirstName and LastName, so equal users with
-    /// different names can hash apart and a null name throws.
+    /// Equality and the hash are both by Id alone.
     /// </summary>
     public class RealtimeGroupUser : IEqualityComparer<RealtimeGroupUser>
     {
@@ -30,7 +29,7 @@ namespace WelvaDex.Core.InternalWebsockets.Models
 
         public int GetHashCode(RealtimeGroupUser obj)
         {
-            return obj.Id.GetHashCode() ^ obj.FirstName.GetHashCode() ^ obj.LastName.GetHashCode();
+            return obj.Id.GetHashCode();
         }
     }
 }
