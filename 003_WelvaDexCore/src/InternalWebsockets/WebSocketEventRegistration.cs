@@ -20,7 +20,8 @@ namespace WelvaDex.Core.InternalWebsockets
         public override bool Equals(object obj) => Equals(obj as WebSocketEventRegistration);
         public bool Equals(WebSocketEventRegistration other)
         {
-            return CallerName.ToLower().Equals(other.CallerName.ToLower()) &&
+            return !(other is null) &&
+                   CallerName.ToLower().Equals(other.CallerName.ToLower()) &&
                    MessageType == other.MessageType;
         }
 
