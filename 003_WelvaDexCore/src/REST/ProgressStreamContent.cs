@@ -90,10 +90,9 @@ namespace WelvaDex.Core.REST
 
         protected override bool TryComputeLength(out Int64 length)
         {
-            // Always reports true, so a missing length is stated as 0 instead of falling back to
-            // chunked transfer.
+            // Reports false when the inner length is missing, so chunked transfer is used.
             length = content.Headers.ContentLength.GetValueOrDefault();
-            return true;
+            return content.Headers.ContentLength.HasValue;
         }
 
         protected override void Dispose(Boolean disposing)
