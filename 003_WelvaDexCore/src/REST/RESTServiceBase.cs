@@ -192,11 +192,11 @@ namespace WelvaDex.Core.REST
             foreach (PropertyInfo p in properties)
             {
                 // Array items become keys of the form "name[0]", "name[1]", and so on. A null
-                // array throws, and a null item throws as well.
+                // array adds no keys, and a null item throws.
                 if (p.PropertyType.IsArray)
                 {
                     IList list = p.GetValue(request) as IList;
-                    for (int index = 0; index < list.Count; index++)
+                    for (int index = 0; index < (list?.Count ?? 0); index++)
                     {
                         pars.Add($"{p.Name.ToLower()}[{index}]", list[index].ToString());
                     }
