@@ -97,9 +97,8 @@ namespace WelvaDex.Core.Transcription.Messages
         /// </summary>
         private static string DateTimeToISO8601(DateTime date)
         {
-            // The fraction is five digits taken from the file-time value divided by 1000 and cast
-            // to int; the cast can wrap, so these digits are not derived from the date's own
-            // milliseconds.
+            // The fraction is five digits taken from the date's own sub-second ticks, in units of
+            // ten microseconds.
             return string.Format(
                 "{0}-{1}-{2}T{3}:{4}:{5}.{6}Z",
                 date.Year,
@@ -108,7 +107,7 @@ namespace WelvaDex.Core.Transcription.Messages
                 PadLeft(date.Hour),
                 PadLeft(date.Minute),
                 PadLeft(date.Second),
-                ((int)(date.ToFileTimeUtc() / 1000)).ToString().Substring(2, 5));
+                (date.Ticks % TimeSpan.TicksPerSecond / 100).ToString("D5", CultureInfo.InvariantCulture));
         }
 
         /// <summary>
