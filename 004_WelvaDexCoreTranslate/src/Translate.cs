@@ -186,10 +186,10 @@ namespace WelvaDex.Core.Translate
     {
         public const string DEFAULT_LANGUAGE = "en-US";
         /// <summary>
-        /// With area "login" and culture "pt-BR" this gives "login.pt-BRvalues.json", which is then
-        /// lowercased. No dot comes before "values".
+        /// With area "login" and culture "pt-BR" this gives "login.pt-BR.values.json", which is then
+        /// lowercased. A dot comes before "values".
         /// </summary>
-        private const string FORMAT_WITH_CULTURE = "{0}.{1}values.json";
+        private const string FORMAT_WITH_CULTURE = "{0}.{1}.values.json";
         private const string FORMAT_WITHOUT_CULTURE = "{0}.values.json";
         /// <summary>
         /// One file per area is cached, whatever its culture. Line 212 decides whether a cached
