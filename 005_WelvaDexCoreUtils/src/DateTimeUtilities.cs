@@ -19,7 +19,7 @@ namespace WelvaDex.Core.Utils
 		/// </summary>
 		public static long ToEpoch(this DateTime val)
 		{
-			return (long)(val - Epoch).TotalSeconds;
+			return (long)((val.Kind == DateTimeKind.Local ? val.ToUniversalTime() : val) - Epoch).TotalSeconds;
 		}
 	}
 }
