@@ -19,7 +19,17 @@ namespace WelvaDex.Core.Utils
 		public void SendMessages(params KeyValuePair<string, object>[] messages)
 		{
 			foreach (var message in messages)
-				this.SendMessage(message.Key, message.Value);
+				this.SendWithRuntimeType(message.Key, message.Value);
+		}
+
+		private void SendWithRuntimeType(string message, object args)
+		{
+			this.SendMessage(message, args);
+			if (args == null || args.GetType() == typeof(object))
+				return;
+			foreach (var method in typeof(MessagingService).GetMethods())
+				if (method.Name == nameof(SendMessage) && method.IsGenericMethodDefinition)
+					method.MakeGenericMethod(args.GetType()).Invoke(this, new object[] { message, args });
 		}
 
 		public void SendMessage(string message)
