@@ -255,7 +255,7 @@ var client = new HttpClient(nativeHandler)
             {
                 // The server reports an account bound to another provider through a custom "Code"
                 // field; the provider name comes from "Provider".
-                if (tokenResponse.Json.ContainsKey("Code") && tokenResponse.Json.Value<string>("Code") == "UserAlreadyExistWithAnotherProvider")
+                if (tokenResponse.Json != null && tokenResponse.Json.ContainsKey("Code") && tokenResponse.Json.Value<string>("Code") == "UserAlreadyExistWithAnotherProvider")
                 {
                     throw new UserAlreadyExistWithAnotherProviderException(tokenResponse.Json.Value<string>("Provider"));
                 }
