@@ -48,6 +48,7 @@ namespace WelvaDex.Droid.Audio {
           // creation.
           _mediaPlayer.Prepared += (sender, args) => {
             _mediaPlayer.Start();
+            _mediaPlayer.Completion -= _mediaPlayer_Completion;
             _mediaPlayer.Completion += _mediaPlayer_Completion;
           };
         }
@@ -58,7 +59,7 @@ namespace WelvaDex.Droid.Audio {
         // The offset and length select this one asset inside the package file.
         _mediaPlayer.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
         this.OnStartPlaying?.Invoke();
-        _mediaPlayer.PrepareAsync();
+        _mediaPlayer.Prepare();
         if (autoStart) {
           _mediaPlayer.Start();
         }
