@@ -52,8 +52,12 @@ namespace WelvaDex.Droid
         {
             // Joining the room already held keeps its session. Joining a different room ends the
             // current one first, so at most one session is tracked.
-            if (MainApplication.Current.currentCallSession > 0 && !roomNumber.Equals(MainApplication.Current.currentRoom))
+            if (MainApplication.Current.currentCallSession > 0)
+            {
+                if (roomNumber.Equals(MainApplication.Current.currentRoom))
+                    return;
                 LeftCurrentRoom();
+            }
 
             var sessionId = MainApplication.Current.portSIPSDK.call(roomNumber, true, false);
             // A zero id means no call was placed, and the tracked session and room stay as they
