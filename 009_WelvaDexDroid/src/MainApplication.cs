@@ -15,8 +15,8 @@ namespace WelvaDex.Droid
 	    public static MainApplication Current { get; private set; }
 
         /// <summary>
-        /// These lifecycle callbacks only ever set the current activity. Paused, Stopped and
-        /// Destroyed leave it in place.
+        /// These lifecycle callbacks set the current activity and clear it when that activity
+        /// is stopped or destroyed. Paused leaves it in place.
         /// </summary>
         public bool IsAppVisible => CrossCurrentActivity.Current.Activity != null;
 
@@ -60,12 +60,20 @@ namespace WelvaDex.Droid
             CrossCurrentActivity.Current.Activity = activity;
         }
 
-        public void OnActivityDestroyed(Activity activity) {}
+        public void OnActivityDestroyed(Activity activity)
+        {
+            if (CrossCurrentActivity.Current.Activity == activity)
+                CrossCurrentActivity.Current.Activity = null;
+        }
 
         public void OnActivityPaused(Activity activity) {}
 
         public void OnActivitySaveInstanceState(Activity activity, Bundle outState) {}
 
-        public void OnActivityStopped(Activity activity) {}
+        public void OnActivityStopped(Activity activity)
+        {
+            if (CrossCurrentActivity.Current.Activity == activity)
+                CrossCurrentActivity.Current.Activity = null;
+        }
     }
 }
