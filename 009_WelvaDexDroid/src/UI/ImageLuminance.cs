@@ -35,10 +35,17 @@ namespace WelvaDex.Droid.UI
                 // Example: a 100x100 bitmap gives a threshold of 4500.
                 double threshold = drawable.Bitmap.Width * drawable.Bitmap.Height * 0.45;
                 byte[] pixelData;
-                using (var ms = new System.IO.MemoryStream()) 
+                var width = drawable.Bitmap.Width;
+                var height = drawable.Bitmap.Height;
+                var pixels = new int[width * height];
+                drawable.Bitmap.GetPixels(pixels, 0, width, 0, 0, width, height);
+                pixelData = new byte[pixels.Length * 4];
+                for (int i = 0; i < pixels.Length; i++)
                 {
-                    await drawable.Bitmap.CompressAsync(Bitmap.CompressFormat.Png, 0, ms);
-                    pixelData = ms.ToArray();
+                    pixelData[i * 4 + 0] = (byte)((pixels[i] >> 16) & 0xFF);
+                    pixelData[i * 4 + 1] = (byte)((pixels[i] >> 8) & 0xFF);
+                    pixelData[i * 4 + 2] = (byte)(pixels[i] & 0xFF);
+                    pixelData[i * 4 + 3] = (byte)((pixels[i] >> 24) & 0xFF);
                 }
 
                 var byteBufferPointer = 0;
