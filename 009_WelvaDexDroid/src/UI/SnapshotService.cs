@@ -13,7 +13,7 @@ namespace WelvaDex.Droid.UI
             var view = CrossCurrentActivity.Current.Activity.Window.DecorView.RootView;
             // The name has second resolution, so two calls within the same second use the same
             // file.
-            var fileName = Android.OS.Environment.DataDirectory.AbsolutePath + Java.IO.File.Separator + "screen" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".png";
+            var fileName = CrossCurrentActivity.Current.Activity.CacheDir.AbsolutePath + Java.IO.File.Separator + "screen" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".png";
 
             // The view must have non-zero width and height, because Bitmap.CreateBitmap throws on
             // zero.
