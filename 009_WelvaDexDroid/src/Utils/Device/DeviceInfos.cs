@@ -14,6 +14,8 @@ namespace WelvaDex.Droid.Utils.Device
         /// </summary>
         private const int BadgeNotificationId = Int32.MinValue;
 
+        private const string BadgeChannelId = "badge";
+
         public string GetDeviceName()
         {
             // Returns the build host, not a user-chosen device name.
@@ -69,12 +71,17 @@ namespace WelvaDex.Droid.Utils.Device
             var content = $"You've {count} notification{(count > 1 ? "s" : "")}";
             // The badge is a notification whose count is set through SetNumber; posting again
             // under the same id replaces the old count.
-            var builder = new AndroidX.NotificationCompat.Builder(Application.Context)
+            var manager = GetNotificationManager();
+            if (AndroidOS.Build.VERSION.SdkInt >= AndroidOS.BuildVersionCodes.O)
+            {
+                manager.CreateNotificationChannel(new NotificationChannel(BadgeChannelId, "Badge", NotificationImportance.Low));
+            }
+
+            var builder = new AndroidX.NotificationCompat.Builder(Application.Context, BadgeChannelId)
                 .SetSmallIcon(Resource.Drawable.ic_launcher)
                 .SetNumber(count)
                 .SetAutoCancel(true);
 
-            var manager = GetNotificationManager();
             manager.Notify(BadgeNotificationId, builder.Build());
         }
 
