@@ -24,9 +24,9 @@ namespace WelvaDex.Droid.Utils.Notifications
 
         public override void OnMessageReceived(RemoteMessage message)
         {
-            // When no MainActivity exists, the app counts as in the foreground, so the message
-            // takes the in-app path instead of the tray.
-            var inForeground = MainActivity.Current?.IsAppInForground ?? true;
+            // When no MainActivity exists, the app counts as in the background, so the message
+            // goes to the tray instead of the in-app path.
+            var inForeground = MainActivity.Current?.IsAppInForground ?? false;
             if (!inForeground)
             {
                 SendNotification(message);
