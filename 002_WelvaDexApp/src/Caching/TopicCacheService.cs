@@ -48,7 +48,7 @@ namespace WelvaDex.App.Caching
             // save creates the entry.
             if (Cache.Exists(TOPICS_CACHE_KEY))
             {
-                return Cache.Get<Dictionary<long, Topic>>(TOPICS_CACHE_KEY);
+                return Cache.Get<Dictionary<long, Topic>>(TOPICS_CACHE_KEY) ?? new Dictionary<long, Topic>();
             }
             else
             {
@@ -133,7 +133,7 @@ namespace WelvaDex.App.Caching
             // Each group maps to a list that holds at most one object per ShowAll value when
             // filled through SaveTopics.
             if (Cache.Exists(LIST_TOPICS_CACHE_KEY))
-                return Cache.Get<Dictionary<long, IList<TopicListCacheObject>>>(LIST_TOPICS_CACHE_KEY);
+                return Cache.Get<Dictionary<long, IList<TopicListCacheObject>>>(LIST_TOPICS_CACHE_KEY) ?? new Dictionary<long, IList<TopicListCacheObject>>();
 
             return new Dictionary<long, IList<TopicListCacheObject>>();                
         }
@@ -236,7 +236,7 @@ namespace WelvaDex.App.Caching
         {
             if (Cache.Exists(TOPIC_DETAILS_CACHE_KEY))
             {
-                return Cache.Get<Dictionary<long, Topic>>(TOPIC_DETAILS_CACHE_KEY);
+                return Cache.Get<Dictionary<long, Topic>>(TOPIC_DETAILS_CACHE_KEY) ?? new Dictionary<long, Topic>();
             }
             else
             {
@@ -295,7 +295,7 @@ namespace WelvaDex.App.Caching
         {
             if (Cache.Exists(_CURRENT_USER_LIST_TOPICS_FOR_ROLE_CACHE_KEY))
             {
-                return Cache.Get<Dictionary<long, IList<TopicListForRoleCacheObject>>>(_CURRENT_USER_LIST_TOPICS_FOR_ROLE_CACHE_KEY);
+                return Cache.Get<Dictionary<long, IList<TopicListForRoleCacheObject>>>(_CURRENT_USER_LIST_TOPICS_FOR_ROLE_CACHE_KEY) ?? new Dictionary<long, IList<TopicListForRoleCacheObject>>();
             }
             else
             {
