@@ -192,8 +192,8 @@ namespace WelvaDex.Core.Translate
         private const string FORMAT_WITH_CULTURE = "{0}.{1}.values.json";
         private const string FORMAT_WITHOUT_CULTURE = "{0}.values.json";
         /// <summary>
-        /// One file per area is cached, whatever its culture. Line 212 decides whether a cached
-        /// file still fits.
+        /// One file per area is cached, whatever its culture. GetTranslationFile decides whether a
+        /// cached file still fits.
         /// </summary>
         private static Dictionary<Area, TranslationFile> cache = new Dictionary<Area, TranslationFile>();
         private static CultureInfo currentCulture;
@@ -318,8 +318,8 @@ namespace WelvaDex.Core.Translate
                 return currentCulture;
             }
 
-            // Every successful selection also stores the culture, so later calls return at line
-            // 274.
+            // Every successful selection also stores the culture, so later calls return the cached
+            // one above.
             Func<string, CultureInfo> select = langCode => currentCulture = new CultureInfo(langCode);
             var phoneCulture = DependencyService.Get<ILocalize>().GetPhoneCulture();
             var cultures = TranslationFileCollection.GetAvailableLanguages();

@@ -9,7 +9,7 @@ using Xunit;
 namespace WelvaDex.Tests.Jobs
 {
     /// <summary>
-    /// Jobs 35–40: notifications and push, through the device program. The device's user has a
+    /// Notifications and push, through the device program. The device's user has a
     /// group "Home" (topic Kitchen) and is invited by another user to the topics Plans and Ideas
     /// of the group "Work", where that user then posts "Hello there".
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace WelvaDex.Tests.Jobs
 {
     /// <summary>
-    /// Jobs 46-50 through the device program: the profile, the avatar, the summary, the feedback,
+    /// Through the device program: the profile, the avatar, the summary, the feedback,
     /// the contacts panel and its chat room.
     /// </summary>
     public class ProfileJobsTests
