@@ -4,7 +4,6 @@ using WelvaDex.Core.Translate;
 using WelvaDex.Core.UI.Controls;
 using WelvaDex.Core.UI.Controls.Fonts;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace WelvaDex.App.Views
 {
@@ -777,7 +776,7 @@ namespace WelvaDex.App.Views
         /// </summary>
         static string Translate(TranslateExtension extension)
         {
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
+            return (string)extension.ProvideValue(null);
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using WelvaDex.Data.Models;
 using Microsoft.AppCenter.Analytics;
 
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace WelvaDex.App.Views.Login
 {
@@ -354,7 +353,7 @@ namespace WelvaDex.App.Views.Login
         /// </summary>
         private static string Translate(TranslateExtension extension)
         {
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
+            return (string)extension.ProvideValue(null);
         }
         #endregion
     }
