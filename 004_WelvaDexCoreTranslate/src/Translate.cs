@@ -264,7 +264,7 @@ namespace WelvaDex.Core.Translate
 
             // All names are lowercased, so they compare against expectedFiles with plain Equals.
             // The full manifest name must equal the expected name exactly.
-            var hasTranslationForCultures = IntrospectionExtensions.GetTypeInfo(typeof(TranslationManager)).Assembly
+            var translationResourceNames = IntrospectionExtensions.GetTypeInfo(typeof(TranslationManager)).Assembly
                 .GetManifestResourceNames()
                 .Where(t => t.EndsWith(".values.json", StringComparison.CurrentCultureIgnoreCase))
                 .Select(t => t.ToLower());
@@ -275,7 +275,7 @@ namespace WelvaDex.Core.Translate
             {
                 // The assignment keeps the first hit; when neither name matches, desiredResource
                 // stays null.
-                if (!string.IsNullOrWhiteSpace(desiredResource = hasTranslationForCultures.FirstOrDefault(t => t.Equals(res))))
+                if (!string.IsNullOrWhiteSpace(desiredResource = translationResourceNames.FirstOrDefault(t => t.Equals(res))))
                 {
                     break;
                 }
