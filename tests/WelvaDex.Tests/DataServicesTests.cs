@@ -15,7 +15,7 @@ using Xunit;
 namespace WelvaDex.Tests
 {
     /// <summary>
-    /// The 006 data services against the server stand-in, called as the app calls them.
+    /// The WelvaDex.Data.Api services against the server stand-in, called as the app calls them.
     /// </summary>
     public class DataServicesTests
     {

@@ -1,4 +1,4 @@
-// Stands in for the Android device's audio player (009 AudioPlayer): "plays" a sound file for its duration, with the callbacks.
+// Stands in for the Android device's audio player (WelvaDex.Droid AudioPlayer): "plays" a sound file for its duration, with the callbacks.
 using System;
 using System.IO;
 using System.Threading;

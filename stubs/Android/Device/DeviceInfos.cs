@@ -1,4 +1,4 @@
-// Stands in for the Android device's information (009 DeviceInfos): this machine's OS, a badge and a clipboard the console shows.
+// Stands in for the Android device's information (WelvaDex.Droid DeviceInfos): this machine's OS, a badge and a clipboard the console shows.
 using System;
 using System.Runtime.InteropServices;
 using WelvaDex.Core.Utils.Device;

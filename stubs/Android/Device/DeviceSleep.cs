@@ -1,4 +1,4 @@
-// Stands in for the Android device's wake lock (009 DeviceSleep): remembers whether the screen is kept on.
+// Stands in for the Android device's wake lock (WelvaDex.Droid DeviceSleep): remembers whether the screen is kept on.
 using System;
 using WelvaDex.Core.Utils.Device;
 

@@ -1,4 +1,4 @@
-// Stands in for the Android device's NGraphics platform (009 PlatformProvider, Base64ImageTranslator): NGraphics on SkiaSharp.
+// Stands in for the Android device's NGraphics platform (WelvaDex.Droid PlatformProvider, Base64ImageTranslator): NGraphics on SkiaSharp.
 using System;
 using System.IO;
 using NGraphics;

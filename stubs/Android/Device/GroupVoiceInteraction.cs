@@ -1,4 +1,4 @@
-// Stands in for the Android device's SIP client (009 GroupVoiceInteraction over PortSIP): one call whose heard audio is a WAV file named on the command line.
+// Stands in for the Android device's SIP client (WelvaDex.Droid GroupVoiceInteraction over PortSIP): one call whose heard audio is a WAV file named on the command line.
 using System;
 using System.IO;
 using System.Threading;

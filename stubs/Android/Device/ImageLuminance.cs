@@ -1,4 +1,4 @@
-// Stands in for the Android device's image luminance (009 ImageLuminance): the picture's pixels read with SkiaSharp.
+// Stands in for the Android device's image luminance (WelvaDex.Droid ImageLuminance): the picture's pixels read with SkiaSharp.
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;

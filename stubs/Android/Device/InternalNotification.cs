@@ -1,4 +1,4 @@
-// Stands in for the Android device's snackbar (009 AndroidInternalNotification): prints the toast; the renderer shows it with its "Go" action while it lasts.
+// Stands in for the Android device's snackbar (WelvaDex.Droid AndroidInternalNotification): prints the toast; the renderer shows it with its "Go" action while it lasts.
 using System;
 using WelvaDex.Core.UI.Messaging;
 

@@ -1,4 +1,4 @@
-// Stands in for the Android device's locale (ILocalize, which 009 lacks): the culture of this machine.
+// Stands in for the Android device's locale (ILocalize, which WelvaDex.Droid lacks): the culture of this machine.
 using System.Globalization;
 using System.Threading;
 using WelvaDex.Core.Translate;

@@ -1,4 +1,4 @@
-// Stands in for the Android device's push notifications (009 DroidNotification over Firebase): a device token, and pushes given at the console.
+// Stands in for the Android device's push notifications (WelvaDex.Droid DroidNotification over Firebase): a device token, and pushes given at the console.
 using System;
 using System.IO;
 using System.Threading.Tasks;

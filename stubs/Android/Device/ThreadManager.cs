@@ -1,4 +1,4 @@
-// Stands in for the Android device's thread manager (009 ThreadManager): the main-thread queue of this host.
+// Stands in for the Android device's thread manager (WelvaDex.Droid ThreadManager): the main-thread queue of this host.
 using System;
 using WelvaDex.Core.Utils.Device;
 using WelvaDex.Stubs.Android.Platform;

@@ -48,7 +48,7 @@ namespace WelvaDex.Stubs.Android.Platform
                 DataFolder = Path.GetFullPath(dataFolder ?? DefaultDataFolder);
                 Directory.CreateDirectory(DataFolder);
 
-                // The app's files (009 FileSystem) live in the Personal folder, which is
+                // The app's files (WelvaDex.Droid FileSystem) live in the Personal folder, which is
                 // HOME/Documents here.
                 Environment.SetEnvironmentVariable("HOME", DataFolder);
                 Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));

@@ -10,7 +10,7 @@ namespace WelvaDex.Tests.Jobs
 {
     /// <summary>
     /// Topic jobs (browse, open, create, details, join, leave, edit, members, invitations) through
-    /// the device program; the data is set up with the 006 services as the users concerned.
+    /// the device program; the data is set up with the WelvaDex.Data.Api services as the users concerned.
     /// </summary>
     public class TopicJobsTests
     {
