@@ -132,8 +132,7 @@ namespace WelvaDex.Core.REST
         protected string GetBoundary(string boundaryName = "AppMobile")
         {
             // Example: "AppMobile--" followed by 32 hex digits.
-            string boundary = string.Format("{0}--{1}", boundaryName, Guid.NewGuid().ToString("N"));
-            return boundary;
+            return string.Format("{0}--{1}", boundaryName, Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
