@@ -125,7 +125,7 @@ namespace WelvaDex.Tests.Jobs
             var world = await WorldAsync();
             var phone = new Phone();
             phone.Run(world.SignIn());
-            var output = phone.Run("", "--notification", await PushAsync());
+            var output = phone.Run("wait \"Hello there\"", "--notification", await PushAsync());
             Assert.Matches("Plans[^$]*Hello there", output);
             Assert.Equal("*there|Ideas|*Plans", await ServerAsync(world));
             // then, while asleep, pushes of Ideas and Plans in turn (with no notification to mark read first) opened
@@ -134,7 +134,7 @@ namespace WelvaDex.Tests.Jobs
             output = phone.Run(string.Concat(Enumerable.Repeat(Regex.Replace(pushes, "\"NotificationId\":\\d+,", ""), 5)));
             var opened = output.Split("\n> ").Where(p => p.StartsWith("push")).ToList();
             Assert.Equal(10, opened.Count);
-            Assert.All(opened, p => Assert.Matches($"BoxView: {Regex.Match(p, "title\":\"(\\w+)").Groups[1].Value}", p));
+            Assert.All(opened, p => Assert.Matches($"BoxView: {Regex.Match(p, "title\":\"(\\w+)").Groups[1].Value}\n(?![\\s\\S]*LOADING)", p));
         }
     }
 }
