@@ -30,18 +30,15 @@ namespace WelvaDex.Core.InternalWebsockets
         {
             get
             {
-                // Created lazily, and again after CloseConnection sets the field to null; a client
-                // created after construction gets the same handlers the constructor hooks.
+                // Created lazily, and again after CloseConnection sets the field to null; every new
+                // client gets the handlers.
                 if (_websocketClient == null)
                 {
                     _websocketClient = WebSocketFactory.GetNew();
-                    if (pingTimer != null)
-                    {
-                        _websocketClient.Opened += WebsocketClient_Opened;
-                        _websocketClient.Closed += WebsocketClient_Closed;
-                        _websocketClient.Error += WebsocketClient_Error;
-                        _websocketClient.MessageReceived += WebsocketClient_MessageReceived;
-                    }
+                    _websocketClient.Opened += WebsocketClient_Opened;
+                    _websocketClient.Closed += WebsocketClient_Closed;
+                    _websocketClient.Error += WebsocketClient_Error;
+                    _websocketClient.MessageReceived += WebsocketClient_MessageReceived;
                 }
 
                 return _websocketClient;
@@ -56,11 +53,6 @@ namespace WelvaDex.Core.InternalWebsockets
         /// </summary>
         private InternalWebsocketClient()
         {
-            WebsocketClient.Opened += WebsocketClient_Opened;
-            WebsocketClient.Closed += WebsocketClient_Closed;
-            WebsocketClient.Error += WebsocketClient_Error;
-            WebsocketClient.MessageReceived += WebsocketClient_MessageReceived;
-
             // Pings every 15 seconds, but only while the socket is open; the timer is started on
             // Opened and stopped on Closed.
             pingTimer = new AppTimer(TimeSpan.FromSeconds(15), () =>
