@@ -161,11 +161,12 @@ namespace WelvaDex.App.Services
 			while (Application.Current.AppInstance.MainPage.Navigation.ModalStack.Any())
 				await Application.Current.AppInstance.MainPage.Navigation.PopModalAsync();
 
-			// A zero or negative id means there is no server-side notification to mark, so only
-			// the routing below runs.
+			// A positive id is marked read, which also refreshes the list; a zero or negative id
+			// has no server-side notification to mark, so only the list is refreshed.
 			if (notificationData.NotificationId > 0)
 				await SetNotificationReadAsync(notificationData.NotificationId);
-			RefreshUserList();
+			else
+				RefreshUserList();
 
 			// The user is already on the target topic, so the topic cache is kept and no
 			// navigation message is sent.
