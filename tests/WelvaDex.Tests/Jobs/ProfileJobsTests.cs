@@ -100,6 +100,7 @@ namespace WelvaDex.Tests.Jobs
             var topic = await Owner(email);
             Assert.True(await new TopicService().InviteUserOnTopic(topic.Id, new[] { second }, true));
             var work = await new TopicService().CreateTopic((await new GroupService().CreateGroup("Work", GroupKind.family)).Id, "Desk", false);
+            await new TopicService().CreateTopic(work.GroupId, "Plan", false);
             Assert.True(await new TopicService().InviteUserOnTopic(work.Id, new[] { second }, true));
             Env.Use(secondToken);
             var member = await new GroupService().GetUserInfosForGroup(work.GroupId);
@@ -107,7 +108,8 @@ namespace WelvaDex.Tests.Jobs
             // The second member is online before the first one's device starts; the panel stays selected while the group changes.
             using var socket = new ClientWebSocket();
             await socket.ConnectAsync(new Uri(Env.Url.Replace("http", "ws").TrimEnd('/') + "/ws/?access_token=" + secondToken), CancellationToken.None);
-            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\nwait \"Available\"\ntap \"MORE_GROUPS\"\ntap 3\nwait \"Desk\"\ntap \"NavigationMenu\"\nwait \"Available\"\ntap \"[item 2]\"\n");
+            var shown = new Phone().Run(SignIn(email) + "tap \"NavigationMenu\"\ntap \"CONTACTS\"\nwait \"Available\"\ntap \"MORE_GROUPS\"\ntap 3\nwait \"Desk\"\ntap \"NavigationMenu\"\nwait \"Available\"\ntap \"[item 2]\"\n"
+                + "tap \"NavigationMenu\"\ntap \"TOPICS\"\ntap \"Grid: Plan\"\nwait \"BoxView: Plan\"\n");
 
             var name = "Ann " + second.Split('@')[0].ToUpper();
             Assert.Matches(Regex.Escape(name) + @"\s+Available", Screen(shown, "wait \"Available\""));
@@ -116,6 +118,8 @@ namespace WelvaDex.Tests.Jobs
             Assert.Contains("> NavigationPage > ChatroomPage ==", chat);
             Assert.Contains(name, chat);
             Assert.Contains($"GET /api/chatrooms/with/{member.Id} -> 200", Env.Printed);
+            // a topic chosen from the chat room opens its timeline
+            Assert.Contains("> TimelinePage ==", Phone.After(shown, "wait \"BoxView: Plan\""));
         }
     }
 }

@@ -29,7 +29,7 @@ namespace WelvaDex.App.ViewModels.Chat
 
         GroupUser groupUser;
 
-        public ChatroomViewModel(GroupUser groupUser)
+        public ChatroomViewModel(GroupUser groupUser) : this()
         {
             this.groupUser = groupUser;
 
@@ -63,6 +63,10 @@ namespace WelvaDex.App.ViewModels.Chat
                 await this.DisplayContent(this.chatroomId, force: true);
             });
 
+            // The handlers left by the timeline are removed before this room's own are added.
+            MessagingServiceFactory.Current.Unsubscribe<GroupUser>("chatroom.moveToDiscussion");
+            MessagingServiceFactory.Current.Unsubscribe<ChangeTopicMessageArguments>("timeline.changeTopic");
+
             // Switching discussion replaces the user and reloads the room in place rather than
             // opening a new page.
             MessagingServiceFactory.Current.Subscribe<GroupUser>("chatroom.moveToDiscussion", async (svc, groupUser) =>
@@ -83,9 +87,6 @@ namespace WelvaDex.App.ViewModels.Chat
                 navigation.InsertPageBefore(new Views.TimelinePage(new TimelineViewModel(), false), navigation.NavigationStack[0]);
                 await navigation.PopToRootAsync();
             });
-
-            MessagingServiceFactory.Current.Unsubscribe<GroupUser>("chatroom.moveToDiscussion");
-            MessagingServiceFactory.Current.Unsubscribe<ChangeTopicMessageArguments>("timeline.changeTopic");
         }
 
         ~ChatroomViewModel()
