@@ -104,6 +104,18 @@ namespace WelvaDex.Tests.Jobs
             Assert.Contains("== popup NotValidatedEmailPopup ==", shown);
             Assert.Contains("UNCONFIRMED_EMAIL_SENDBACK_SUCCESS", shown);
             Assert.Equal(2, Regex.Matches(Env.Printed, "confirmation link[^\n]*" + Regex.Escape(Uri.EscapeDataString(email))).Count);
+
+            // a send the server refuses (the e-mail was confirmed meanwhile) shows an error and gives the button back
+            var confirmed = Env.NewEmail();
+            Assert.True(await new AuthService().RegisterAccount(confirmed, "Ann", "Lee", "secret-1"));
+            using (var device = new LiveDevice(new Phone()))
+            {
+                device.Send(Phone.Walkthrough + $"type \"LOGIN_EMAIL\" {confirmed}\ntap \"LOGIN_SIGNIN\"");
+                device.Until(s => s.Contains("NotValidatedEmailPopup"));
+                await Env.ConfirmAsync(confirmed);
+                device.Send("tap \"SEND_FEEDBACK_TITLE\"");
+                device.Until(s => s.Contains("SEND_FEEDBACK_TITLE") && device.Printed.Contains("[toast] SERVER_ERROR / ERROR_OCCURED"));
+            }
         }
 
         [Fact]

@@ -71,22 +71,25 @@ namespace WelvaDex.Tests.Jobs
     }
 
     /// <summary>
-    /// The device program (as Phone runs it) driven line by line while the test acts: it signs
-    /// in with the account's password and opens its first group's timeline.
+    /// The device program (as Phone runs it) driven line by line while the test acts; given an
+    /// account, it signs in with its password and opens its first group's timeline.
     /// </summary>
     public sealed class LiveDevice : IDisposable
     {
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
 
-        public LiveDevice(Phone phone, string email)
+        public LiveDevice(Phone phone)
         {
             process = phone.Start();
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
+        }
 
+        public LiveDevice(Phone phone, string email) : this(phone)
+        {
             Send(Phone.Walkthrough + $"type \"LOGIN_EMAIL\" {email}\ntap \"LOGIN_SIGNIN\"");
             Until(s => s.Contains("LOGIN_PASSWD"));
             Send("type \"LOGIN_PASSWD\" secret-1\ntap \"LOGIN_SIGNIN_BUTTON\"");

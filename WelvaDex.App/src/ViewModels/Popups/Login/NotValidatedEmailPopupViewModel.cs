@@ -41,7 +41,7 @@ namespace WelvaDex.App.ViewModels.Popups.Login
 
         private async Task sendBackAction()
         {
-            // Guards against a second send from repeated taps; it is never reset.
+            // Guards against a second send from repeated taps; it is reset only when the send fails.
             if (isEmailSent) return;
             isEmailSent = true;
 
@@ -52,7 +52,16 @@ namespace WelvaDex.App.ViewModels.Popups.Login
             popup.SendBackButton.BackgroundColor = Application.Current.Resources.GetColor("secondary", Color.FromHex("#7d8b92"));
 
             var api = new AuthService();
-            await api.SendBackEmailConfirmationAsync(this.upperEmail);
+            if (!await api.SendBackEmailConfirmationAsync(this.upperEmail))
+            {
+                // Not sent: the error is shown and the buttons given back, to send again or close.
+                ShowError("SERVER_ERROR".InternationalizeString(), "ERROR_OCCURED".InternationalizeString(), TimeSpan.FromSeconds(3));
+                isEmailSent = false;
+                popup.SendBackButton.Text = "SEND_FEEDBACK_TITLE".InternationalizeString();
+                popup.SendBackButton.BackgroundColor = Application.Current.Resources.GetColor("actionColor", Color.FromHex("#109AF2"));
+                popup.CancelButton.IsEnabled = popup.SendBackButton.IsEnabled = true;
+                return;
+            }
 
             popup.SendBackButton.BackgroundColor = Application.Current.Resources.GetColor("successColor", Color.FromHex("#0acc8d"));
 
