@@ -130,6 +130,24 @@ namespace WelvaDex.Tests.Jobs
         }
 
         [Fact]
+        public async Task LeavingOrReloadingATopicDeletedMeanwhileShowsTheTimelineAndTheError()
+        {
+            var bob = Env.NewEmail("bob-");
+            var (_, topic) = await SetUpAsync(Env.NewEmail("alice-"), bob);
+
+            using (var device = new LiveDevice(new Phone(), bob))
+            {
+                device.Send("tap \"BoxView: Holidays\"");
+                device.Until(s => s.Contains("TOPIC_LEAVE"));
+                await new TopicService().RemoveTopic(topic.Id);
+                device.Send("tap \"TOPIC_LEAVE\"\ntap \"I_AM_SURE\"");
+                device.Until(s => s.Contains("TimelinePage ==") && !s.Contains("BusyPopup"));
+                device.Send("tap \"[pull]\"");
+                device.Until(s => device.Printed.Contains("[toast] UNABLE_CONNECT_TOPIC / ERROR_OCCURED"));
+            }
+        }
+
+        [Fact]
         public async Task LeavingTheLastTopicOpensTheGroupSelector()
         {
             var bob = Env.NewEmail("bob-");

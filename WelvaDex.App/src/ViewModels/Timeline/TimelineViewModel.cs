@@ -127,9 +127,9 @@ namespace WelvaDex.App.ViewModels.Timeline
 		}
 		private void OnBlurAction(FocusEventArgs evt)
 		{
-			// The typing state is only released on blur when the box is empty or still holds the
-			// placeholder text, so a half-written message keeps the typing layout.
-			if (Message != null && (Message.Length == 0 || Message.Equals("WRITE_SOMETHING".InternationalizeString(Area.timeline))))
+			// The typing state is only released on blur when the box is empty (or never written in) or
+			// still holds the placeholder text, so a half-written message keeps the typing layout.
+			if (Message == null || Message.Length == 0 || Message.Equals("WRITE_SOMETHING".InternationalizeString(Area.timeline)))
 			{
 				IsTypingMessage = evt.IsFocused;
 			}
@@ -320,7 +320,8 @@ namespace WelvaDex.App.ViewModels.Timeline
 			MessagingServiceFactory.Current.Unsubscribe<GroupUser>("chatroom.moveToDiscussion");
 			MessagingServiceFactory.Current.Unsubscribe<MessageViewModel>("timeline.postNewMessage");
 			MessagingServiceFactory.Current.Unsubscribe("timeline.reload", "leftMenu.inviteInCurrentTopic", "leftMenu.notificationDot.refresh");
-			MessagingServiceFactory.Current.Unsubscribe<long>("timeline.removeMessage", "timeline.changeGroupAndTopic");
+			MessagingServiceFactory.Current.Unsubscribe<long>("timeline.removeMessage");
+			MessagingServiceFactory.Current.Unsubscribe<ChangeGroupAndTopicMessage>("timeline.changeGroupAndTopic");
 			MessagingServiceFactory.Current.Unsubscribe<ChangeTopicMessageArguments>("timeline.changeTopic");
 		}
 
@@ -472,9 +473,9 @@ namespace WelvaDex.App.ViewModels.Timeline
 				IsMember = pageContent?.IsSuscriber ?? false;
 				await BrodcastCurrentTopic();
             }
-			catch (Exception e)
+			catch (Exception)
 			{
-				e.ToString();
+				ShowError("UNABLE_CONNECT_TOPIC".InternationalizeString(Area.topic), "ERROR_OCCURED".InternationalizeString());
 			}
 			finally
             {
@@ -492,7 +493,7 @@ namespace WelvaDex.App.ViewModels.Timeline
 			ThreadManagerFactory.ExecuteOnMainThread(async () => {
 				// Older pages are fetched relative to loadDate, the moment the first page was
 				// loaded, so messages posted since then do not shift page boundaries.
-				var currentPage = await GetPreviousPage(currentTopicId, loadDate, pageNumber).ConfigureAwait(false);
+				var currentPage = await GetPreviousPage(currentTopicId, loadDate, pageNumber);
 				// The "next page" placeholder entry is dropped before merging the older page, and
 				// Union skips entries already present.
 				Elements = Elements.Where(b => b.GetType() != typeof(NextPageTimelineEntryViewModel))

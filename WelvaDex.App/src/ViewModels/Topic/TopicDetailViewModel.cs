@@ -473,7 +473,16 @@ namespace WelvaDex.App.ViewModels.Topic
                 // FinalizeTopicLeaveAsync pops the popup in its finally, even if it fails.
                 await CurrentNavigation.PushPopupOnMainThreadAsync(new BusyPopup("LEAVING_TOPIC".InternationalizeString(Area.topic)));
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
-                await ServiceFactory.Instantiate<ITopicService>().Leave(id);
+                try
+                {
+                    await ServiceFactory.Instantiate<ITopicService>().Leave(id);
+                }
+                catch
+                {
+                    // A failed leave pops the busy popup before the error goes on.
+                    await CurrentNavigation.PopPopupOnMainThreadAsync();
+                    throw;
+                }
                 // Cache keys built from the topic id; they must match the keys the cache writers
                 // use, or stale topic data remains.
                 Core.Caching.Empty($"topic{id}", $"topicDetails{id}", $"timeline{id}");
