@@ -5,15 +5,15 @@ using System.Threading.Tasks;
 namespace WelvaDex.Core.Utils
 {
 	/// <summary>
-	/// Keeps repeating while the task's result is true; the periodicRun flag is not used here.
+	/// Keeps repeating while the callback's result is true; the periodicRun flag is not used here.
 	/// </summary>
 	public class AppTimerFromResult : AppTimer
 	{
-		readonly Task<bool> booleanCallback;
+		readonly Func<Task<bool>> booleanCallback;
 
 		public AppTimerFromResult(TimeSpan timespan) : base(timespan) { }
 
-		public AppTimerFromResult(TimeSpan timespan, Task<bool> callback) : base(timespan)
+		public AppTimerFromResult(TimeSpan timespan, Func<Task<bool>> callback) : base(timespan)
 		{
 			this.booleanCallback = callback;
 		}
@@ -23,8 +23,8 @@ namespace WelvaDex.Core.Utils
 			if (token.IsCancellationRequested)
 				return false;
 
-			// Blocks until the task completes, and the same completed task answers every tick.
-			return booleanCallback.GetAwaiter().GetResult();
+			// Each tick runs the callback again and blocks until its task completes.
+			return booleanCallback().GetAwaiter().GetResult();
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace WelvaDex.Data.Source
         /// </summary>
         Task<GroupUser> ChangeUserRole(long id, GroupRoleKind groupUserRole);
 
-        Task<Topic> RemoveLogo(long groupId);
+        Task<Group> RemoveLogo(long groupId);
 
         Task<Group> PostLogoFile(long groupId, Stream fileStream, string filePath);
 

@@ -156,12 +156,11 @@ namespace WelvaDex.Data.Api.Services
         }
 
         /// <summary>
-        /// A bodyless PUT on the picture route clears the logo. The response is read as a Topic,
-        /// not a Group.
+        /// A bodyless PUT on the picture route clears the logo and returns the group.
         /// </summary>
-        public async Task<Topic> RemoveLogo(long groupId)
+        public async Task<Group> RemoveLogo(long groupId)
         {
-            var result = await PutAsync<Topic>($"groups/{groupId}/picture").ConfigureAwait(false);
+            var result = await PutAsync<Group>($"groups/{groupId}/picture").ConfigureAwait(false);
             if (result.IsSuccess)
                 return result.Data;
             if (result.ErrorCode == GROUP_NOT_FOUND_ERROR_CODE)

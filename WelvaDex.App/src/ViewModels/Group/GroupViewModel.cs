@@ -97,7 +97,7 @@ namespace WelvaDex.App.ViewModels.Group
 				UserViewModel userVm = new UserViewModel();
 				userVm.InitializeFromModel(owner);
 				Owner = userVm.DisplayName;
-				IsCurrentUserOwner = true;
+				IsCurrentUserOwner = response.Uppers.Any(x => x.Role == GroupRoleKind.owner && !x.Deleted && x.Upper?.KeeperToken == Core.Application.Current.Session.User.Sub);
 			}
 
 			INotificationService notifService = Caching.Factory.Instantiate<INotificationService>();

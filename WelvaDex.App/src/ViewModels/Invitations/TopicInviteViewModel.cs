@@ -339,7 +339,7 @@ namespace WelvaDex.App.ViewModels.Invitations
                 // permission was granted there.
                 if (CrossPermissions.Current.OpenAppSettings())
                 {
-                    Contacts = await RetreiveContacts().ConfigureAwait(false);
+                    Contacts = await RetreiveContacts();
                 }
             }));
 
@@ -351,10 +351,10 @@ namespace WelvaDex.App.ViewModels.Invitations
         /// </summary>
         async Task<ObservableCollection<SelectablePhoneContactViewModel>> RetreiveContacts()
         {
-            var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Contacts).ConfigureAwait(false);
+            var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Contacts);
             if (status != PermissionStatus.Granted)
             {
-                var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Contacts).ConfigureAwait(false);
+                var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Contacts);
                 if (results.ContainsKey(Permission.Contacts))
                 {
                     status = results[Permission.Contacts];
